@@ -1,0 +1,7 @@
+namespace StopWatchClient.ViewModel
+{
+    public enum StopwatchState
+    {
+        Running, Paused, Preliminary
+    }
+}

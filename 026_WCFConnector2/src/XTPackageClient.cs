@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel;
+using DalteRen;
+using DalteRen.DataContracts;
+using DalteRen.Enums;
+using XTWcfServer.Interfaces;
+
+namespace WCFConnector2
+{
+    /// <summary>
+    /// Client for projects, packages, sessions and favourites. The handle is copied when the client
+    /// is created, so a later login on the owning client does not update it.
+    /// </summary>
+    public class XTPackageClient : WcfClientBase, IPackageMethods
+    {
+        protected ChannelFactory<IPackageService> _factory;
+        protected IPackageService _channelInstance;
+
+        /// <summary>
+        /// Channel is rebuilt once the idle time exceeds the keep-alive interval, or after a fault,
+        /// which resets the timestamp to MinValue; every use refreshes the timestamp.
+        /// </summary>
+        protected IPackageService _channel
+        {
+            get
+            {
+                if (DateTime.Now > this._lastClientActicity + SharedConst.WcfClientKeepConnectionKeepAlive)
+                {
+                    _channelInstance = _factory.CreateChannel();
+                    ((ICommunicationObject)_channelInstance).Faulted += (o, a) => _lastClientActicity = DateTime.MinValue;
+                }
+
+                this._lastClientActicity = DateTime.Now;
+                return _channelInstance;
+            }
+        }
+
+        /// <summary>
+        /// MinValue ensures the first property access creates the channel.
+        /// </summary>
+        protected DateTime _lastClientActicity = DateTime.MinValue;
+
+        public XTPackageClient(int handle, string baseAddress)
+        {
+            BaseAddress = baseAddress;
+            _handle = handle;
+            _factory = this.CreateChannelFactory<IPackageService>("XTPackage/");
+        }
+
+        public void AddFavourite(PackageData favToAdd)
+        {
+            _channel.AddFavourite(_handle, favToAdd);
+        }
+
+        public int AddPackage(int parentID, PackageData newPackage, PackageLists newLists)
+        {
+            return _channel.AddPackage(_handle, parentID, newPackage, newLists);
+        }
+
+        public int AddSession(PackageData node, SessionData session)
+        {
+            // Only the node's AutoID is sent, so node must not be null.
+            return _channel.AddSession(_handle, node.AutoID, session);
+        }
+
+        public TimeStampResult CheckStrucTimeStamp(int packageID)
+        {
+            // The server returns a raw value that is cast to the client-side enum; both sides must
+            // use the same numbering.
+            return (TimeStampResult)_channel.CheckStrucTimeStamp(_handle, packageID);
+        }
+
+        public void DeletePackage(int packageID)
+        {
+            _channel.DeletePackage(_handle, packageID);
+        }
+
+        public void DeleteSession(SessionData session)
+        {
+            // Only the session's AutoID is sent, so session must not be null.
+            _channel.DeleteSession(_handle, session.AutoID);
+        }
+
+        public void EditSession(SessionData session)
+        {
+            _channel.EditSession(_handle, session);
+        }
+
+        public AccessEntityData GetAccessColums()
+        {
+            return _channel.GetAccessColums(_handle);
+        }
+
+        public ICollection<FavouriteNodeData> GetFavouriteNodes(FavouriteNodeData parent)
+        {
+            var list = _channel.GetFavouriteNodes(_handle, parent);
+            return list;
+        }
+
+        public ICollection<FavouriteNodeData> GetFavouriteProjects()
+        {
+            return _channel.GetFavouriteProjects(_handle);
+        }
+
+        public ICollection<PackageData> GetNodes(PackageData parent, bool ForceReload = false)
+        {
+            // Only parent.AutoID is sent; a null parent throws before any call is made.
+            return _channel.GetNodes(_handle, parent.AutoID, ForceReload);
+        }
+
+        public PackageLists GetPackageLists(int packageID)
+        {
+            return _channel.GetPackageLists(_handle, packageID);
+        }
+
+        public ICollection<PackageData> GetProjects(bool ForceReload = false)
+        {
+            return _channel.GetProjects(_handle, ForceReload);
+        }
+
+        public AccessEntityData GetSessionColumns()
+        {
+            return _channel.GetSessionColums(_handle);
+        }
+
+        public void MoveSession(int sessionID, int targetPackageID)
+        {
+            _channel.MoveSession(_handle, sessionID, targetPackageID);
+        }
+
+        public void RemoveFavourite(FavouriteNodeData favToRemove)
+        {
+            _channel.RemoveFavourite(_handle, favToRemove);
+        }
+
+        public void EditPackage(PackageData changedPackage, PackageLists changedLists, bool bequeathNewEmployees = false, bool bequeathResponsible = false)
+        {
+            _channel.EditPackage(_handle, changedPackage, changedLists, bequeathNewEmployees, bequeathResponsible);
+        }
+    }
+}

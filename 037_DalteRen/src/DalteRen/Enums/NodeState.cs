@@ -1,0 +1,7 @@
+namespace DalteRen.Enums
+{
+    public enum NodeState
+    {
+        nsOK, nsWarning, nsCritical
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using DalteRen;
+
+namespace XTViewModel.VMCommand
+{
+    /// <summary>
+    /// Passes the package's wages down to its child packages on the server.
+    /// </summary>
+    public class BequeathWagesCommand : UICommand
+    {
+		protected UINode _node;
+
+		public BequeathWagesCommand(UINode node)
+		{
+			_node = node;
+		}
+		public bool Execute(int contextHandle)
+		{
+            var pm = CurrentBackend.CurrentServer.Instance().PackageMethods;
+            try
+            {
+                pm.BequeathWages(_node.Package.AutoID);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            _node.RefreshData(false, false);
+            return true;
+		}
+		public bool Undo(int contextHandle)
+		{
+			// Undo neither catches exceptions nor refreshes the node.
+			CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+			return true;
+		}
+		public string GetHeader()
+		{
+			return CommonStrings.Strings.Header_BequeathWages;
+		}
+		public short GetActionID()
+		{
+			return SharedConst.ACTION_BEQUEATHWAGES;
+		}
+	}
+}
