@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using DalteRen;
 using System.ServiceModel;
 using AttachmentsInterface.DataContracts;
-using DalteRen.Service;
-using DalteRen.Exceptions;
-using DalteRen.XTData;
-using DalteRen.SPInterface;
 
 namespace AttachmentsInterface.WcfIntefaces
 {

@@ -6,6 +6,7 @@ namespace DalteRen.DataContracts
     using System.Runtime.Serialization;
     using CommonStrings;
     using DalteRen.Enums;
+    using DataType = DalteRen.Enums.DataType;
 
     /// <summary>
     /// Provides package data in transfer-capable format
@@ -72,37 +73,37 @@ namespace DalteRen.DataContracts
             // corrected value after validation.
             if (this.DebitHours < decimal.Zero)
             {
-                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)PackageColumn.DebitHours) + ": " + Strings.Error_ValueIsNegative));
+                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.DEBITHOURS) + ": " + Strings.Error_ValueIsNegative));
                 this.DebitHours = decimal.Zero;
             }
 
             if (this.DebitCost < decimal.Zero)
             {
-                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)PackageColumn.DebitCost) + ": " + Strings.Error_ValueIsNegative));
+                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.DEBITCOST) + ": " + Strings.Error_ValueIsNegative));
                 this.DebitCost = decimal.Zero;
             }
 
             if (this.CalculatedHours < zero)
             {
-                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)PackageColumn.CalculatedHours) + ": " + Strings.Error_ValueIsNegative));
+                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.CALCHOURS) + ": " + Strings.Error_ValueIsNegative));
                 this.CalculatedHours = decimal.Zero;
             }
 
             if (this.CalculatedCost < zero)
             {
-                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)PackageColumn.CalculatedCost) + ": " + Strings.Error_ValueIsNegative));
+                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.CALCULATEDCOST) + ": " + Strings.Error_ValueIsNegative));
                 this.CalculatedCost = decimal.Zero;
             }
 
             if (this.OfferedHours < zero)
             {
-                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)PackageColumn.OfferedHours) + ": " + Strings.Error_ValueIsNegative));
+                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.OFFEREDHOURS) + ": " + Strings.Error_ValueIsNegative));
                 this.OfferedHours = decimal.Zero;
             }
 
             if (this.OfferedCost < zero)
             {
-                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)PackageColumn.OfferedCost) + ": " + Strings.Error_ValueIsNegative));
+                results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.OFFEREDCOST) + ": " + Strings.Error_ValueIsNegative));
                 this.OfferedCost = decimal.Zero;
             }
 
@@ -116,7 +117,7 @@ namespace DalteRen.DataContracts
             {
                 if (InterfaceTools.CompareFloat(this.OfferedHours.GetValueOrDefault(), newB, 0.001m) == 1)
                 {
-                    results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)PackageColumn.OfferedHours) + ": " + Strings.Error_ValueTooLow));
+                    results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.OFFEREDHOURS) + ": " + Strings.Error_ValueTooLow));
                     // The offered amount is raised to the committed sum. With the example above,
                     // OfferedHours becomes 5 while the error is still reported.
                     this.OfferedHours = newB;
@@ -128,7 +129,7 @@ namespace DalteRen.DataContracts
             {
                 if (InterfaceTools.CompareFloat(this.OfferedCost.GetValueOrDefault(), newC, 0.001m) == 1)
                 {
-                    results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)PackageColumn.OfferedCost) + ": " + Strings.Error_ValueTooLow));
+                    results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.OFFEREDCOST) + ": " + Strings.Error_ValueTooLow));
                     this.OfferedCost = newC;
                 }
             }

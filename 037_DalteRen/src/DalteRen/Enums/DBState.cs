@@ -11,6 +11,8 @@ namespace DalteRen.Enums
         //Entity has been deleted clientside
         Deleted,
         //Entity was detached from the datacontext
-        Detached
+        Detached,
+        Clean = Actual,
+        Modified = Changed
     }
 }

@@ -2,6 +2,6 @@ namespace DalteRen.Enums
 {
     public enum NodeState
     {
-        nsOK, nsWarning, nsCritical
+        nsOK, nsWarning, nsCritical, Unchanged = nsOK
     }
 }

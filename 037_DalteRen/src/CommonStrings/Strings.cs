@@ -1,0 +1,193 @@
+namespace CommonStrings
+{
+    using System.Globalization;
+    using System.Resources;
+
+    /// <summary>
+    ///   Strongly typed resource class of the texts shared by all assemblies (Strings.resx).
+    /// </summary>
+    public class Strings
+    {
+        private static ResourceManager resourceMan;
+
+        internal Strings()
+        {
+        }
+
+        public static ResourceManager ResourceManager => resourceMan ?? (resourceMan = new ResourceManager("CommonStrings.Strings", typeof(Strings).Assembly));
+
+        public static CultureInfo Culture { get; set; }
+
+        public static string Caption_ActionFailed => ResourceManager.GetString("Caption_ActionFailed", Culture);
+        public static string Caption_Add => ResourceManager.GetString("Caption_Add", Culture);
+        public static string Caption_AddCostCategory => ResourceManager.GetString("Caption_AddCostCategory", Culture);
+        public static string Caption_AddCustomer => ResourceManager.GetString("Caption_AddCustomer", Culture);
+        public static string Caption_AddEmployee => ResourceManager.GetString("Caption_AddEmployee", Culture);
+        public static string Caption_All => ResourceManager.GetString("Caption_All", Culture);
+        public static string Caption_AllEmployees => ResourceManager.GetString("Caption_AllEmployees", Culture);
+        public static string Caption_CostCategory => ResourceManager.GetString("Caption_CostCategory", Culture);
+        public static string Caption_Costs => ResourceManager.GetString("Caption_Costs", Culture);
+        public static string Caption_Date => ResourceManager.GetString("Caption_Date", Culture);
+        public static string Caption_DeleteCostCategory => ResourceManager.GetString("Caption_DeleteCostCategory", Culture);
+        public static string Caption_Department => ResourceManager.GetString("Caption_Department", Culture);
+        public static string Caption_Description => ResourceManager.GetString("Caption_Description", Culture);
+        public static string Caption_Edit => ResourceManager.GetString("Caption_Edit", Culture);
+        public static string Caption_EditCostCategory => ResourceManager.GetString("Caption_EditCostCategory", Culture);
+        public static string Caption_Editor => ResourceManager.GetString("Caption_Editor", Culture);
+        public static string Caption_Employees => ResourceManager.GetString("Caption_Employees", Culture);
+        public static string Caption_End => ResourceManager.GetString("Caption_End", Culture);
+        public static string Caption_Group => ResourceManager.GetString("Caption_Group", Culture);
+        public static string Caption_Hours => ResourceManager.GetString("Caption_Hours", Culture);
+        public static string Caption_Info => ResourceManager.GetString("Caption_Info", Culture);
+        public static string Caption_Initial => ResourceManager.GetString("Caption_Initial", Culture);
+        public static string Caption_Login => ResourceManager.GetString("Caption_Login", Culture);
+        public static string Caption_Memo => ResourceManager.GetString("Caption_Memo", Culture);
+        public static string Caption_Name => ResourceManager.GetString("Caption_Name", Culture);
+        public static string Caption_Pause => ResourceManager.GetString("Caption_Pause", Culture);
+        public static string Caption_PreName => ResourceManager.GetString("Caption_PreName", Culture);
+        public static string Caption_Remark => ResourceManager.GetString("Caption_Remark", Culture);
+        public static string Caption_RequestNodeStateChange => ResourceManager.GetString("Caption_RequestNodeStateChange", Culture);
+        public static string Caption_Start => ResourceManager.GetString("Caption_Start", Culture);
+        public static string Caption_SupplierNr => ResourceManager.GetString("Caption_SupplierNr", Culture);
+        public static string Caption_SurName => ResourceManager.GetString("Caption_SurName", Culture);
+        public static string Caption_ValidationError => ResourceManager.GetString("Caption_ValidationError", Culture);
+        public static string Caption_WageExtern => ResourceManager.GetString("Caption_WageExtern", Culture);
+        public static string Caption_WageIntern => ResourceManager.GetString("Caption_WageIntern", Culture);
+        public static string Error => ResourceManager.GetString("Error", Culture);
+        public static string Error_Access => ResourceManager.GetString("Error_Access", Culture);
+        public static string Error_ApplicationException => ResourceManager.GetString("Error_ApplicationException", Culture);
+        public static string Error_BookingDaysExceeded => ResourceManager.GetString("Error_BookingDaysExceeded", Culture);
+        public static string Error_CannotMoveToFinished => ResourceManager.GetString("Error_CannotMoveToFinished", Culture);
+        public static string Error_CategoryRequired => ResourceManager.GetString("Error_CategoryRequired", Culture);
+        public static string Error_ClientVersionMismatch => ResourceManager.GetString("Error_ClientVersionMismatch", Culture);
+        public static string Error_Conversion => ResourceManager.GetString("Error_Conversion", Culture);
+        public static string Error_CostCategoryHasCosts => ResourceManager.GetString("Error_CostCategoryHasCosts", Culture);
+        public static string Error_CreditHoursExceeded => ResourceManager.GetString("Error_CreditHoursExceeded", Culture);
+        public static string Error_CustomerUsedByNode => ResourceManager.GetString("Error_CustomerUsedByNode", Culture);
+        public static string Error_DataNotFound => ResourceManager.GetString("Error_DataNotFound", Culture);
+        public static string Error_DataOutdated => ResourceManager.GetString("Error_DataOutdated", Culture);
+        public static string Error_DebitCostExceeded => ResourceManager.GetString("Error_DebitCostExceeded", Culture);
+        public static string Error_DebitHoursExceeded => ResourceManager.GetString("Error_DebitHoursExceeded", Culture);
+        public static string Error_DuplicateLogin => ResourceManager.GetString("Error_DuplicateLogin", Culture);
+        public static string Error_DuplicateValue => ResourceManager.GetString("Error_DuplicateValue", Culture);
+        public static string Error_EmployeeContainsNodes => ResourceManager.GetString("Error_EmployeeContainsNodes", Culture);
+        public static string Error_EmployeeHasSessionsOnDelete => ResourceManager.GetString("Error_EmployeeHasSessionsOnDelete", Culture);
+        public static string Error_FieldRequired => ResourceManager.GetString("Error_FieldRequired", Culture);
+        public static string Error_FileNotFound => ResourceManager.GetString("Error_FileNotFound", Culture);
+        public static string Error_FilenameRequired => ResourceManager.GetString("Error_FilenameRequired", Culture);
+        public static string Error_FutureBookingDenied => ResourceManager.GetString("Error_FutureBookingDenied", Culture);
+        public static string Error_InvalidChar => ResourceManager.GetString("Error_InvalidChar", Culture);
+        public static string Error_InvalidEmployee => ResourceManager.GetString("Error_InvalidEmployee", Culture);
+        public static string Error_InvalidFied => ResourceManager.GetString("Error_InvalidFied", Culture);
+        public static string Error_InvalidField => ResourceManager.GetString("Error_InvalidField", Culture);
+        public static string Error_InvalidMailAddress => ResourceManager.GetString("Error_InvalidMailAddress", Culture);
+        public static string Error_InvalidMemo => ResourceManager.GetString("Error_InvalidMemo", Culture);
+        public static string Error_InvalidName => ResourceManager.GetString("Error_InvalidName", Culture);
+        public static string Error_InvalidNodeName => ResourceManager.GetString("Error_InvalidNodeName", Culture);
+        public static string Error_LoginFailed => ResourceManager.GetString("Error_LoginFailed", Culture);
+        public static string Error_LoginRequired => ResourceManager.GetString("Error_LoginRequired", Culture);
+        public static string Error_ModuleInitializationException => ResourceManager.GetString("Error_ModuleInitializationException", Culture);
+        public static string Error_NameRequired => ResourceManager.GetString("Error_NameRequired", Culture);
+        public static string Error_NetCostExceeded => ResourceManager.GetString("Error_NetCostExceeded", Culture);
+        public static string Error_NodeContainsCosts => ResourceManager.GetString("Error_NodeContainsCosts", Culture);
+        public static string Error_NodeContainsSessions => ResourceManager.GetString("Error_NodeContainsSessions", Culture);
+        public static string Error_NodeNotActual => ResourceManager.GetString("Error_NodeNotActual", Culture);
+        public static string Error_NodeNotLeaf => ResourceManager.GetString("Error_NodeNotLeaf", Culture);
+        public static string Error_NodeStrucTimestamp => ResourceManager.GetString("Error_NodeStrucTimestamp", Culture);
+        public static string Error_OvertimeDateExceeded => ResourceManager.GetString("Error_OvertimeDateExceeded", Culture);
+        public static string Error_PackageUnfinishable => ResourceManager.GetString("Error_PackageUnfinishable", Culture);
+        public static string Error_PacketNotEmpty => ResourceManager.GetString("Error_PacketNotEmpty", Culture);
+        public static string Error_PeriodsWhereCorrected => ResourceManager.GetString("Error_PeriodsWhereCorrected", Culture);
+        public static string Error_ProblemReportFailure => ResourceManager.GetString("Error_ProblemReportFailure", Culture);
+        public static string Error_ServerUnreachable => ResourceManager.GetString("Error_ServerUnreachable", Culture);
+        public static string Error_SessionInvalidDate => ResourceManager.GetString("Error_SessionInvalidDate", Culture);
+        public static string Error_SessionInvalidDuration => ResourceManager.GetString("Error_SessionInvalidDuration", Culture);
+        public static string Error_SessionInvalidPause => ResourceManager.GetString("Error_SessionInvalidPause", Culture);
+        public static string Error_SessionInvalidTimestamps => ResourceManager.GetString("Error_SessionInvalidTimestamps", Culture);
+        public static string Error_SessionMissingDescription => ResourceManager.GetString("Error_SessionMissingDescription", Culture);
+        public static string Error_SessionOverlap => ResourceManager.GetString("Error_SessionOverlap", Culture);
+        public static string Error_StartdateAfterTargetdate => ResourceManager.GetString("Error_StartdateAfterTargetdate", Culture);
+        public static string Error_StructureChange => ResourceManager.GetString("Error_StructureChange", Culture);
+        public static string Error_TargetContainsSessions => ResourceManager.GetString("Error_TargetContainsSessions", Culture);
+        public static string Error_TargetIsChildNode => ResourceManager.GetString("Error_TargetIsChildNode", Culture);
+        public static string Error_TooMuchHours => ResourceManager.GetString("Error_TooMuchHours", Culture);
+        public static string Error_TooMuchHoursBilled => ResourceManager.GetString("Error_TooMuchHoursBilled", Culture);
+        public static string Error_TooMuchNetCostBilled => ResourceManager.GetString("Error_TooMuchNetCostBilled", Culture);
+        public static string Error_UnhandledException => ResourceManager.GetString("Error_UnhandledException", Culture);
+        public static string Error_UpdateFailed => ResourceManager.GetString("Error_UpdateFailed", Culture);
+        public static string Error_UserIsArchived => ResourceManager.GetString("Error_UserIsArchived", Culture);
+        public static string Error_ValidFromAfterValidUntil => ResourceManager.GetString("Error_ValidFromAfterValidUntil", Culture);
+        public static string Error_ValueIsNegative => ResourceManager.GetString("Error_ValueIsNegative", Culture);
+        public static string Error_ValueTooHigh => ResourceManager.GetString("Error_ValueTooHigh", Culture);
+        public static string Error_ValueTooLow => ResourceManager.GetString("Error_ValueTooLow", Culture);
+        public static string Error_WageInvalidEnd => ResourceManager.GetString("Error_WageInvalidEnd", Culture);
+        public static string Error_WageInvalidStart => ResourceManager.GetString("Error_WageInvalidStart", Culture);
+        public static string Error_WageStartNotAfterEnd => ResourceManager.GetString("Error_WageStartNotAfterEnd", Culture);
+        public static string Error_XSLFileDialogWrongStyle => ResourceManager.GetString("Error_XSLFileDialogWrongStyle", Culture);
+        public static string Error_XSLMissing => ResourceManager.GetString("Error_XSLMissing", Culture);
+        public static string Header_AccessChange => ResourceManager.GetString("Header_AccessChange", Culture);
+        public static string Header_AddCost => ResourceManager.GetString("Header_AddCost", Culture);
+        public static string Header_AddSession => ResourceManager.GetString("Header_AddSession", Culture);
+        public static string Header_AdjustDates => ResourceManager.GetString("Header_AdjustDates", Culture);
+        public static string Header_BequeathCustomer => ResourceManager.GetString("Header_BequeathCustomer", Culture);
+        public static string Header_BequeathDates => ResourceManager.GetString("Header_BequeathDates", Culture);
+        public static string Header_BequeathEditors => ResourceManager.GetString("Header_BequeathEditors", Culture);
+        public static string Header_BequeathWages => ResourceManager.GetString("Header_BequeathWages", Culture);
+        public static string Header_CalculateDebitValues => ResourceManager.GetString("Header_CalculateDebitValues", Culture);
+        public static string Header_CopyNode => ResourceManager.GetString("Header_CopyNode", Culture);
+        public static string Header_CreateNode => ResourceManager.GetString("Header_CreateNode", Culture);
+        public static string Header_CustomerAdd => ResourceManager.GetString("Header_CustomerAdd", Culture);
+        public static string Header_CustomerEdit => ResourceManager.GetString("Header_CustomerEdit", Culture);
+        public static string Header_DeleteCost => ResourceManager.GetString("Header_DeleteCost", Culture);
+        public static string Header_DeleteCustomer => ResourceManager.GetString("Header_DeleteCustomer", Culture);
+        public static string Header_DeleteEmployee => ResourceManager.GetString("Header_DeleteEmployee", Culture);
+        public static string Header_DeleteNode => ResourceManager.GetString("Header_DeleteNode", Culture);
+        public static string Header_DeleteSession => ResourceManager.GetString("Header_DeleteSession", Culture);
+        public static string Header_EditCost => ResourceManager.GetString("Header_EditCost", Culture);
+        public static string Header_EditNode => ResourceManager.GetString("Header_EditNode", Culture);
+        public static string Header_EditSession => ResourceManager.GetString("Header_EditSession", Culture);
+        public static string Header_EmployeeAdd => ResourceManager.GetString("Header_EmployeeAdd", Culture);
+        public static string Header_EmployeeDelete => ResourceManager.GetString("Header_EmployeeDelete", Culture);
+        public static string Header_EmployeeEdit => ResourceManager.GetString("Header_EmployeeEdit", Culture);
+        public static string Header_FileAlreadyExists => ResourceManager.GetString("Header_FileAlreadyExists", Culture);
+        public static string Header_FinishNode => ResourceManager.GetString("Header_FinishNode", Culture);
+        public static string Header_GroupCreate => ResourceManager.GetString("Header_GroupCreate", Culture);
+        public static string Header_GroupDelete => ResourceManager.GetString("Header_GroupDelete", Culture);
+        public static string Header_GroupEdit => ResourceManager.GetString("Header_GroupEdit", Culture);
+        public static string Header_GroupSetEmployees => ResourceManager.GetString("Header_GroupSetEmployees", Culture);
+        public static string Header_InheritDates => ResourceManager.GetString("Header_InheritDates", Culture);
+        public static string Header_MoveCost => ResourceManager.GetString("Header_MoveCost", Culture);
+        public static string Header_MovePackage => ResourceManager.GetString("Header_MovePackage", Culture);
+        public static string Header_MoveSession => ResourceManager.GetString("Header_MoveSession", Culture);
+        public static string Header_ObjectDelete => ResourceManager.GetString("Header_ObjectDelete", Culture);
+        public static string Header_PackageAdd => ResourceManager.GetString("Header_PackageAdd", Culture);
+        public static string Header_PackageSetEmployees => ResourceManager.GetString("Header_PackageSetEmployees", Culture);
+        public static string Header_ReactivateNode => ResourceManager.GetString("Header_ReactivateNode", Culture);
+        public static string Header_RemoveEmpFromNodes => ResourceManager.GetString("Header_RemoveEmpFromNodes", Culture);
+        public static string Header_Request => ResourceManager.GetString("Header_Request", Culture);
+        public static string Header_Session => ResourceManager.GetString("Header_Session", Culture);
+        public static string Header_SetDebitToZero => ResourceManager.GetString("Header_SetDebitToZero", Culture);
+        public static string Header_SetNodeProgress => ResourceManager.GetString("Header_SetNodeProgress", Culture);
+        public static string Header_SetNodeState => ResourceManager.GetString("Header_SetNodeState", Culture);
+        public static string Header_SetPassword => ResourceManager.GetString("Header_SetPassword", Culture);
+        public static string Header_ShowSession => ResourceManager.GetString("Header_ShowSession", Culture);
+        public static string Phrase_AccessChangedFor => ResourceManager.GetString("Phrase_AccessChangedFor", Culture);
+        public static string Phrase_AdaptChildProgressRequest => ResourceManager.GetString("Phrase_AdaptChildProgressRequest", Culture);
+        public static string Phrase_CreditHourExceeded_Part1 => ResourceManager.GetString("Phrase_CreditHourExceeded_Part1", Culture);
+        public static string Phrase_CreditHourExceeded_Part2 => ResourceManager.GetString("Phrase_CreditHourExceeded_Part2", Culture);
+        public static string Phrase_CreditHourExceeded_Part3 => ResourceManager.GetString("Phrase_CreditHourExceeded_Part3", Culture);
+        public static string Phrase_DeleteMultipleObjects => ResourceManager.GetString("Phrase_DeleteMultipleObjects", Culture);
+        public static string Phrase_DeleteObject => ResourceManager.GetString("Phrase_DeleteObject", Culture);
+        public static string Phrase_DownloadingUpdate => ResourceManager.GetString("Phrase_DownloadingUpdate", Culture);
+        public static string Phrase_ExceededInfo => ResourceManager.GetString("Phrase_ExceededInfo", Culture);
+        public static string Phrase_FileAlreadyExists => ResourceManager.GetString("Phrase_FileAlreadyExists", Culture);
+        public static string Phrase_FileAlreadyExists2 => ResourceManager.GetString("Phrase_FileAlreadyExists2", Culture);
+        public static string Phrase_PasswordHasBeenChanged => ResourceManager.GetString("Phrase_PasswordHasBeenChanged", Culture);
+        public static string Phrase_PasswordsDoNotMatch => ResourceManager.GetString("Phrase_PasswordsDoNotMatch", Culture);
+        public static string Phrase_PerformUpdateQuestion => ResourceManager.GetString("Phrase_PerformUpdateQuestion", Culture);
+        public static string Phrase_ProblemReportSent => ResourceManager.GetString("Phrase_ProblemReportSent", Culture);
+        public static string Phrase_UpdateRequired => ResourceManager.GetString("Phrase_UpdateRequired", Culture);
+        public static string Request_CloseApplicationAnyway => ResourceManager.GetString("Request_CloseApplicationAnyway", Culture);
+        public static string State_PercentageCompleted => ResourceManager.GetString("State_PercentageCompleted", Culture);
+    }
+}
