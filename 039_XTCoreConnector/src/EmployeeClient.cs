@@ -12,7 +12,6 @@ using XTCore.Employees;
 using DalteRen;
 using DalteRen.DataContracts;
 using DalteRen.Enums;
-using DalteRen.Properties;
 
 namespace XTCoreConnector
 {
@@ -244,7 +243,7 @@ namespace XTCoreConnector
             Trace.TraceInformation($"Changing Employee Staff Access");
             try
             {
-                var command = new AccessEntityChangeCommand(_app, DataType.Staff, employeeID, access);
+                var command = new AccessEntityChangeCommand(_app, DataType.Employee, employeeID, access);
                 _app.StoreAndExecute(command);
             }
             catch (Exception ex)
@@ -497,7 +496,7 @@ namespace XTCoreConnector
         {
             // GetEmployee runs inside CallHelper, but GetEmployeeLists is called on its result
             // afterwards, outside it.
-            return CallHelper.CallFunction(Employee.GetEmployee,employeeID).GetEmployeeLists();
+            return CallHelper.CallFunction(Employee.GetEmployee,(long)employeeID).GetEmployeeLists();
         }
     }
 }

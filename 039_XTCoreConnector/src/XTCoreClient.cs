@@ -83,7 +83,7 @@ namespace XTCoreConnector
 				{
 					// Sessions are cloned into SessionData so callers receive data contracts, not
 					// the core Session objects.
-					result.Add( s.Clone() );
+					result.Add( ((SessionData)s).Clone() );
 				}
 			}
 			catch( Exception e )
@@ -197,7 +197,7 @@ namespace XTCoreConnector
 		public ICollection<SessionData> GetDailySessions( DateTime day, int employeeID )
 		{
 			var coreSessions = CallHelper.CallFunction( _app.GetDailySessions, day, employeeID );
-			return coreSessions.Select<Session, SessionData>( coreSession => { return coreSession.Clone(); } ).ToList<SessionData>();
+			return coreSessions.Select<Session, SessionData>( coreSession => { return ((SessionData)coreSession).Clone(); } ).ToList<SessionData>();
 		}
 
 		public void Init()
@@ -208,9 +208,9 @@ namespace XTCoreConnector
 		public UpdateResult GetUpdateState( string currentVersion )
 		{
 			var result = new UpdateResult();
-			// Starts as UpdateNotAvailable, so an equal or higher local Revision returns that
+			// Starts as actual, so an equal or higher local Revision returns that
 			// state with no AvailableVersion set.
-			result.State = UpdateState.UpdateNotAvailable;
+			result.State = UpdateState.actual;
 
 			XTUpdateManager um = new XTUpdateManager();
 			string httpUpdateFolder = ConfigurationManager.AppSettings["HttpUpdateFolder"];
@@ -219,12 +219,12 @@ namespace XTCoreConnector
 			httpUpdateFolder += "/xtupdatestate.xml";
 			XTUpdateState us = um.GetUpdateStateFromURI( httpUpdateFolder );
 
-			// A failed fetch of the update state yields CouldntCheckFotUpdates before any version
+			// A failed fetch of the update state yields connectionProblem before any version
 			// is parsed, so a bad or unreachable "HttpUpdateFolder" never reaches the Version
 			// constructors.
 			if( us.connectionProblem )
 			{
-				result.State = UpdateState.CouldntCheckFotUpdates;
+				result.State = UpdateState.connectionProblem;
 				return result;
 			}
 
@@ -234,7 +234,7 @@ namespace XTCoreConnector
 
 			if( current.Revision < availablVersion.Revision )
 			{
-				result.State = UpdateState.UpdateAvailable;
+				result.State = UpdateState.updateAvailable;
 				result.AvailableVersion = us.availableVersion;
 			}
 
@@ -269,6 +269,12 @@ namespace XTCoreConnector
 		public string GetServerConnection()
 		{
 			return XTSettings.DBPath;
+		}
+
+		public void RawDBInit()
+		{
+			// Nothing calls it; the schema is created and upgraded by XTDatabase.Init.
+			throw new NotSupportedException();
 		}
 
 		[Obsolete]
@@ -375,6 +381,13 @@ namespace XTCoreConnector
 			}
 			Trace.TraceInformation( "Add Customer Done" );
 			return newCustomer.AutoID;
+		}
+
+		[Obsolete]
+		public void SetCustomerWages( int customerID, IEnumerable<WageData> wages )
+		{
+			// Wages are written together with the customer, through AddCustomer and EditCustomer.
+			throw new NotSupportedException();
 		}
 
 		public ICollection<WageData> GetCustomerWages( int customerID )

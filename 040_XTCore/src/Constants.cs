@@ -55,9 +55,9 @@ namespace XTCore
         public static Char ACC_EXPANDTREE = 'K';     // Treeview is expanded by default
 
         /// <summary>
-        /// Looked up by its Windows time zone ID when the class is first used; a system without
+        /// Looked up by its Windows time zone ID (IANA ID off Windows) when the class is first used; a system without
         /// this zone makes type initialization fail.
         /// </summary>
-        public static readonly TimeZoneInfo DefaultSessionTimeZone = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
+        public static readonly TimeZoneInfo DefaultSessionTimeZone = TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Win32NT ? "W. Europe Standard Time" : "Europe/Berlin");
     }
 }

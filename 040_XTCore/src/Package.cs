@@ -10,6 +10,7 @@ using XTModel;
 using XTDatabase;
 using DalteRen;
 using DalteRen.Enums;
+using DataType = DalteRen.Enums.DataType;
 using DalteRen.DataContracts;
 using DalteRen.Shared;
 using XTCore.Employees;
@@ -798,8 +799,8 @@ namespace XTCore
         /// </summary>
         public decimal GetFreeCreditHours(IEnumerable<int> ignoreNodeIDs = null)
         {
-            // -1 means "no limit" when no package on the path has a credit lock.
-            decimal freeHours = -1;
+            // decimal.MaxValue means "no limit" when no package on the path has a credit lock.
+            decimal freeHours = decimal.MaxValue;
             if (ignoreNodeIDs == null) ignoreNodeIDs = Enumerable.Empty<int>();
             // Packages in ignoreNodeIDs are treated as unlocked, so their own limit is skipped
             // while their ancestors still count.
@@ -815,7 +816,7 @@ namespace XTCore
             {
                 // The smallest limit along the path wins. The parent result is recomputed a second
                 // time below, so the recursion runs twice per level. An unlocked ancestor returns
-                // -1, which also beats any non-negative local value.
+                // decimal.MaxValue, which never beats a local value.
                 if (Parent.GetFreeCreditHours(ignoreNodeIDs) < freeHours)
                 {
                     freeHours = Parent.GetFreeCreditHours(ignoreNodeIDs);
@@ -833,9 +834,9 @@ namespace XTCore
         /// </summary>
         public decimal GetFreeNetCost()
         {
-            // -1 means no cost limit. Ancestors are compared the same way as in
+            // decimal.MaxValue means no cost limit. Ancestors are compared the same way as in
             // GetFreeCreditHours.
-            decimal freeCost = -1;
+            decimal freeCost = decimal.MaxValue;
             if (CostCreditLock)
             {
                 freeCost = DebitCost - NetCost;
@@ -1110,7 +1111,7 @@ namespace XTCore
             var stamp = (new DateTime(ticks - (ticks % 100000)));
             // The in-memory stamp and the row stamp get the identical value, so CheckDataTimeStamp
             // reports Valid until another writer changes the row.
-            _dataTimeStamp = data.DATATIMESTAMP = dt = stamp;
+            data.DATATIMESTAMP = _dataTimeStamp = dt = stamp;
             Trace.TraceInformation($"SetDataTimeStamp for node {AutoID} Timestamp: {stamp.Ticks}");
         }
 
@@ -1186,11 +1187,11 @@ namespace XTCore
             else
             {
                 // Without a lock, the nearest ancestor's free value applies. A root without a lock
-                // reports -1.
+                // reports decimal.MaxValue.
                 if (!IsRoot)
                     Parent.GetFreeDebit(out freeDebitHours, out decimal _);
                 else
-                    freeDebitHours = -1;
+                    freeDebitHours = decimal.MaxValue;
 
             }
 
@@ -1203,7 +1204,7 @@ namespace XTCore
                 if (!IsRoot)
                     Parent.GetFreeDebit(out decimal _, out freeDebitCost);
                 else
-                    freeDebitCost = -1;
+                    freeDebitCost = decimal.MaxValue;
             }
         }
         #endregion
@@ -1239,13 +1240,13 @@ namespace XTCore
                 DebitCost = childsDebitCost;
             }
 
-            decimal freeDebitHours = -1;
-            decimal freeDebitCost = -1;
+            decimal freeDebitHours = decimal.MaxValue;
+            decimal freeDebitCost = decimal.MaxValue;
             if (!IsRoot)
                 Parent.GetFreeDebit(out freeDebitHours, out freeDebitCost);
 
             // A negative free value from the parent means this package overdraws the parent's
-            // budget. An unlocked root also gives -1 here, which also triggers this branch.
+            // budget. A root or an unlocked tree gives decimal.MaxValue here.
             if (freeDebitHours < 0)
             {
                 results.Add(new ValidationResult(InterfaceTools.GetColName(DataType.Package, 8) + ": " + CommonStrings.Strings.Error_ValueTooHigh));

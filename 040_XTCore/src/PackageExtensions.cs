@@ -228,14 +228,14 @@ namespace XTCore
         // If all nodes above are not lock
         public static decimal CanAddDebitHours(this UserPackage node, decimal hours)
         {
-            // Returns -1 when the hours fit, otherwise the hours still free at the first locked
+            // Returns decimal.MaxValue when the hours fit, otherwise the hours still free at the first locked
             // ancestor. Free hours here are this node's debit minus its children's debits; e.g. 10
             // minus children 4 and 3 gives 3, so a request of 5 passes 2 on to the parent.
             decimal remainingHours = node.DebitHours - node.Childs.Sum(n => n.DebitHours);
 
             if (remainingHours >= hours)
             {
-                return -1;
+                return decimal.MaxValue;
             }
 
             if (node.DebitLock)
@@ -246,7 +246,7 @@ namespace XTCore
             // An unlocked root takes any remainder, so the request fits.
             if (node.IsRoot)
             {
-                return -1;
+                return decimal.MaxValue;
             }
 
             return CanAddDebitHours(node.Parent, hours - remainingHours);
@@ -261,7 +261,7 @@ namespace XTCore
 
             if (remainingCost >= cost)
             {
-                return -1;
+                return decimal.MaxValue;
             }
 
             if (node.CostDebitLock)
@@ -271,7 +271,7 @@ namespace XTCore
 
             if (node.IsRoot)
             {
-                return -1;
+                return decimal.MaxValue;
             }
 
             return CanAddDebitCost(node.Parent, cost - remainingCost);

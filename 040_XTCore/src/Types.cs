@@ -5,7 +5,7 @@ using System.Xml.Linq;
 
 namespace XTCore
 {
-	public class Tools
+	public static class Tools
 	{
 		public enum CheckSesssionResult
 		{
@@ -84,7 +84,7 @@ namespace XTCore
 		/// overlaps, plus sessionToCheck itself. Sessions that only touch end to start do not
 		/// count. The Contains check stops endless recursion.
 		/// </summary>
-		protected static void AddOverlappingSessions(ICollection<Session> allSessions, ICollection<Session> overlappingSessions, Session sessionToCheck)
+		private static void AddOverlappingSessions(ICollection<Session> allSessions, ICollection<Session> overlappingSessions, Session sessionToCheck)
 		{
 			foreach (var sess in allSessions)
 			{
@@ -187,7 +187,7 @@ namespace XTCore
 			return ret;
 		}
 
-		public static int IntSaveParse(string str)
+		public static int IntSaveParse(this string str)
 		{
 			int ret;
 			// An empty string parses as 0. Null and other invalid text throw ApplicationException.
@@ -202,7 +202,7 @@ namespace XTCore
 			return ret;
 		}
 
-		public static bool ParseXMLBoolElement(XElement root, string nodeName, bool defaultVal)
+		public static bool ParseXMLBoolElement(this XElement root, string nodeName, bool defaultVal)
 		{
 			bool ret = defaultVal;
 			XElement element = root.Element(nodeName);
@@ -217,7 +217,7 @@ namespace XTCore
 			return ret;
 		}
 
-		public static void SetXMLBoolElement(XElement root, string nodeName, bool value)
+		public static void SetXMLBoolElement(this XElement root, string nodeName, bool value)
 		{
 			XElement element = root.Element(nodeName);
 			if (element != null)

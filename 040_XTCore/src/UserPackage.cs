@@ -748,7 +748,7 @@ namespace XTCore
                 // Write new ones ...
                 foreach (PackageWage pw in Wages)
                 {
-                    pw.InsertIntoDB(ent, node.ARBEITSPAKETID);
+                    pw.InsertIntoDB(ent, node.ARBEITSPAKETID, -1, 3);
                 }
             }
 
@@ -807,7 +807,7 @@ namespace XTCore
             LoadWages(ent);
             foreach (PackageWage pw in Wages)
             {
-                pw.InsertIntoDB(ent, AutoID);
+                pw.InsertIntoDB(ent, AutoID, -1, 3);
             }
         }
 
@@ -1632,7 +1632,7 @@ namespace XTCore
             List<GROUPS> dataNGroups = context.GROUPS.Where(gr => groupIDs.Contains(gr.AUTOID)).ToList();
 
             string before = InterfaceTools.LogThis(
-                new PackageLists { Groups = dataNode.GROUPS.Select(dbGroup => Group.GetGroup(dbGroup.AUTOID)).ToList(), Node = Clone() }, typeof(PackageLists));
+                new PackageLists { Groups = dataNode.GROUPS.Select(dbGroup => Group.GetGroup(dbGroup.AUTOID)).ToList<GroupData>(), Node = Clone() }, typeof(PackageLists));
 
             // Find out what to add and what to remove
             idsToAdd.AddRange(dataNGroups.Select(gr => gr.AUTOID).ToList().Except(dataNode.GROUPS.Select(gr => gr.AUTOID)));
@@ -1651,7 +1651,7 @@ namespace XTCore
             if (dbGroupsToBeAdded.Any() || dbGroupsToBeRemoved.Any())
             {
                 string after = InterfaceTools.LogThis(
-                    new PackageLists { Groups = dataNode.GROUPS.Select(dbGroup => Group.GetGroup(dbGroup.AUTOID)).ToList(), Node = Clone() }, typeof(PackageLists));
+                    new PackageLists { Groups = dataNode.GROUPS.Select(dbGroup => Group.GetGroup(dbGroup.AUTOID)).ToList<GroupData>(), Node = Clone() }, typeof(PackageLists));
                 _application.GetLog().AddLog(
                     SharedConst.ACTION_ADDEMPTONODE, "Groups changed", Constants.DATATYPE_PACKAGE, AutoID, before, after);
             }
@@ -1683,7 +1683,7 @@ namespace XTCore
             List<MITARBEI> dataNEmployees = context.MITARBEI.Where(em => empIDs.Contains(em.MITARBEITERID)).ToList();
 
             string before = InterfaceTools.LogThis(
-                new PackageLists { Employees = dataNode.MITARBEI.Select(dbEmp => Employee.GetEmployee(dbEmp.MITARBEITERID)).ToList(), Node = Clone() }, typeof(PackageLists));
+                new PackageLists { Employees = dataNode.MITARBEI.Select(dbEmp => Employee.GetEmployee(dbEmp.MITARBEITERID)).ToList<EmployeeData>(), Node = Clone() }, typeof(PackageLists));
 
             // Find out what to add and what to remove
             idsToAdd.AddRange(dataNEmployees.Select(gr => gr.MITARBEITERID).ToList().Except(dataNode.MITARBEI.Select(gr => gr.MITARBEITERID)));
@@ -1716,7 +1716,7 @@ namespace XTCore
             if (dbEmpsToBeAdded.Any() | dbEmpsToBeRemoved.Any())
             {
                 string after = InterfaceTools.LogThis(
-                    new PackageLists { Employees = dataNode.MITARBEI.Select(dbEmp => Employee.GetEmployee(dbEmp.MITARBEITERID)).ToList(), Node = Clone() },
+                    new PackageLists { Employees = dataNode.MITARBEI.Select(dbEmp => Employee.GetEmployee(dbEmp.MITARBEITERID)).ToList<EmployeeData>(), Node = Clone() },
                     typeof(PackageLists));
                 _application.GetLog().AddLog(SharedConst.ACTION_ADDEMPTONODE,
                     "Employees Changed", Constants.DATATYPE_PACKAGE, AutoID, before, after);

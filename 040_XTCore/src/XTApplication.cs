@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
 using System.Data.Entity;
-using System.Data.EntityClient;
+using System.Data.Entity.Core.EntityClient;
 using System.Diagnostics;
 using System.DirectoryServices.ActiveDirectory;
 using System.IO;
@@ -18,16 +18,11 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Security;
 using XTBaseData;
-using XTBaseDatabase;
-using XTBaseFunc;
-using XTBaseFunc.Enums;
 using XTCore.Access;
 using XTCore.Commands;
 using XTCore.Costs;
 using XTCore.Employees;
 using XTCore.Encryption;
-using XTCore.Encryption.Rsa;
-using XTCore.Formatting;
 using XTCore.Settings;
 using XTDatabase;
 using DalteRen;
@@ -729,7 +724,7 @@ namespace XTCore
 
                     if (searchCond.ParentID != null)
                     {
-                        if (testnode.PathIDs.Contains((long)searchCond.ParentID))
+                        if (testnode.PathIDs.Contains((int)searchCond.ParentID))
                         {
                             results.Add(datacontract);
                         }

@@ -27,15 +27,11 @@ namespace XTCore
             }
             catch (Exception ex)
             {
-                // The exception is passed on and not thrown again here, so execution goes on with
-                // the command left null or partly run.
+                // HandleException traces the exception and throws it again.
                 HandleException(typeof(TCommand).Name, ex);
             }
 
-            // This line is also traced after a failure, so it does not show that the command
-            // succeeded.
             Trace.TraceInformation("Command Executed " + typeof(TCommand).Name);
-            // Returns null when the creator threw; callers must check for it.
             return cmd;
         }
 

@@ -2,13 +2,13 @@ using System.Xml.Linq;
 
 namespace XTCore
 {
-    public class XmlHelper
+    public static class XmlHelper
     {
         /// <summary>
         /// Creates the child element when it is missing; a null value leaves an existing child's
         /// text unchanged.
         /// </summary>
-        public static void SetXmlSubElement(XElement node, string subNodeName, string subNodeValue)
+        public static void SetXmlSubElement(this XElement node, string subNodeName, string subNodeValue)
         {
             var subNode = node.Element(subNodeName);
             if (subNode == null)

@@ -13,23 +13,23 @@ namespace XTCore.Access
 		{
 			// The display name comes from the shared column-name lookup, and the enum value
 			// doubles as the column id.
-			return new AccColumn(this, DalteRen.InterfaceTools.GetColName(DalteRen.Enums.DataType.CUSTOMER, (int) column), "", (int) column);
+			return new AccColumn(this, DalteRen.InterfaceTools.GetColName(DalteRen.Enums.DataType.Customer, (int) column), "", (int) column);
 		}
 		public CustomerAccColumnList(AccessControl accControl) : base(1, accControl)
 		{
-			items.Add(CreateColumn(ColumnsCustomer.NUMBER));
-			items.Add(CreateColumn(ColumnsCustomer.PASSPORTNO));
-			items.Add(CreateColumn(ColumnsCustomer.ADDRESS));
-			items.Add(CreateColumn(ColumnsCustomer.TELEFON));
 			items.Add(CreateColumn(ColumnsCustomer.NAME));
-			items.Add(CreateColumn(ColumnsCustomer.CONTACT));
+			items.Add(CreateColumn(ColumnsCustomer.STREET));
+			items.Add(CreateColumn(ColumnsCustomer.POSTALCODE));
+			items.Add(CreateColumn(ColumnsCustomer.POSTBOX));
+			items.Add(CreateColumn(ColumnsCustomer.PLACE));
+			items.Add(CreateColumn(ColumnsCustomer.SUPPLIERID));
+			items.Add(CreateColumn(ColumnsCustomer.WAGEEXTERN));
+			items.Add(CreateColumn(ColumnsCustomer.PHONE));
+			items.Add(CreateColumn(ColumnsCustomer.FAX));
 			items.Add(CreateColumn(ColumnsCustomer.EMAIL));
-			items.Add(CreateColumn(ColumnsCustomer.NOTES));
-			items.Add(CreateColumn(ColumnsCustomer.MAIN_REF));
-			items.Add(CreateColumn(ColumnsCustomer.PROMOTER));
-			items.Add(CreateColumn(ColumnsCustomer.SALES_SOURCE));
-			items.Add(CreateColumn(ColumnsCustomer.PASSPORT_DATE));
-			items.Add(CreateColumn(ColumnsCustomer.DISCOUNT));
+			items.Add(CreateColumn(ColumnsCustomer.MEMO));
+			items.Add(CreateColumn(ColumnsCustomer.CONTACT));
+			items.Add(CreateColumn(ColumnsCustomer.EMPLOYEE));
 			// Runs only after every column is added, so the loaded data can apply to the complete
 			// list.
 			LoadData();

@@ -11,20 +11,20 @@ namespace XTCore.Access
 		protected AccColumn CreateColumn(ColumnsSession column)
 		{
 			// The enum value is both the name lookup key and the stored column id.
-			return new AccColumn(this, DalteRen.InterfaceTools.GetColName(DalteRen.Enums.DataType.SESSION, (int)column), "", (int)column);
+			return new AccColumn(this, DalteRen.InterfaceTools.GetColName(DalteRen.Enums.DataType.Session, (int)column), "", (int)column);
 		}
 		public SessionAccColumnList(AccessControl accControl) : base(14, accControl)
 		{
-			items.Add(CreateColumn(ColumnsSession.NUMBER));
-			items.Add(CreateColumn(ColumnsSession.NOTE));
+			items.Add(CreateColumn(ColumnsSession.DATE));
 			items.Add(CreateColumn(ColumnsSession.STARTTIME));
 			items.Add(CreateColumn(ColumnsSession.ENDTIME));
-			items.Add(CreateColumn(ColumnsSession.BILLNO));
-			items.Add(CreateColumn(ColumnsSession.PRICE));
-			items.Add(CreateColumn(ColumnsSession.ROOMNO));
-			items.Add(CreateColumn(ColumnsSession.PAYED));
-			items.Add(CreateColumn(ColumnsSession.SAVETIME));
-			items.Add(CreateColumn(ColumnsSession.SAVEUSER));
+			items.Add(CreateColumn(ColumnsSession.HOURS));
+			items.Add(CreateColumn(ColumnsSession.PAUSE));
+			items.Add(CreateColumn(ColumnsSession.EMPLOYEE));
+			items.Add(CreateColumn(ColumnsSession.DESCRIPTION));
+			items.Add(CreateColumn(ColumnsSession.MEMO));
+			items.Add(CreateColumn(ColumnsSession.WAGEINTERN));
+			items.Add(CreateColumn(ColumnsSession.WAGEEXTERN));
 			// Must follow the adds so the loaded data covers every listed column.
 			LoadData();
 		}

@@ -1,4 +1,3 @@
-using XTCore.CommonStrings;
 using XTCore.Access;
 
 using DalteRen;
@@ -40,7 +39,7 @@ namespace XTCore.Commands
 					_originalAccess = new CustomerAccColumnList(access);
 					_changedAccess = new CustomerAccColumnList(access);
 					break;
-				case DataType.Staff:
+				case DataType.Employee:
 					_originalAccess = new StaffAccColumnList(access);
 					_changedAccess = new StaffAccColumnList(access);
 					break;

@@ -1,6 +1,5 @@
 using System;
 
-using XTCore.CommonStrings;
 using XTCore.Access;
 
 using DalteRen.DataContracts;
@@ -26,6 +25,7 @@ namespace XTCore.Commands
             _application = application;
             this._employeeID = employeeID;
             this._newAccess = access;
+            this._originalAccess = ReadGlobalAccess(employeeID);
         }
         #endregion
 

@@ -1,4 +1,3 @@
-using XTCore.CommonStrings;
 using XTCore.Access;
 using DalteRen;
 using XTModel;

@@ -1,7 +1,5 @@
 using System;
 
-using XTCore.CommonStrings;
-using XTCore.Database;
 
 using DalteRen;
 using DalteRen.DataContracts;

@@ -2,7 +2,6 @@ using System;
 
 using XTModel;
 
-using XTCore.CommonStrings;
 
 using XTDatabase;
 using DalteRen;

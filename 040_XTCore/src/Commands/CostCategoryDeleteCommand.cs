@@ -3,7 +3,6 @@ using System.Linq;
 
 using XTModel;
 
-using XTCore.CommonStrings;
 
 using XTDatabase;
 using DalteRen;

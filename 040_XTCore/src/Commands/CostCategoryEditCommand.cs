@@ -1,4 +1,3 @@
-using XTCore.CommonStrings;
 
 using XTModel;
 

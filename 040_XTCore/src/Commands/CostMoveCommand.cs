@@ -1,6 +1,5 @@
 using System;
 
-using XTCore.CommonStrings;
 
 using DalteRen;
 using DalteRen.DataContracts;

@@ -9,6 +9,7 @@ using DalteRen.Shared;
 using DalteRen.Enums;
 using DalteRen.DataContracts;
 using XTModel;
+using XTCore.Employees;
 
 namespace XTCore.Commands
 {
@@ -81,7 +82,7 @@ namespace XTCore.Commands
                   PackageWage pw = new PackageWage(wd);
                   // Each wage is linked to the new employee by NewID in Book mode; -1 is passed
                   // for the other two arguments.
-                  pw.InsertIntoDB(ent,-1, NewID, (int)AccMode.Book, -1);
+                  pw.InsertIntoDB(ent,-1, NewID, (int)TableID.EMPLOYEE, -1);
                }
 
                // Employee and wages are committed together, so a failed wage insert leaves no

@@ -133,7 +133,7 @@ namespace XTCore.Commands
                         foreach (WageData wage in _wages)
                         {
                             var wa = new PackageWage(wage);
-                            wa.InsertIntoDB(context, -1, _employee.AutoID, (int)ArticleModes.Employee, -1);
+                            wa.InsertIntoDB(context, -1, _employee.AutoID, (int)DalteRen.Enums.TableID.EMPLOYEE, -1);
                         }
                     }
 
@@ -224,7 +224,7 @@ namespace XTCore.Commands
                         foreach (WageData wage in _originalWages)
                         {
                             var wa = new PackageWage(wage);
-                            wa.InsertIntoDB(context, -1, _originalEmployee.AutoID, (int)ArticleModes.Employee, -1);
+                            wa.InsertIntoDB(context, -1, _originalEmployee.AutoID, (int)DalteRen.Enums.TableID.EMPLOYEE, -1);
                         }
                     }
 

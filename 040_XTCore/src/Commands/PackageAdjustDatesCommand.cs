@@ -5,7 +5,6 @@ using XTCore.ConClasses;
 using DalteRen;
 using DalteRen.DataContracts;
 using DalteRen.Enums;
-using XTCore.Events;
 using XTModel;
 using System.Data.Entity;
 using System.Security;

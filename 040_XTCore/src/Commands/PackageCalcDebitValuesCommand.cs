@@ -4,6 +4,7 @@ using System.Data.Entity;
 using System.Security;
 using XTModel;
 using DalteRen;
+using DalteRen.Enums;
 
 namespace XTCore.Commands
 {

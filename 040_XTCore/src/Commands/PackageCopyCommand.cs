@@ -6,11 +6,9 @@ using XTDatabase;
 using System.Data.Entity;
 using XTModel;
 using System.Diagnostics;
-using XTCore.Users;
 using XTCore.Employees;
 using DalteRen;
 using DalteRen.DataContracts;
-using XTCore.Helpers;
 using XTCore.ConClasses;
 
 namespace XTCore.Commands

@@ -8,6 +8,7 @@ using System.Data;
 using DalteRen;
 using DalteRen.Shared;
 using DalteRen.Enums;
+using DataType = DalteRen.Enums.DataType;
 using DalteRen.DataContracts;
 using XTModel;
 
@@ -92,13 +93,13 @@ namespace XTCore.Commands
          {
             // The reported limit is addable plus the current value, e.g. 10 hours addable on a
             // package with 5 hours gives a limit of 15.
-            throw new ValidationException(InterfaceTools.GetColName(DataType.Package, (int)PackageData.Column.DebitHours) + ": " + CommonStrings.Strings.Error_ValueTooHigh + "(>" + InterfaceTools.DurationToStr(addableHours + _package.DebitHours, false) + ")");
+            throw new ValidationException(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.DEBITHOURS) + ": " + CommonStrings.Strings.Error_ValueTooHigh + "(>" + InterfaceTools.DurationToStr(addableHours + _package.DebitHours, false) + ")");
          }
 
          decimal addableCost = _package.Parent.CanAddDebitCost(costChange);
          if (addableCost != decimal.MaxValue)
          {
-            throw new ValidationException(InterfaceTools.GetColName(DataType.Package, (int)PackageData.Column.DebitCost) + ": " + CommonStrings.Strings.Error_ValueTooHigh + "(>" + Convert.ToString(addableCost + _package.DebitCost) + ")");
+            throw new ValidationException(InterfaceTools.GetColName(DataType.Package, (int)ColumnsPackage.DEBITCOST) + ": " + CommonStrings.Strings.Error_ValueTooHigh + "(>" + Convert.ToString(addableCost + _package.DebitCost) + ")");
          }
       }
 
@@ -164,7 +165,7 @@ namespace XTCore.Commands
 
          if (nameExists)
          {
-            throw new ApplicationException(string.Format(DalteRen.CommonStrings.Strings.Error_DuplicateValue, _changed.Caption));
+            throw new ApplicationException(string.Format(CommonStrings.Strings.Error_DuplicateValue, _changed.Caption));
          }
 
 

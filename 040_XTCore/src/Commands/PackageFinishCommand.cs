@@ -2,7 +2,6 @@ using System;
 using XTDatabase;
 using System.Data.Entity;
 using XTModel;
-using XTCore.Users;
 using XTCore.Employees;
 using CommonStrings;
 using XTCore.ConClasses;

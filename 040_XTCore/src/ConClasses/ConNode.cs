@@ -550,10 +550,10 @@ namespace XTCore.ConClasses
                     tran.Commit();
                 }
             }
-            catch (System.Data.UpdateException ex)
+            catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
             {
                 LogException(ex);
-                FbException fbEx = ex.InnerException as FbException;
+                FbException fbEx = ex.InnerException?.InnerException as FbException;
                 // SQLSTATE 23000 is the standard integrity-constraint class. Only then are the
                 // Firebird error entries searched for a constraint name, so that a blocked delete
                 // can be reported as a readable reason.

@@ -2,7 +2,6 @@ using System;
 using System.Data.Entity;
 using System.Security;
 using XTCore;
-using XTCore.CommonStrings;
 using XTCore.Access;
 using XTDatabase;
 using DalteRen;

@@ -11,13 +11,11 @@ using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
 using XTCore.Access;
-using XTCore.Packages;
 using XTDatabase;
 using DalteRen;
 using DalteRen.DataContracts;
 using XTModel;
 using XTCore.Settings;
-using XTCore.LogBook;
 using FirebirdSql.Data.FirebirdClient;
 using System.Data;
 
@@ -416,9 +414,9 @@ namespace XTCore.Employees
                 ent.SaveChanges();
                 employeesCache = null;
             }
-            catch (UpdateException ex)
+            catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
             {
-                FbException innerEx = ex.InnerException as FbException;
+                FbException innerEx = ex.InnerException?.InnerException as FbException;
                 // SQLSTATE 23000 is an integrity constraint violation; only the foreign key from
                 // sessions to employees is turned into a user message.
                 if (innerEx != null && innerEx.SQLSTATE == "23000")

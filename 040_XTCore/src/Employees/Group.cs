@@ -218,11 +218,11 @@ namespace XTCore.Employees
                 LoadEmployees(context);
             }
             List<DalteRen.DataContracts.EmployeeData> employees = new List<DalteRen.DataContracts.EmployeeData>();
-            employees.AddRange(from em in Employees select em.Clone());
+            employees.AddRange(from em in Employees select ((DalteRen.DataContracts.EmployeeData)em).Clone());
             return employees;
         }
 
-        internal void SetEmployees(Entities context, IEnumerable<int> empIDs, Log.XTApplication app, short actionId)
+        internal void SetEmployees(Entities context, IEnumerable<int> empIDs, XTApplication app, short actionId)
         {
             // The state is captured before the change so the log entry can hold the values both
             // before and after.
@@ -248,7 +248,7 @@ namespace XTCore.Employees
             // The member list is rebuilt after saving so newValues reflects the stored membership.
             LoadEmployees(context);
             string newValues = DalteRen.InterfaceTools.LogThis(this, typeof(GroupData));
-            app.GetLog().AddLog(actionId, "Set employee in group ", XTBaseData.Constants.DATATYPE_GROUP, AutoID, origValues, newValues);
+            app.GetLog().AddLog(actionId, "Set employee in group ", Constants.DATATYPE_GROUP, AutoID, origValues, newValues);
         }
 
         internal void LoadEmployees(Entities context)

@@ -25,7 +25,7 @@ namespace XTCore.Export
             return value.ToString("0.000000", System.Globalization.CultureInfo.CreateSpecificCulture("en"));
         }
 
-        static public string DateToXml(System.DateTime value)
+        static public string DateToXml(this System.DateTime value)
         {
             return value.ToString("yyyyMMdd");  // schlanke Variante für Datum
         }

@@ -56,18 +56,18 @@ namespace XTCore.Log
             // Both ends of the time range are inclusive.
             var filteredQuery = XTDatabase.XTDatabase.GetContext().LOGS.Where((l => l.LOGTIMESTAMP >= filter.StartTime && filter.EndTime >= l.LOGTIMESTAMP));
 
-            // An empty id list means no filter on that field; missing database values are matched
+            // A null or empty id list means no filter on that field; missing database values are matched
             // as 0.
-            if (filter.UserIDs.Any())
+            if (filter.UserIDs?.Any() == true)
                 filteredQuery = filteredQuery.Where((l) => filter.UserIDs.Contains(l.USERID ?? 0));
 
-            if (filter.DataTypeIDs.Any())
+            if (filter.DataTypeIDs?.Any() == true)
                 filteredQuery = filteredQuery.Where((l) => filter.DataTypeIDs.Contains(l.TYPEID ?? 0));
 
-            if (filter.ActionIDs.Any())
+            if (filter.ActionIDs?.Any() == true)
                 filteredQuery = filteredQuery.Where((l) => filter.ActionIDs.Contains(l.ACTIONID ?? 0));
 
-            if (filter.DataIDs.Any())
+            if (filter.DataIDs?.Any() == true)
                 filteredQuery = filteredQuery.Where((l) => filter.DataIDs.Contains(l.DATAID ?? 0));
 
             // The query runs in the database first; only the rows it returns are turned into Log
