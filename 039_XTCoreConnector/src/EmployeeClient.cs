@@ -97,9 +97,9 @@ namespace XTCoreConnector
             Trace.TraceInformation($" Edit Employee {employee.AutoID}");
             try
             {
-                // The wage list is empty, so this overload edits only the employee fields;
+                // No wage list is passed, so this overload edits only the employee fields;
                 // EditEmployee2 is the path that passes wages.
-                _app.StoreAndExecute(new EmployeeEditCommand(_app, employee, Enumerable.Empty<WageData>().ToList()));
+                _app.StoreAndExecute(new EmployeeEditCommand(_app, employee, null));
             }
             catch (Exception ex)
             {

@@ -85,6 +85,7 @@ namespace XTCore.Commands
 
                     var dbemp = _deletedEmployee.GetDBObj(entities);
                     entities.Entry(dbemp).Collection(d => d.SAETZE).Load();
+                    _wages = new WageList(dbemp.SAETZE.Where(s => s.SOURCEID == null && s.SOURCETABLE == 5).Select(s => new PackageWage(s)));
                     // Wage rows are removed before the employee row is deleted, in the same
                     // transaction.
                     foreach (SAETZE sa in dbemp.SAETZE.ToList()) 
@@ -160,11 +161,9 @@ namespace XTCore.Commands
                         foreach (WageData wag in _wages)
                         {
                             PackageWage pw = new PackageWage(wag);
-                            // These wage rows use _employeeID, the id from before the delete, not
-                            // restoredID; the 5 and -1 arguments are passed as they stand.
-                            pw.InsertIntoDB(entities, -1, _employeeID, 5, -1);
+                            pw.InsertIntoDB(entities, -1, restoredID, 5, -1);
                         }
-                        // There is no SaveChanges call here before the commit.
+                        entities.SaveChanges();
                         dbContextTransaction.Commit();
                     }
                 }

@@ -80,10 +80,11 @@ namespace XTCore.Commands
                foreach (WageData wd in _wages)
                {
                   PackageWage pw = new PackageWage(wd);
-                  // Each wage is linked to the new employee by NewID in Book mode; -1 is passed
-                  // for the other two arguments.
+                  // Each wage is linked to the new employee by NewID as an employee wage; -1 is
+                  // passed for the other two arguments.
                   pw.InsertIntoDB(ent,-1, NewID, (int)TableID.EMPLOYEE, -1);
                }
+               ent.SaveChanges();
 
                // Employee and wages are committed together, so a failed wage insert leaves no
                // employee behind.

@@ -322,7 +322,7 @@ namespace XTCore.Commands
 
         public string Header
         {
-            get { throw new NotSupportedException(); }
+            get { return CommonStrings.Strings.Header_CopyNode; }
         }
 
         public short GetActionID()

@@ -198,7 +198,7 @@ namespace XTCore.Commands
 
         public string Header
         {
-            get { throw new NotSupportedException(); }
+            get { return CommonStrings.Strings.Header_DeleteNode; }
         }
 
         public short GetActionID()

@@ -74,9 +74,10 @@ namespace XTCore.Commands
          {
             _setStateCommand = new PackageSetStateCommand(application,_package.AutoID, changedPackage.NodeState);
          }
-         // Snapshot of employee assignments in the subtree, taken before the edit, used by Undo to
-         // reset them.
+         // Snapshot of employee and group assignments in the subtree, taken before the edit, used by
+         // Undo to reset them.
          _package.CollectEmployeeIds(childpackageEmployees);
+         _package.CollectGroupIds(childpackageGroups);
       }
 
       /// <summary>

@@ -641,7 +641,7 @@ namespace XTCore.Commands
 
         public string Header
         {
-            get { throw new NotSupportedException(); }
+            get { return CommonStrings.Strings.Header_MovePackage; }
         }
         public short GetActionID()
         {
