@@ -160,8 +160,8 @@ namespace AccountingCore
 
                 foreach (DeductUnit unit in _rootNodes)
                 {
-                    unit.Node.CalculateHours(forceAccounting: true, context: db);
-                    unit.Node.SetBilled(context: db, isBilled: false);
+                    unit.Node.CalculateHours(recursive: true, ent: db);
+                    unit.Node.SetBilled(ent: db, inRecursion: false);
                     unit.Node.SaveChanges(db, true, false);
                     unit.Node.Path.SaveChanges(db, false);
                 }
@@ -258,7 +258,7 @@ namespace AccountingCore
             {
                 foreach (DeductUnit unit in _rootNodes)
                 {
-                    unit.Node.CalculateHours(forceAccounting: true, context: db);
+                    unit.Node.CalculateHours(recursive: true, ent: db);
                     unit.Node.SaveChanges(db, true, false);
                     unit.Node.Path.SaveChanges(db, false);
                 }

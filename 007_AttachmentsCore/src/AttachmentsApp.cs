@@ -160,7 +160,7 @@ namespace AttachmentsCore
 
         private void FillNodeAttachmentList(UserPackage node, bool withParent, List<AttachmentInfoData> list, Entities context)
         {
-            int tableID = InterfaceTools.DataTypeToTableID(DataType.WORKPACKAGE);
+            int tableID = InterfaceTools.DataTypeToTableID(DataType.Package);
 
             List<ATTACHMENT> atts = context.ATTACHMENT.Where(att => att.TABLEID == tableID && att.DATAID == node.AutoID && att.ISNEWEST == "Y").ToList();
 
@@ -191,7 +191,7 @@ namespace AttachmentsCore
 
             if (!XTApp.Access.StaffColumns.HasReadAccess)
                 return Enumerable.Empty<AttachmentInfo>();
-            int tableID = InterfaceTools.DataTypeToTableID(DataType.EMPLOYEE);
+            int tableID = InterfaceTools.DataTypeToTableID(DataType.Employee);
 
             List<ATTACHMENT> atts = ctx.ATTACHMENT.Where(att => att.TABLEID == tableID && att.DATAID == employeeID && att.ISNEWEST == "Y").ToList();
 
@@ -206,7 +206,7 @@ namespace AttachmentsCore
 
             if (!XTApp.Access.StaffColumns.HasReadAccess)
                 return Enumerable.Empty<AttachmentInfo>();
-            int tableID = InterfaceTools.DataTypeToTableID(DataType.SESSION);
+            int tableID = InterfaceTools.DataTypeToTableID(DataType.Session);
 
             List<ATTACHMENT> atts = ctx.ATTACHMENT.Where(att => att.TABLEID == tableID && att.DATAID == sessionID && att.ISNEWEST == "Y").ToList();
 
@@ -252,18 +252,18 @@ namespace AttachmentsCore
 
         public bool CanEdit(AttachmentInfoData attachment, Entities context)
         {
-            if (attachment.DataType == DataType.WORKPACKAGE)
+            if (attachment.DataType == DataType.Package)
             {
                 if (!XTApp.GetUserPackage(attachment.DataID).AccDescriptor.HasEditAccess())
                     return false;
             }
-            if (attachment.DataType == DataType.SESSION)
+            if (attachment.DataType == DataType.Session)
             {
                 ARBSIT session = context.ARBSIT.Find(attachment.DataID);
                 if (!XTApp.GetUserPackage(session.ARBEITSPAKETID).AccDescriptor.HasAddSessionAccess())
                     return false;
             }
-            if (attachment.DataType == DataType.EMPLOYEE)
+            if (attachment.DataType == DataType.Employee)
             {
                 if (!(XTApp.Access.StaffColumns.HasEditAccess || XTApp.LoginUser.AutoID == attachment.DataID))
                     return false;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using static XTCore.PackageExtensions;
-using static DalteRen.Enums;
+using DalteRen.Enums;
 using static DalteRen.InterfaceTools;
 using XTCore;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using WorkCalendarCore;
 using WorkCalendarCore.Commands;
 using WorkCalendarInterface;
-using WorkCalendarInterface.ContractElements;
 using WorkCalendarInterface.DataContracts;
 using XTCore;
 using DalteRen;

@@ -9,11 +9,8 @@ using AttachmentsCore.Classes;
 using AttachmentsDB;
 using AttachmentsInterface.DataContracts;
 using XTCore.Commands;
-using XTCore.DataPropertyMap;
-using XTCore.Plugins;
 using DalteRen;
 using XTModel;
-using XTModel.DataContracts;
 using Entities = XTModel.Entities;
 
 namespace AttachmentsCore.Commands
@@ -30,7 +27,7 @@ namespace AttachmentsCore.Commands
 
         public string Header {
             get {
-                return AttachmentsCore.AttachmentStrings.Strings.Caption_AddAttachment;
+                return AttachmentStrings.Strings.Caption_AddAttachment;
             }
         }
 
@@ -106,7 +103,8 @@ namespace AttachmentsCore.Commands
                 if (info.AutoID == 0) {
                     att = context.ATTACHMENT.SingleOrDefault(att2 => att2.FILEID == info.FileID && att2.STORAGETIME.Value == info.StorageTime);
                 }
-                info.AutoID = AttachmentID = att.AUTOID;
+                _info.AutoID = info.AutoID = AttachmentID = att.AUTOID;
+                _info.FileID = info.FileID;
             } catch (Exception ex) {
                 try {
                     attContext.FILES.Remove(file);
@@ -131,11 +129,13 @@ namespace AttachmentsCore.Commands
 
             try
             {
-                ATTACHMENT att = context.ATTACHMENT.Find(_info.AutoID);
+                ATTACHMENT att = context.ATTACHMENT.Find(_info.AutoID, _info.VersionNr);
                 context.ATTACHMENT.Remove(att);
+                if (_info.VersionNr > 1)
+                    context.ATTACHMENT.Find(_info.AutoID, (short)(_info.VersionNr - 1)).ISNEWEST = "Y";
                 context.SaveChanges();
 
-                FILES file = attContext.FILES.Find(_info.FileID);
+                FILES file = attContext.FILES.Find((long)_info.FileID);
                 attContext.FILES.Remove(file);
                 attContext.SaveChanges();
             } catch (Exception ex)

@@ -32,8 +32,8 @@ namespace AttachmentsCore.Commands
         public string Header {
             get {
                 if(!_undo)
-                    return AttachmentsCore.AttachmentStrings.Strings.Caption_StartEdit;
-                return AttachmentsCore.AttachmentStrings.Strings.Caption_CancelEdit;
+                    return AttachmentStrings.Strings.Caption_StartEdit;
+                return AttachmentStrings.Strings.Caption_CancelEdit;
             }
         }
 
@@ -45,7 +45,7 @@ namespace AttachmentsCore.Commands
                 if (!undo || !_app.XTApp.Access.IsSupervisor)
                     throw new SecurityException(CommonStrings.Strings.Error_Access);
             if (!_app.XTApp.Access.IsSupervisor && att.CHECKOUTEMPID > 0 && att.CHECKOUTEMPID != _app.XTApp.LoginUser.AutoID)
-                throw new ApplicationException(AttachmentsCore.AttachmentStrings.Strings.Error_AttachmentCheckedOut);
+                throw new ApplicationException(AttachmentStrings.Strings.Error_AttachmentCheckedOut);
             if (undo) {
                 att.CHECKOUTEMPID = null;
             } else {

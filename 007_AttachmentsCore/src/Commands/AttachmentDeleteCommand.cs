@@ -6,11 +6,8 @@ using System.Security;
 using AttachmentsCore.Classes;
 using AttachmentsDB;
 using XTCore.Commands;
-using XTCore.DataPropertyMap;
-using XTCore.Plugins;
 using DalteRen;
 using XTModel;
-using XTModel.DataContracts;
 using Entities = XTModel.Entities;
 
 namespace AttachmentsCore.Commands
@@ -27,7 +24,7 @@ namespace AttachmentsCore.Commands
 
         public string Header
         {
-            get { return AttachmentsCore.AttachmentStrings.Strings.Caption_DeleteAttachment; }
+            get { return AttachmentStrings.Strings.Caption_DeleteAttachment; }
         }
 
         public static AttachmentDeleteCommand Create(AttachmentsApp app, int attachmentID)

@@ -1,12 +1,9 @@
 using System;
 using AttachmentsCore.Classes;
 using XTCore.Commands;
-using XTCore.DataPropertyMap;
-using XTCore.Plugins;
 using DalteRen;
 using DalteRen.DataContracts;
 using XTModel;
-using XTModel.DataContracts;
 
 namespace AttachmentsCore.Commands {
     public class AttachmentTypeCreateCommand : ICommand {
@@ -26,7 +23,7 @@ namespace AttachmentsCore.Commands {
         }
 
         public string Header {
-            get { return AttachmentsCore.AttachmentStrings.Strings.Header_AttachmentTypeCreate; }
+            get { return AttachmentStrings.Strings.Header_AttachmentTypeCreate; }
         }
 
         public void Execute() {

@@ -1,5 +1,4 @@
 using System.Linq;
-using AttachmentStrings = AttachmentsInterface.Strings.Strings;
 using AttachmentsCore.Classes;
 using XTModel;
 using XTCore;
@@ -30,7 +29,7 @@ namespace AttachmentsCore.Commands
         {
    	        get 
 	        { 
-                return AttachmentStrings.Header_AttachmentTypeDelete;
+                return AttachmentStrings.Strings.Header_AttachmentTypeDelete;
 	        }
         }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using AttachmentStrings = AttachmentsInterface.Strings.Strings;
 using AttachmentsCore.Classes;
 using AttachmentsInterface.DataContracts;
 using XTCore;
@@ -29,7 +28,7 @@ namespace AttachmentsCore.Commands
         {
    	        get 
 	        { 
-                return AttachmentStrings.Header_AttachmentTypeEdit;
+                return AttachmentStrings.Strings.Header_AttachmentTypeEdit;
 	        }
         }
 

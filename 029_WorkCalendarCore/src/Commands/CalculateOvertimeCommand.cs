@@ -5,7 +5,6 @@ using XTCore;
 using XTCore.Commands;
 using XTCore.Employees;
 using WorkCalendarInterface.DataContracts;
-using XTCore.Attributes;
 using DalteRen;
 using DalteRen.DataContracts;
 using WorkCalendarStrings;
@@ -157,7 +156,7 @@ namespace WorkCalendarCore.Commands
 
 		public short GetActionID()
 		{
-			return (int)Constants.ActionCodes.CalculateOvertime;
+			return (int)WorkCalendarInterface.ActionID.ACTION_CALCOVERTIME;
 		}
 
 		protected class UndoSet

@@ -5,7 +5,6 @@ using WorkCalendarInterface.DataContracts;
 using XTCore.Commands;
 using XTCore;
 using System.Diagnostics;
-using XTCore.Attributes;
 using XTCore.Employees;
 using DalteRen;
 
@@ -76,7 +75,7 @@ namespace WorkCalendarCore.Commands
 
 		public short GetActionID()
 		{
-			return (int)Constants.ActionCodes.FillVacation;
+			return (int)WorkCalendarInterface.ActionID.ACTION_FILLVACATION;
 		}
 
 		/// <summary>

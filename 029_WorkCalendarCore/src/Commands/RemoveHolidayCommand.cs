@@ -5,7 +5,6 @@ using System;
 using XTCore.Commands;
 using DalteRen;
 using DalteRen.DataContracts;
-using XTValidation;
 using WorkCalendarCore.Repositories;
 using WorkCalendarInterface.DataContracts;
 

@@ -74,7 +74,7 @@ namespace WorkCalendarCore.Commands
 
 		public short GetActionID()
 		{
-			return (int)XTCore.Constants.ActionCodes.IllnessRemove;
+			return (int)WorkCalendarInterface.ActionID.ACTION_REMOVEILLNESS;
 		}
 	}
 }

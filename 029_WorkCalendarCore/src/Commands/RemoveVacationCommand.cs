@@ -89,7 +89,7 @@ namespace WorkCalendarCore.Commands
 
 		public short GetActionID()
 		{
-			return (int)XTCore.Constants.ActionCodes.VacationRemove;
+			return (int)WorkCalendarInterface.ActionID.ACTION_REMOVEVACATION;
 		}
 	}
 }

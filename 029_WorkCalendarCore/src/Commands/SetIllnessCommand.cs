@@ -6,7 +6,6 @@ using DalteRen;
 using XTCore.Employees;
 using WorkCalendarInterface.DataContracts;
 using XTModel;
-using XTValidation;
 using WorkCalendarCore.Repositories;
 using DalteRen.DataContracts;
 
@@ -77,7 +76,7 @@ namespace WorkCalendarCore.Commands
 
         public string Header
         {
-            get { throw new NotSupportedException(); }
+            get { return WorkCalendarStrings.Strings.Caption_AddIllness; }
         }
 
         public short GetActionID()

@@ -7,7 +7,6 @@ using DalteRen.DataContracts;
 using XTCore.Employees;
 using WorkCalendarInterface.DataContracts;
 using XTModel;
-using XTValidation;
 using WorkCalendarCore.Repositories;
 
 namespace WorkCalendarCore.Commands
@@ -108,7 +107,7 @@ namespace WorkCalendarCore.Commands
 
         public string Header
         {
-            get { throw new NotSupportedException(); }
+            get { return WorkCalendarStrings.Strings.Caption_AddVacation; }
         }
 
         public short GetActionID()

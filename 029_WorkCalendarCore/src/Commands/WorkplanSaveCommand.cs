@@ -66,7 +66,7 @@ namespace WorkCalendarCore.Commands
             {
                 var validUntil = wp.ValidUntil;
                 var overtimeDate = employee.OvertimeDate;
-                if (overtimeDate != null && validUntil > overtimeDate)
+                if (overtimeDate == null || validUntil > overtimeDate)
                 {
                     hourRepos.MergeWorkplanChanges(wp, app);
                 }
