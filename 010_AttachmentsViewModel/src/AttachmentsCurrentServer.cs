@@ -46,6 +46,9 @@ namespace AttachmentsViewModel
                     {
                         _server = new AttachmentsWcfConnector.AttachmentsWcfClient();
                     }
+
+                    // The new client takes its session from the backend's default instance, as WorkCalCurrentServer does.
+                    _server?.SetSessionData(CurrentBackend.CurrentServer.Instance(0).GetSessionData());
                 }
 
                 return _server;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DalteRen.Modules;
-using XTViewModel.VMTools;
+using static XTViewModel.VMTools;
 
 namespace LorvoDor
 {

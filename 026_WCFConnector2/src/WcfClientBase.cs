@@ -96,7 +96,7 @@ namespace WCFConnector2
             // The server certificate must chain to a trusted root; this only has an effect on
             // transport-secured bindings.
             factory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.ChainTrust;
-            var behaviour = new CultureBehaviour();
+            var behaviour = new WcfShared.CultureBehaviour();
             factory.Endpoint.EndpointBehaviors.Add(behaviour);
         }
 

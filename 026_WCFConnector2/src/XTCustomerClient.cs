@@ -51,5 +51,12 @@ namespace WCFConnector2
         {
             return _channel.GetCustomers(this._handle);
         }
+
+        public AccessEntityData GetAccessColumns() => _channel.GetAccessColumns(_handle);
+        public int AddCustomer(CustomerData newCustomer, IEnumerable<WageData> wages) => _channel.AddCustomer(_handle, newCustomer, wages);
+        public void EditCustomer(CustomerData customer, IEnumerable<WageData> wages) => _channel.EditCustomer(_handle, customer, wages);
+        public void DeleteCustomer(int customerID) => _channel.DeleteCustomer(_handle, customerID);
+        public ICollection<WageData> GetCustomerWages(int customerID) => _channel.GetCustomerWages(_handle, customerID);
+        public void SetCustomerWages(int customerID, IEnumerable<WageData> wages) => _channel.SetCustomerWages(_handle, customerID, wages);
     }
 }

@@ -138,5 +138,34 @@ namespace WCFConnector2
         {
             _channel.EditPackage(_handle, changedPackage, changedLists, bequeathNewEmployees, bequeathResponsible);
         }
+
+        public void MovePackage(int newParentID, PackageData packageToMove, bool moveAccess) => _channel.MovePackage(_handle, newParentID, packageToMove, moveAccess);
+        public int CopyPackage(int newParentID, int packageToCopyID, bool copyAccess) => _channel.CopyPackage(_handle, newParentID, packageToCopyID, copyAccess);
+        public void SetPackageEmployees(PackageData package, ICollection<EmployeeData> employees, bool bequeathNewEmployees) => _channel.SetPackageEmployees(_handle, package, employees, bequeathNewEmployees);
+        public ICollection<PackageLists> SearchNodes(SearchNodesData searchCond) => _channel.SearchNodes(_handle, searchCond);
+        public void BequeathDates(int packageID) => _channel.BequeathDates(_handle, packageID);
+        public void BequeathEmployees(int packageID) => _channel.BequeathEmployees(_handle, packageID);
+        public void BequeathCustomer(int packageID) => _channel.BequeathCustomer(_handle, packageID);
+        public void BequeathWages(int packageID) => _channel.BequeathWages(_handle, packageID);
+        public ICollection<PackageData> GetFavourites() => _channel.GetFavourites(_handle);
+        public void ForceReload(int nodeID) => _channel.ForceReload(_handle, nodeID);
+        public void SetState(int nodeID, NodeState state) => _channel.SetState(_handle, nodeID, state);
+        public void SendExceededReport(int responsibleID, SessionData session, string additionalInfo, int restrictingNodeID) => _channel.SendExceededReport(_handle, responsibleID, session, additionalInfo, restrictingNodeID);
+        public bool SendExceededReport2(int responsibleID, SessionData session, string additionalInfo, int restrictingNodeID) => _channel.SendExceededReport2(_handle, responsibleID, session, additionalInfo, restrictingNodeID);
+        public void FinishNode(int nodeID, bool finish) => _channel.FinishNode(_handle, nodeID, finish);
+        public ICollection<AccessEntityData> GetNodeAccessList(int nodeID) => _channel.GetNodeAccessList(_handle, nodeID);
+        public ICollection<PackageLists> GetLastBooked(int count) => _channel.GetLastBooked(_handle, count);
+        public AccessEntityData GetCostColumns() => _channel.GetCostColums(_handle);
+        public ICollection<CostCategoryData> GetCostCategories() => _channel.GetCostCategories(_handle);
+        public void AddCost(PackageData node, CostData cost) => _channel.AddCost(_handle, node, cost);
+        public void EditCost(CostData cost) => _channel.EditCost(_handle, cost);
+        public void DeleteCost(CostData cost) => _channel.DeleteCost(_handle, cost);
+        public void MoveCost(int costID, int targetNodeID) => _channel.MoveCost(_handle, costID, targetNodeID);
+        public void SetNodeProgress(int nodeID, int progress) => _channel.SetProgress(_handle, nodeID, progress);
+        public ICollection<PackageLists> GetPackageTree(int nodeID, int maxSessions, bool withEmployees) => _channel.GetPackageTree(_handle, nodeID, maxSessions, withEmployees);
+        public void CalcDebitValues(int nodeID, bool setToZero) => _channel.CalcDebitValues(_handle, nodeID, setToZero);
+        public void AdjustDates(int nodeID) => _channel.AdjustDates(_handle, nodeID);
+        public LoadPathResultData LoadPath(string path) => _channel.LoadPath(_handle, path);
+        public void BequeathEmployeesGroups(int nodeID, IEnumerable<int> employeeIDs, IEnumerable<int> groupIDs) => _channel.BequeathEmployeesGroups(_handle, nodeID, employeeIDs, groupIDs);
     }
 }

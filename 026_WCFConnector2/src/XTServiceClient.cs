@@ -130,7 +130,7 @@ namespace WCFConnector2
             Version version = Assembly.GetExecutingAssembly().GetName().Version;
             // Stops startup with an error when the server demands an update for this client
             // version.
-            if (_channel.GetUpdateState(version.ToString()).State == UpdateState.DemandUpdate)
+            if (_channel.GetUpdateState(version.ToString()).State == UpdateState.updateRequired)
                 throw new ApplicationException(CommonStrings.Strings.Error_ClientVersionMismatch);
         }
 
@@ -160,5 +160,26 @@ namespace WCFConnector2
         {
             return _factory.Endpoint.Address.ToString();
         }
+
+        public int AutoLogin(string windowsUserName, string domain) { CheckHandle(); return _channel.AutoLogin(_handle, windowsUserName, domain); }
+        public ICollection<string> GetLoginList() => _channel.GetLoginList();
+        public bool HasPassword(string login) => _channel.HasPassword(login);
+        public void RenewPackageMethods() => _packageClient = new XTPackageClient(_handle, BaseAddress);
+        public ICollection<SessionData> GetDailySessions(DateTime day, int employeeID) => _channel.GetDailySessions2(_handle, day, employeeID);
+        public AccessGlobalData GetGlobalAccess() => _channel.GetGlobalAccess(_handle);
+        public GlobalSettingsData GetGlobalSettings() => _channel.GetGlobalSettings(_handle);
+        public void SaveGlobalSettings(GlobalSettingsData settings) => _channel.SaveGlobalSettings(_handle, settings);
+        public string GetLastCommandHeader() => _channel.GetLastCommandHeader(_handle);
+        public void UndoLastCommand(short actionID) => _channel.UndoLastCommand(_handle, actionID);
+        public string GetServerVersion() => _channel.GetServerVersion();
+        public LicenceData GetLicence() => _channel.GetLicence();
+        public UpdateResult GetUpdateState(string currentVersion) => _channel.GetUpdateState(currentVersion);
+        public IUpdateSource GetUpdateSource() => new XTWCFConnector.UpdateSourceWcf();
+        public void AddCostCategory(CostCategoryData category) => _channel.AddCostCategory(_handle, category);
+        public void EditCostCategory(CostCategoryData category) => _channel.EditCostCategory(_handle, category);
+        public void DeleteCostCategory(CostCategoryData category) => _channel.DeleteCostCategory(_handle, category);
+        public void RawDBInit() => throw new NotSupportedException();
+        public ICollection<XTBaseData.DataContracts.LogData> GetLogEntries(XTBaseData.DataContracts.FilterData filter) => _channel.GetLogEntries(_handle, filter);
+        public XTBaseData.DataContracts.FilterData GetFilterOptions() => new XTBaseData.DataContracts.FilterData();
     }
 }

@@ -16,10 +16,9 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            // The node is refreshed before the delete, so the view may still show the cost until
-            // the next refresh.
-            _cost.UINode.Refresh(false, false);
             CurrentBackend.CurrentServer.Instance().Server.GetPackageMethods().DeleteCost(_cost.Cost);
+            // The node is refreshed after the delete, so the view no longer shows the cost.
+            _cost.UINode.Refresh(false, false);
             return true;
         }
 

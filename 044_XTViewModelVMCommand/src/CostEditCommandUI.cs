@@ -16,10 +16,9 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            // The refresh runs before the edit is sent, so it reloads the state from before the
-            // change.
-            _cost.UINode.Refresh(false, false);
             CurrentBackend.CurrentServer.Instance().Server.GetPackageMethods().EditCost(_cost.Cost);
+            // The refresh runs after the edit is sent, so it shows the stored change.
+            _cost.UINode.Refresh(false, false);
             return true;
         }
 

@@ -47,7 +47,7 @@ namespace XTViewModel.VMCommand
             CopyID = pm.CopyPackage(newarentID, _nodeToCopy.Package.AutoID, _copyAccess);
             // The tree collections are bound to WPF, so they are synchronised on the UI thread
             // through the dispatcher.
-            _dispatcher.Invoke(() =>
+            _dispatcher.RunOrInvoke(() =>
             {
                 if (targetNode != null)
                 {

@@ -73,7 +73,7 @@ namespace XTViewModel.VMCommand
 
                 // Tree nodes are changed through the dispatcher, and only after the server call
                 // returned without throwing.
-                _dispatcher.Invoke((Action)(() =>
+                _dispatcher.RunOrInvoke((Action)(() =>
                 {
                     _nodeToMove.MoveTo(targetNode, targetID == -1);
 
@@ -98,7 +98,7 @@ namespace XTViewModel.VMCommand
             // Taken before moving back so the parent it is leaving can be refreshed too.
             UINode tempParent = _nodeToMove.Parent as UINode;
 
-            _dispatcher.Invoke((Action)(() =>
+            _dispatcher.RunOrInvoke((Action)(() =>
             {
                 if (_oldParent == null)
                 {

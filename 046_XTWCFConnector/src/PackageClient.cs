@@ -1,4 +1,5 @@
 using DalteRen;
+using Enums = DalteRen.Enums;
 using System.Collections.Generic;
 using DalteRen.DataContracts;
 using System.Linq;

@@ -200,7 +200,7 @@ namespace XTWCFConnector
         public void Init()
         {
             var version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-            if (_channel.GetUpdateState(version.ToString()).State==UpdateState.Error)
+            if (_channel.GetUpdateState(version.ToString()).State==UpdateState.updateRequired)
                 throw new ApplicationException(CommonStrings.Strings.Error_ClientVersionMismatch);
         }
 
@@ -249,6 +249,16 @@ namespace XTWCFConnector
         public ICollection<LogData> GetLogEntries(FilterData filter)
         {
             return _channel.GetLogEntries(_handle, filter);
+        }
+
+        public void RawDBInit()
+        {
+            throw new NotSupportedException();
+        }
+
+        public FilterData GetFilterOptions()
+        {
+            return new FilterData();
         }
 
     }

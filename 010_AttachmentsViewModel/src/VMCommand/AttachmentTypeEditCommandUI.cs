@@ -3,7 +3,6 @@ using AttachmentsViewModel.ViewModel;
 using AttachmentsWcfConnector;
 using CurrentBackend;
 using XTViewModel.VMCommand;
-using XTViewModel.ViewModel;
 
 namespace AttachmentsViewModel.VMCommand
 {

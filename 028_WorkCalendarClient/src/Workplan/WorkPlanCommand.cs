@@ -2,7 +2,7 @@ using System;
 using System.Windows.Controls;
 using DalteRen.Modules;
 using DalteRen.DataContracts;
-using XTViewModel.VMTools;
+using static XTViewModel.VMTools;
 using XTViewModel.ViewModel.IntResources;
 
 namespace WorkCalendarClient.Workplan

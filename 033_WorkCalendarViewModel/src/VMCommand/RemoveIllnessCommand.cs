@@ -29,6 +29,12 @@ namespace WorkCalendarViewModel.VMCommand
             return true;
         }
 
+        public bool Undo(int contextHandle = 0)
+        {
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            return true;
+        }
+
         public string GetHeader()
         {
             return Strings.Caption_RemoveIllness;

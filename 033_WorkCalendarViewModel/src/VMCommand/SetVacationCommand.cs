@@ -27,6 +27,13 @@ namespace WorkCalendarViewModel.VMCommand
             return true;
         }
 
+        public bool Undo(int contextHandle = 0)
+        {
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            XTViewModel.VMTools.Default.RefreshEmployees();
+            return true;
+        }
+
         public string GetHeader()
         {
             return Strings.Caption_AddVacation;

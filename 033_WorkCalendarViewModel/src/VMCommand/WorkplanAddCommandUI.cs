@@ -49,7 +49,7 @@ namespace WorkCalendarViewModel.VMCommand
                                                                model.Periods.Select(
                                                                    period =>
                                                                    period.GetUpCastedClone(
-                                                                       typeof (WorkplanData)) as WorkplanData));
+                                                                       typeof (WorkplanData)) as WorkplanData).ToList());
             return true;
         }
 
@@ -65,7 +65,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public bool Undo(int contextHandle = 0)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4507);
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4510);
             return true;
         }
 	}

@@ -58,7 +58,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public bool Undo(int contextHandle = 0)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4509);
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4510);
             return true;
         }
 	}

@@ -148,23 +148,22 @@ namespace CurrentBackend
         }
 
         /// <summary>
-        /// Reads the raw field rather than Server, so before the first Server access the cast
-        /// result is null and the call throws.
+        /// Goes through Server, so the connector is created if this is the first access.
         /// </summary>
         public object GetSessionData()
         {
             string backendConnectorName = ConfigurationManager.AppSettings["BackendConnector"];
             if (backendConnectorName.Equals("Core"))
             {
-                return (_server as CoreClient).GetApplication();
+                return (Server as CoreClient).GetApplication();
             }
             if (backendConnectorName.Equals("WCF"))
             {
-                return (_server as WFCClient).GetHandle();
+                return (Server as WFCClient).GetHandle();
             }
             if (backendConnectorName.Equals("WCFStandard"))
             {
-                return (_server as XTServiceClient).GetHandle();
+                return (Server as XTServiceClient).GetHandle();
             }
             return null;
         }

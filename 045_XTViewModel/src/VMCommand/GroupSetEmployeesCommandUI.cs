@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonStrings;
-using CommonTools;
 using CurrentBackend;
 using DalteRen;
 using DalteRen.DataContracts;
-using DalteRen.DataService;
 
 namespace XTViewModel.VMCommand 
 {

@@ -1,9 +1,7 @@
 using System;
 using CommonStrings;
-using CommonTools;
 using CurrentBackend;
 using DalteRen;
-using DalteRen.DataService;
 
 namespace XTViewModel.VMCommand 
 {

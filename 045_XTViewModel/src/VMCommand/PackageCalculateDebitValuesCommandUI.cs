@@ -1,8 +1,6 @@
 using CommonStrings;
-using CommonTools;
 using CurrentBackend;
 using DalteRen;
-using DalteRen.DataService;
 
 namespace XTViewModel.VMCommand 
 {

@@ -2,7 +2,6 @@ using System;
 using System.Security;
 using System.Threading.Tasks;
 using CommonStrings;
-using CommonTools;
 using CurrentBackend;
 using DalteRen;
 using DalteRen.DataContracts;

@@ -18,7 +18,7 @@ namespace XTViewModel.VMCommand
 
         public async Task<bool> ExecuteAsync(int contextHandle)
         {
-            DalteRen.IPackageMethods packageMethods = XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
+            DalteRen.IPackageMethods packageMethods = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
             // The server call runs on a worker thread so the caller is not blocked; the tree is
             // only synced after it completes.
             await Task.Run(() => { packageMethods.DeletePackage(_nodeToDelete.Package.AutoID); });
@@ -38,7 +38,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.DeletePackage(_nodeToDelete.Package.AutoID);
+            CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.DeletePackage(_nodeToDelete.Package.AutoID);
             SyncTree();
             return true;
         }
@@ -58,7 +58,7 @@ namespace XTViewModel.VMCommand
             await Task.Run(() =>
             {
                 // Undo always goes through context instance 0, whatever handle is passed in.
-                XTViewModel.CurrentBackend.CurrentServer.Instance(0).Server.UndoLastCommand(GetActionID());
+                CurrentBackend.CurrentServer.Instance(0).Server.UndoLastCommand(GetActionID());
             });
             _nodeToDelete.Parent?.ForceRefresh();
             return true;
@@ -66,7 +66,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            XTViewModel.CurrentBackend.CurrentServer.Instance(0).Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(0).Server.UndoLastCommand(GetActionID());
             _nodeToDelete.Parent?.ForceRefresh();
             return true;
         }

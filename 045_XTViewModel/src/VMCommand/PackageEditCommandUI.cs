@@ -28,7 +28,7 @@ namespace XTViewModel.VMCommand
 
         public async Task<bool> ExecuteAsync(int contextHandle)
         {
-            DalteRen.IPackageMethods packageMethods = XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
+            DalteRen.IPackageMethods packageMethods = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
 
             await Task.Run(() =>
             {
@@ -45,7 +45,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.EditPackage(_node.Package, _node.ListData, _doBequeathEmps, _doBequeathResponsible);
+            CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.EditPackage(_node.Package, _node.ListData, _doBequeathEmps, _doBequeathResponsible);
             _node.RefreshData(false, false);
 
             return true;
@@ -65,7 +65,7 @@ namespace XTViewModel.VMCommand
         {
             await Task.Run(() =>
             {
-                XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
+                CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             });
             // Undo forces a full refresh of the node, since the server has restored the previous
             // values.
@@ -75,7 +75,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             _node.ForceRefresh();
             return true;
         }

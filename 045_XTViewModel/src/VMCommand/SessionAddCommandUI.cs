@@ -23,7 +23,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            int newID = XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.AddSession(_package, _uiSession.Session);
+            int newID = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.AddSession(_package, _uiSession.Session);
             // The new ID is written back so later edit, delete or move commands address the stored
             // session.
             _uiSession.Session.AutoID = newID;
@@ -43,7 +43,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             _uiSession.XTNode?.Refresh(false, false);
             return true;
         }

@@ -17,7 +17,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.DeleteSession(_session.Session);
+            CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.DeleteSession(_session.Session);
             // Sessions may have no tree node; then no refresh happens.
             _session.XTNode?.Refresh(false, false);
             return true;
@@ -30,7 +30,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             _session.XTNode?.Refresh(false, false);
             return true;
         }

@@ -19,7 +19,7 @@ namespace XTViewModel.VMCommand
         public bool Execute(int contextHandle)
         {
             // The edit is sent as it stands; the node is not refreshed here, only on undo.
-            XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).Server.GetPackageMethods().EditSession(_sessionToEdit.Session);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.GetPackageMethods().EditSession(_sessionToEdit.Session);
             VMTools.Default.UnstoredSession = null;
             return true;
         }
@@ -31,7 +31,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             _sessionToEdit.XTNode?.Refresh(false, false);
             return true;
         }

@@ -33,7 +33,7 @@ namespace XTViewModel.VMCommand
             else
                 targetId = (_targetnode as UINode).Package.AutoID;
 
-            DalteRen.IPackageMethods packageMethods = XTViewModel.CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
+            DalteRen.IPackageMethods packageMethods = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
             foreach (UISession session in _sessions)
             {
                 packageMethods.MoveSession(session.Session.AutoID, targetId);
@@ -55,7 +55,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            XTViewModel.CurrentBackend.CurrentServer.Instance(0).Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(0).Server.UndoLastCommand(GetActionID());
             (_targetnode as UINode)?.Refresh(false, false);
             // Only the first session's old node is refreshed, on the basis that all moved sessions
             // came from the same node.

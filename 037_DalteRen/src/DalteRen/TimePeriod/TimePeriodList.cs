@@ -49,9 +49,9 @@ namespace DalteRen.TimePeriod
             list.Insert(index, entry);
         }
 
-        public static void RemoveFromList<T>(this IList<T> list, T entry) where T : ITimePeriod
+        public static void RemoveFromList<T>(this IList<T> list, ITimePeriod entry) where T : ITimePeriod
         {
-            list.Remove(entry);
+            list.Remove(entry is T item && list.Contains(item) ? item : list.FirstOrDefault(p => p.AutoID == entry.AutoID));
         }
 
         /// <summary>
