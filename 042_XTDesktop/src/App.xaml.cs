@@ -170,7 +170,7 @@ namespace XTDesktop
 
             // The update check runs before Server.Init. If the user declines an optional update
             // prompt, startup continues.
-            if (CurrentBackend.CurrentServer.Instance().Server.GetUpdateState(mySemVer.ToString()).State == UpdateState.UpdateRequired)
+            if (CurrentBackend.CurrentServer.Instance().Server.GetUpdateState(mySemVer.ToString()).State == UpdateState.updateRequired)
             {
                 HandleUpdateRequired();
             }

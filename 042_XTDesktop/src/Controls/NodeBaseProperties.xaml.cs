@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using Telerik.Windows.Controls;
 using XTViewModel;
 using XTViewModel.VMCommand;
@@ -40,7 +39,7 @@ namespace XTDesktop.Controls
 
         private void ExecuteEditCommand(UINode node)
         {
-            if (node.IsReadOnly == false)
+            if (node.IsReadOnly)
             {
                 return;
             }

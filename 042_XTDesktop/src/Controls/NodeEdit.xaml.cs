@@ -15,7 +15,6 @@ using DalteRen.Modules;
 using XTViewModel;
 using XTViewModel.VMCommand;
 
-using CommonStrings=DalteRen.CommonStrings;
 namespace XTDesktop.Controls
 {
     public partial class NodeEdit : UserControl
@@ -136,7 +135,7 @@ namespace XTDesktop.Controls
                 }
                 // Add-in tabs save after the package command has run, using the same module list
                 // that built the tabs.
-                foreach (var propTab in XtUi.Common.ClientModuleManager.Instance.GetModuleUI(DalteRen.Modules.UIType.PropertyInPropertyGrid2))
+                foreach (var propTab in XtUi.Common.ClientModuleManager.Instance.GetModuleUI(DalteRen.Modules.UIType.PropertyInPropertyGrid2, DalteRen.Modules.UIType.SmallTab))
                 {
                     this.Dispatcher.Invoke(() => propTab.SaveChanges(_node));
                 }
@@ -200,7 +199,7 @@ namespace XTDesktop.Controls
         /// </summary>
         private void CreateNodeModuleTabs(UINode actNode)
         {
-            foreach (var propTab in XtUi.Common.ClientModuleManager.Instance.GetModuleUI(DalteRen.Modules.UIType.PropertyInPropertyGrid2))
+            foreach (var propTab in XtUi.Common.ClientModuleManager.Instance.GetModuleUI(DalteRen.Modules.UIType.PropertyInPropertyGrid2, DalteRen.Modules.UIType.SmallTab))
             {
                 string strName = "Pane" + propTab.GetUIID();
                 string strHeader = propTab.GetUIHeader(actNode);

@@ -9,7 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Markup;
 using Telerik.Windows.Controls;
 using XTDesktop.Windows;
-using XTDesktop.Resources;
 using Telerik.Windows.Data;
 using Telerik.Windows.Persistence;
 using System.ComponentModel.DataAnnotations;
@@ -139,7 +138,7 @@ namespace XTDesktop.Controls
             this.grdNodes_SelectionChanged(this, null);
             // Commands added for the previous node's selection are removed from the context menu,
             // since they were bound to packages of that node.
-            foreach (var cmd in XtUi.Common.ClientModuleManager.Instance.GetCommands(DalteRen.Modules.CommandType.CommandOnSinglePackage))
+            foreach (var cmd in XtUi.Common.ClientModuleManager.Instance.GetCommands(DalteRen.Modules.CommandType.CommandOnSinglePackage, DalteRen.Modules.CommandType.Local_MultipleNodes))
             {
                 XtUi.Common.UITools.ClearModuleCommand(cmd, this.ctxNodeList);
             }
@@ -199,7 +198,7 @@ namespace XTDesktop.Controls
             {
                 // Module commands are added only for a non-empty selection; SetDataContext clears
                 // them again when the shown node changes.
-                foreach (var cmd in XtUi.Common.ClientModuleManager.Instance.GetCommands(DalteRen.Modules.CommandType.CommandOnSinglePackage))
+                foreach (var cmd in XtUi.Common.ClientModuleManager.Instance.GetCommands(DalteRen.Modules.CommandType.CommandOnSinglePackage, DalteRen.Modules.CommandType.Local_MultipleNodes))
                 {
                     XtUi.Common.UITools.AddModuleCommand(cmd, this.ctxNodeList, selNodes);
                 }

@@ -15,7 +15,6 @@ using XTClient.Common;
 using XTClient.Common.Persistence;
 using XTClient.Common.Resources;
 using XTClient.Windows;
-using XTClient.Windows.ClientCommand;
 using DalteRen;
 using DalteRen.DataContracts;
 using DalteRen.Modules;
@@ -322,7 +321,7 @@ namespace XTDesktop.Windows
             // Clearing stores an empty string as the new password.
             if (emp != null)
                 CurrentBackend.CurrentServer.Instance(
-                    VMTools.Default.CurrentInstanceIndex).EmployeeMethods.SetNewPassword((int) emp.AutoID, string.Empty);
+                    VMTools.Default.CurrentInstanceIndex).EmployeeMethods.SetNewPassword((int) emp.AutoID, string.Empty, false);
         }
 
         private void commandSetPasswordCanExecute(object sender, CanExecuteRoutedEventArgs args)
@@ -351,7 +350,7 @@ namespace XTDesktop.Windows
                 // password is left unchanged.
                 if (!string.IsNullOrEmpty(newPassword))
                 {
-                    CurrentBackend.CurrentServer.Instance(VMTools.Default.CurrentInstanceIndex).EmployeeMethods.SetNewPassword((int)emp.AutoID, newPassword);
+                    CurrentBackend.CurrentServer.Instance(VMTools.Default.CurrentInstanceIndex).EmployeeMethods.SetNewPassword((int)emp.AutoID, newPassword, false);
                     MessageBox.Show(CommonStrings.Strings.Phrase_PasswordHasBeenChanged, CommonStrings.Strings.Header_SetPassword);
                 }
 
@@ -718,7 +717,7 @@ namespace XTDesktop.Windows
         {
             // Each Edit-type module command goes into the top menu, the context menu, the key
             // bindings and the toolbar, with the given employee as parameter.
-            foreach (ClientCommandHandler command in ClientModuleManager.Instance.GetCommands(CommandType.Edit))
+            foreach (ClientCommandHandler command in ClientModuleManager.Instance.GetCommands(CommandType.Edit, CommandType.StaffContext, CommandType.Context))
             {
                 UITools.AddModuleCommand(command, mnuTop, employee);
                 UITools.AddModuleCommand(command, ctxEmployees, employee);
@@ -729,7 +728,7 @@ namespace XTDesktop.Windows
 
         private void RemoveModuleCommands()
         {
-            foreach (ClientCommandHandler command in ClientModuleManager.Instance.GetCommands(CommandType.Edit))
+            foreach (ClientCommandHandler command in ClientModuleManager.Instance.GetCommands(CommandType.Edit, CommandType.StaffContext, CommandType.Context))
             {
                 UITools.RemoveModuleCommand(command, mnuTop);
                 UITools.RemoveModuleCommand(command, ctxEmployees);

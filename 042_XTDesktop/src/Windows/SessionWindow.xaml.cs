@@ -72,7 +72,7 @@ namespace XTDesktop.Windows
         private void AddModuleCommands(UISession session)
         {
             bool visible = false;
-            foreach (var command in ClientModuleManager.Instance.GetCommands(DalteRen.Modules.CommandType.DataControlMenu))
+            foreach (var command in ClientModuleManager.Instance.GetCommands(DalteRen.Modules.CommandType.DataControlMenu, DalteRen.Modules.CommandType.Session))
             {
                 visible = true;
                 UITools.AddModuleCommand(command, this.mnuSessions, session);

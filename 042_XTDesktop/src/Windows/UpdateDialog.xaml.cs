@@ -32,16 +32,16 @@ namespace XTDesktop.Windows
 
             switch(updResult.State)
             {
-            case UpdateState.None:
+            case UpdateState.actual:
                 lblNoUpdateAvailable.Visibility = Visibility.Visible;
                 break;
-            case UpdateState.Available:
+            case UpdateState.updateAvailable:
                 lblUpdateAvailable.Visibility = btnUpdate.Visibility = Visibility.Visible;
                 break;
-            case UpdateState.Required:
+            case UpdateState.updateRequired:
                 lblUpdateRequired.Visibility = btnUpdate.Visibility = Visibility.Visible;
                 break;
-            case UpdateState.Error:
+            case UpdateState.connectionProblem:
                 lblConnectionProblem.Visibility = Visibility.Visible;
                 break;
             }

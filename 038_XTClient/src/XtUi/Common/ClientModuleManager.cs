@@ -174,6 +174,16 @@ namespace XtUi.Common
             return uiElements;
         }
 
+        public IEnumerable<ClientCommandHandler> GetCommands(params CommandType[] cmdTypes)
+        {
+            return cmdTypes.SelectMany(cmdType => GetCommands(cmdType)).ToList();
+        }
+
+        public IEnumerable<IModuleUI> GetModuleUI(params UIType[] uiTypes)
+        {
+            return uiTypes.SelectMany(uiType => GetModuleUI(uiType)).ToList();
+        }
+
         public IEnumerable<ClientModuleHandler> GetModules()
         {
             // Returns the live list, not a copy.

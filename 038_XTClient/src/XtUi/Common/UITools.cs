@@ -20,7 +20,7 @@ using XTClient.Common.Persistence;
 using DalteRen.DataContracts;
 using DalteRen.Modules;
 using XTViewModel;
-using XTViewModel.Helpers;
+using System.Xml.XPath;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls.Navigation;
@@ -82,7 +82,7 @@ namespace XtUi.Common
 
         public static IEnumerable<UIEmployee> SelectEmployeesExt(out bool doBequeath)
         {
-            var dlg = new XTClient.Common.Controls.EmployeeAdjust();
+            var dlg = new XTClient.Common.Controls.EmployeeSelect();
 
             dlg.ShowExtended(VMTools.Default.EmployeeList);
             doBequeath = dlg.BequeathEmployees;
