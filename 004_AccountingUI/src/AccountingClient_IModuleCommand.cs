@@ -3,8 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using XT.Client;
-using XT.Client.ViewModel.Desktop;
 using DalteRen.Modules;
 using XTViewModel;
 

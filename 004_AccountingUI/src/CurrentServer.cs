@@ -48,6 +48,9 @@ namespace AccountingUI
                     {
                         _server = new AccountingWcfConnector.AccountingWcfClient();
                     }
+                    // The new client takes its session from the backend's default instance, as AttachmentsCurrentServer does.
+                    if (_server != null)
+                        SetSessionData(CurrentBackend.CurrentServer.Instance(0).GetSessionData());
                 }
                 return _server;
             }

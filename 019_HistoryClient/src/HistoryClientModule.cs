@@ -31,7 +31,7 @@ namespace HistoryClient {
 		}
 
 		public IEnumerable<IModuleUI> GetUIs() {
-			return System.Linq.Enumerable.Empty<IModuleUI>();
+			return _uiList;
 		}
 
 		public void HandleLogout() {
@@ -44,8 +44,7 @@ namespace HistoryClient {
 		}
 
 		/// <summary>
-		/// The view is created and kept here rather than in GetUIs, which always returns an empty
-		/// sequence.
+		/// The view is created and kept here; GetUIs hands it to the host.
 		/// </summary>
 		public void Init() {
 			var historyCtrl = new HistoryNodeModule();

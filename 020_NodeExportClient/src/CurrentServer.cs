@@ -28,6 +28,10 @@ namespace NodeExportClient
                     {
                         _server = new NodeExportSClient();
                     }
+
+                    // The new client takes its session from the backend's default instance, as AttachmentsCurrentServer does.
+                    if (_server != null)
+                        SetSessionData(CurrentBackend.CurrentServer.Instance(0).GetSessionData());
                 }
 
                 return _server;

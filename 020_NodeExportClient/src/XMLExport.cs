@@ -6,7 +6,6 @@ using System.Linq;
 using XTClient.Common.Persistence;
 using DalteRen.Modules;
 using XTViewModel;
-using XTViewModel.Commands;
 
 namespace NodeExportClient
 {

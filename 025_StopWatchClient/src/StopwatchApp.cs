@@ -34,7 +34,7 @@ namespace StopWatchClient
             return true;
         }
 
-        private void PersistPanes()
+        internal void PersistPanes()
         {
             var outstream = new MemoryStream();
             IFormatter formatter = new BinaryFormatter();

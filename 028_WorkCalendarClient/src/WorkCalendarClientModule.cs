@@ -8,8 +8,6 @@ using XTViewModel;
 using DalteRen.DataContracts;
 using WorkCalendarViewModel;
 using WorkCalendarClient.Controls;
-using DalteRen.Manager;
-using WorkCalendarClient.AbsenceNotification.Controls;
 using WorkCalendarClient.Workplan;
 
 namespace WorkCalendarClient
@@ -154,6 +152,10 @@ namespace WorkCalendarClient
                     _mainWindow = new WorkCalendarMain();
 
                 return _mainWindow;
+            }
+
+            public void SaveChanges(object reference)
+            {
             }
 
 

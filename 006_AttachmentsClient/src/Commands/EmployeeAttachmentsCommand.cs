@@ -52,8 +52,7 @@ namespace AttachmentsClient.Commands
         /// <see cref="DalteRen.Modules.IModuleCommand.GetCommandID"/>
         public string GetCommandID()
         {
-            // This ID is the same string that SessionAttachmentsCommand returns. The value has to
-            // stay as it is as long as anything looks the command up by it.
+            // The value has to stay as it is as long as anything looks the command up by it.
             return "EmployeAttachments";
         }
 

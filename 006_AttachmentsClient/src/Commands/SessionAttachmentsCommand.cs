@@ -52,9 +52,7 @@ namespace AttachmentsClient.Commands
         /// <see cref="DalteRen.Modules.IModuleCommand.GetCommandID"/>
         public string GetCommandID()
         {
-            // This ID is the same string as EmployeeAttachmentsCommand's. Any lookup by ID cannot
-            // tell the two commands apart.
-            return "EmployeAttachments";
+            return "SessionAttachments";
         }
 
         public string GetCommandTitle(object reference)

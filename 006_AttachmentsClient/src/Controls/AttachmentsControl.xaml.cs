@@ -66,7 +66,7 @@ namespace AttachmentsClient.Controls
             // it unset.
             switch (_dataType)
             {
-                case DataType.Node:
+                case DataType.Package:
                     newAttachment.DataID = _node.Package.AutoID;
                     break;
                 case DataType.Employee:
@@ -369,7 +369,7 @@ namespace AttachmentsClient.Controls
 
             switch (_dataType)
             {
-                case DataType.Node:
+                case DataType.Package:
                     return _node.ListData?.AccessPackage?.HasEditAccess == true;
 
                 case DataType.Employee:
@@ -391,14 +391,14 @@ namespace AttachmentsClient.Controls
         /// </summary>
         private void Reload()
         {
-            if (_dataType == DataType.Node) LoadNodeData();
+            if (_dataType == DataType.Package) LoadNodeData();
             if (_dataType == DataType.Employee) LoadEmployeeData();
             if (_dataType == DataType.Session) LoadSessionData();
         }
 
         private void LoadNodeData()
         {
-            _dataType = DataType.Node;
+            _dataType = DataType.Package;
 
             // The query runs on the UI thread here, unlike the checkbox handler, which runs the
             // same query on a worker thread.
@@ -513,7 +513,7 @@ namespace AttachmentsClient.Controls
 
             switch (_dataType)
             {
-                case DataType.Node:
+                case DataType.Package:
                     newAttachment.DataID = _node.Package.AutoID;
                     break;
                 case DataType.Employee:

@@ -49,8 +49,8 @@ namespace AttachmentsClient.Controls
         /// </summary>
         internal bool Show(ref UIAttachmentInfo data)
         {
-            DataContext = _data = data;
             data.DeductFileType();
+            DataContext = _data = data;
             chkDeleteFile.Visibility = Visibility.Collapsed;
             return ShowDialog() == true;
         }

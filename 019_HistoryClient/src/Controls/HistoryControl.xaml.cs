@@ -59,16 +59,30 @@ namespace HistoryClient.Controls
 
             }
 
+        /// <summary>
+        /// All log entries of the node (as package or project), newest first.
+        /// </summary>
         private void LoadNodeData()
             {
+            var filter = new FilterData
+                {
+                StartTime = SqlDateTime.MinValue.Value,
+                EndTime = SqlDateTime.MaxValue.Value,
+                DataIDs = new List<int> { _node.Package.AutoID },
+                DataTypeIDs = new List<int> { (int)DalteRen.Enums.DataTypeID.DATATYPE_PACKAGE, (int)DalteRen.Enums.DataTypeID.DATATYPE_PROJECT }
+                };
+            _logs = CurrentBackend.CurrentServer.Instance().Server.GetLogEntries(filter);
+            grdLogEntries.ItemsSource = _logs.OrderByDescending(l => l.LogDate).Select(l => new UILog(l)).ToList();
             }
 
         public void LoadPersist()
             {
+            _persistManager.Load(grdLogEntries, XtUi.Common.Persistence.PersistenceHelper.Instance.GetStream("HistoryLogGrid"));
             }
 
         public void SavePersist()
             {
+            XtUi.Common.Persistence.PersistenceHelper.Instance.SaveStream("HistoryLogGrid", _persistManager.Save(grdLogEntries));
             }
 
         private TextDocument FillJson(string logData)

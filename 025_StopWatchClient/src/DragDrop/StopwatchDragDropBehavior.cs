@@ -58,6 +58,7 @@ namespace StopWatchClient.DragDrop
             DragDropManager.AddGiveFeedbackHandler(this.AssociatedObject, this.OnGiveFeedback);
             DragDropManager.AddDragDropCompletedHandler(this.AssociatedObject, this.OnDragDropCompleted);
             DragDropManager.AddDropHandler(this.AssociatedObject, this.OnDrop);
+            DragDropManager.AddDragOverHandler(this.AssociatedObject, this.OnItemDragOver);
         }
 
         protected virtual void CleanUp()
@@ -66,6 +67,7 @@ namespace StopWatchClient.DragDrop
             DragDropManager.RemoveGiveFeedbackHandler(this.AssociatedObject, this.OnGiveFeedback);
             DragDropManager.RemoveDragDropCompletedHandler(this.AssociatedObject, this.OnDragDropCompleted);
             DragDropManager.RemoveDropHandler(this.AssociatedObject, this.OnDrop);
+            DragDropManager.RemoveDragOverHandler(this.AssociatedObject, this.OnItemDragOver);
         }
 
         private void OnDragInitialize(object sender, DragInitializeEventArgs e)

@@ -2,18 +2,28 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using Telerik.Windows.Controls.Calendar;
 using WorkCalendarViewModel.ViewModel;
 using DalteRen;
 using XTBaseData;
 using WorkCalendarInterface.DataContracts;
-using WorkCalendarInterface.Common;
 
 namespace WorkCalendarClient.Controls
 {
     public class myCalendarButtonContent : CalendarButtonContent
     {
         public string Text2 { get; set; }
+    }
+
+    /// <summary>
+    /// Shows the ';'-separated fields the selector writes into a day button's text one per line.
+    /// </summary>
+    public class DayTextConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => (value as string)?.Replace(';', '\n');
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => throw new NotSupportedException();
     }
 
     public class DayButtonTemplateSelector : DataTemplateSelector

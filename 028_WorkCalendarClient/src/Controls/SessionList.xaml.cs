@@ -40,7 +40,8 @@ namespace WorkCalendarClient.Controls
 			bool? result = dlg.ShowDialog(this);
 			if (result == true)
 			{
-				string filename = dlg.FileName;
+				_viewModel.OutputFilePath = dlg.FileName;
+				_viewModel.NotifyPropertyChanged(nameof(_viewModel.OutputFilePath));
 			}
 			e.Handled = true;
 		}

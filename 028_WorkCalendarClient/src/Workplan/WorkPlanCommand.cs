@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using DalteRen.Modules;
 using DalteRen.DataContracts;
 using static XTViewModel.VMTools;
-using XTViewModel.ViewModel.IntResources;
 
 namespace WorkCalendarClient.Workplan
 {
