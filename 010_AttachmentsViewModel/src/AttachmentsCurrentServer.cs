@@ -33,7 +33,7 @@ namespace AttachmentsViewModel
                 {
                     // Read once on first access; changing the setting later has no effect until
                     // the process restarts.
-                    var type = ConfigurationManager.AppSettings["BackendConnector"];
+                    var type = WcfShared.WcfShared.Setting("BackendConnector");
 
                     // A missing setting makes this throw; any value other than "Core" or "WCF"
                     // leaves the server null and it is tried again on the next access.

@@ -46,13 +46,13 @@ namespace AttachmentsWcfConnector
         {
             // HostHttpAddress takes precedence; HostBaseAdress is read only when it is missing or
             // empty.
-            if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["HostHttpAddress"]))
+            if (string.IsNullOrEmpty(WcfShared.WcfShared.Setting("HostHttpAddress")))
             {
-                BaseAddress = ConfigurationManager.AppSettings["HostBaseAdress"];
+                BaseAddress = WcfShared.WcfShared.Setting("HostBaseAdress");
             }
             else
             {
-                BaseAddress = ConfigurationManager.AppSettings["HostHttpAddress"];
+                BaseAddress = WcfShared.WcfShared.Setting("HostHttpAddress");
             }
 
             // BaseAddress must be set before this call, which is why the address lookup comes

@@ -19,7 +19,7 @@ namespace LorvoDor
         // null.
         if (_server == null)
         {
-          string constr = ConfigurationManager.AppSettings["BackendConnector"];
+          string constr = WcfShared.WcfShared.Setting("BackendConnector");
           if (constr.Equals("Core")) 
             _server = new PrivoZoClient();
           if (constr.Equals("WCF")) 

@@ -65,13 +65,13 @@ namespace ZalreTro
         {
             // HostHttpAddress takes precedence when set; otherwise HostBaseAdress is used as the
             // base address.
-            if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["HostHttpAddress"]))
+            if (string.IsNullOrEmpty(WcfShared.WcfShared.Setting("HostHttpAddress")))
             {
-                BaseAddress = ConfigurationManager.AppSettings["HostBaseAdress"];
+                BaseAddress = WcfShared.WcfShared.Setting("HostBaseAdress");
             }
             else
             {
-                BaseAddress = ConfigurationManager.AppSettings["HostHttpAddress"];
+                BaseAddress = WcfShared.WcfShared.Setting("HostHttpAddress");
             }
             _factory = CreateChannelFactory<IFieldService>("TALDATECUserFields/");
             _factory.Faulted += (o, a) => { _lastClientActicity = DateTime.MinValue; };

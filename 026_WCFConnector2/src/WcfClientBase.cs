@@ -73,8 +73,8 @@ namespace WCFConnector2
             // Transport security is the default; it is turned off only when the DisableWcfSecurity
             // app setting is "true", ignoring case.
             bool disableSecurity = false;
-            if (ConfigurationManager.AppSettings["DisableWcfSecurity"] != null)
-                if (ConfigurationManager.AppSettings["DisableWcfSecurity"].ToLower() == "true")
+            if (WcfShared.WcfShared.Setting("DisableWcfSecurity") != null)
+                if (WcfShared.WcfShared.Setting("DisableWcfSecurity").ToLower() == "true")
                     disableSecurity = true;
             netTCPSecurity.Transport.ClientCredentialType = TcpClientCredentialType.None;
             if(disableSecurity)
@@ -117,7 +117,7 @@ namespace WCFConnector2
 
             // When EndpointAddressIdentity is set, the DNS identity expected from the server
             // certificate can differ from the host name in the address.
-            var endpointIdentity = ConfigurationManager.AppSettings["EndpointAddressIdentity"];
+            var endpointIdentity = WcfShared.WcfShared.Setting("EndpointAddressIdentity");
 
             if (!String.IsNullOrWhiteSpace(endpointIdentity))
             {

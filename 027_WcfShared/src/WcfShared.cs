@@ -79,6 +79,13 @@ namespace WcfShared
 
     public class WcfShared
     {
+        /// <summary>
+        /// Settings given at run time (the COM backend's Init); the readers of the connection settings consult them before appSettings
+        /// </summary>
+        public static readonly System.Collections.Specialized.NameValueCollection Settings = new System.Collections.Specialized.NameValueCollection();
+
+        public static string Setting(string key) => Settings[key] ?? ConfigurationManager.AppSettings[key];
+
         public static Binding GetWcfBinding()
         {
             var binding = new NetTcpBinding();
@@ -87,7 +94,7 @@ namespace WcfShared
 
             var disableWcfSecurity = false;
             // Get security value from app settings
-            if (ConfigurationManager.AppSettings["DisableWcfSecurity"] != null && ConfigurationManager.AppSettings["DisableWcfSecurity"].ToLower() == "true")
+            if (Setting("DisableWcfSecurity") != null && Setting("DisableWcfSecurity").ToLower() == "true")
             {
                 disableWcfSecurity = true;
             }
@@ -115,7 +122,7 @@ namespace WcfShared
             var disableWcfSecurity = false;
 
             // Get security value from app settings
-            if (ConfigurationManager.AppSettings["DisableWcfSecurity"] != null && ConfigurationManager.AppSettings["DisableWcfSecurity"].ToLower() == "true")
+            if (Setting("DisableWcfSecurity") != null && Setting("DisableWcfSecurity").ToLower() == "true")
             {
                 disableWcfSecurity = true;
             }
@@ -136,14 +143,14 @@ namespace WcfShared
 
         public static EndpointAddress GetServiceAddress(string suffix)
         {
-            if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["HostBaseAdress"]))
+            if (string.IsNullOrEmpty(Setting("HostBaseAdress")))
             {
                 return null;
             }
-            var hostbase = ConfigurationManager.AppSettings["HostBaseAdress"] + suffix;
+            var hostbase = Setting("HostBaseAdress") + suffix;
 
             EndpointAddress serverep;
-            var dnsEndpointIdentity = ConfigurationManager.AppSettings["EndpointAddressIdentity"];
+            var dnsEndpointIdentity = Setting("EndpointAddressIdentity");
             if (!string.IsNullOrWhiteSpace(dnsEndpointIdentity))
             {
                 var endpointIdentity = new DnsEndpointIdentity(dnsEndpointIdentity);
@@ -157,14 +164,14 @@ namespace WcfShared
 
         public static EndpointAddress GetHttpAddress(string suffix)
         {
-            if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["HostHttpAddress"]))
+            if (string.IsNullOrEmpty(Setting("HostHttpAddress")))
             {
                 return null;
             }
-            var hostbase = ConfigurationManager.AppSettings["HostHttpAddress"] + suffix;
+            var hostbase = Setting("HostHttpAddress") + suffix;
 
             EndpointAddress serverep;
-            var dnsEndpointIdentity = ConfigurationManager.AppSettings["EndpointAddressIdentity"];
+            var dnsEndpointIdentity = Setting("EndpointAddressIdentity");
             if (!string.IsNullOrWhiteSpace(dnsEndpointIdentity))
             {
                 var endpointIdentity = new DnsEndpointIdentity(dnsEndpointIdentity);

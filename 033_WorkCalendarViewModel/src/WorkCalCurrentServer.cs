@@ -129,7 +129,7 @@ namespace WorkCalendarViewModel
                             // A missing setting makes this null and Equals throws; a value
                             // matching none of the three names leaves _server null, which is
                             // returned as is.
-                            var ch = System.Configuration.ConfigurationManager.AppSettings["BackendConnector"];
+                            var ch = WcfShared.WcfShared.Setting("BackendConnector");
                             if (ch.Equals("Core"))
                             {
                                 _server = new WorkCalendarCoreConnector.WorkCalendarCoreClient();

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Linq;
 using System.Net;
 using System.ServiceModel;
 using DalteRen;
@@ -154,7 +155,7 @@ namespace XTServer
         public void EditCustomer(int handle, CustomerData customer, IEnumerable<WageData> wages) => C(handle).EditCustomer(customer, wages);
         public void DeleteCustomer(int handle, int customerID) => C(handle).DeleteCustomer(customerID);
         public int AddCustomer(int handle, CustomerData newCustomer, IEnumerable<WageData> wages) => C(handle).AddCustomer(newCustomer, wages);
-        public ICollection<WageData> GetCustomerWages(int handle, int customerID) => C(handle).GetCustomerWages(customerID);
+        public ICollection<WageData> GetCustomerWages(int handle, int customerID) => C(handle).GetCustomerWages(customerID).Select(w => w.Clone()).ToList(); // plain WageData on the wire
 #pragma warning disable CS0618
         public void SetCustomerWages(int handle, int customerID, IEnumerable<WageData> wages) => C(handle).SetCustomerWages(customerID, wages);
 #pragma warning restore CS0618

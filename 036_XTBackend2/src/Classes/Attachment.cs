@@ -74,6 +74,7 @@ namespace XTBackend2.Classes
         public AttachmentType Type
         {
             get { return new AttachmentType(VMAttTools.Default.AttachmentTypes.FirstOrDefault(at => at.AutoID == _data.FileTypeId)); }
+            set { _data.FileTypeId = value.GetID(); }
         }
 
         public string FileRemark

@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using XTBackend2.Helper;
 using DalteRen;
 using DalteRen.Enums;
-using DalteRen.ServiceInterfaces;
 using XTViewModel;
 
 namespace XTBackend2.Classes
@@ -91,7 +90,7 @@ namespace XTBackend2.Classes
                 case DataType.Session:
                     _attachments = AttachmentsCurrentServer.Instance(0).Server.GetSessionAttachmentInfos(_parentId).Select(aid=>UIAttachmentInfo.GetForData(aid)).Select(uia=>new Attachment(uia)).ToList();
                     break;
-                case DataType.Node:
+                case DataType.Package:
                     // The false argument is passed to the server's node query as given.
                     _attachments = AttachmentsCurrentServer.Instance(0).Server.GetNodeAttachmentInfos(_parentId, false).Select(aid => UIAttachmentInfo.GetForData(aid)).Select(uia => new Attachment(uia)).ToList();
                     break;

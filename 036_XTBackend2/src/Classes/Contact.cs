@@ -19,6 +19,28 @@ namespace XTBackend2.Classes
 			
 		}
 
+		// Contacts are kept in memory only: nothing of them reaches the server.
+		public int AutoID { get; } = -1;
+		public string PreName { get; set; }
+		public string SurName { get; set; }
+		public Customer Company { get; private set; }
+		public string Department { get; set; }
+		public string Phone { get; set; }
+		public string Fax { get; set; }
+		public string Mail { get; set; }
+		public string Mobile { get; set; }
+
+		public ErrInfo Delete()
+		{
+			return new ErrInfo(42, "Not supported");
+		}
+
+		public ErrInfo SetCompany(Customer customer)
+		{
+			Company = customer;
+			return new ErrInfo();
+		}
+
 		/// <summary>
 		/// The Cancel
 		/// </summary>

@@ -119,6 +119,7 @@ namespace XTBackend2.Classes
                 CheckSetter(() =>
                 {
                     _costCategory = value;
+                    _data.CategoryID = value.AutoID;
                 });
             }
         }
@@ -139,6 +140,7 @@ namespace XTBackend2.Classes
                 CheckSetter(() =>
                 {
                     _responsible = value;
+                    _data.Responsible = value.UIEmployee.Employee;
                 });
             }
         }
@@ -243,7 +245,7 @@ namespace XTBackend2.Classes
 
         public override ErrInfo Edit()
         {
-            if (VMTools.Default.Columns.CostColumns.HasEditAccess)
+            if (!VMTools.Default.Columns.CostColumns.HasEditAccess)
             {
                 return new ErrInfo(42, Strings.Error_Access, 0, "");
             }
@@ -259,6 +261,8 @@ namespace XTBackend2.Classes
                 // did not throw.
                 if (_state == XTBackend2.Helper.ObjectState.Create)
                 {
+                    // a new cost is booked by the logged-in user (ICost sets no employee)
+                    _data.Cost.EmployeeID = VMTools.Default.UserID;
                     UIApplication.ExecuteCommand(new CostAddCommandUI(_data));
                 }
                 if (_state == XTBackend2.Helper.ObjectState.Edit)

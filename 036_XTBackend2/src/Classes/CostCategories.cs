@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using XTViewModel;
 using DalteRen.DataContracts;
-using XTBackend2.Exceptions;
 using XTBackend2.Helper;
 using CommonStrings;
 using XTViewModel.VMCommand;

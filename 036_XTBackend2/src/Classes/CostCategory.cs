@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using DalteRen.DataContracts;
 using XTBackend2.Helper;
 using CommonStrings;
-using XTBackend2.Exceptions;
 using XTViewModel;
 using XTViewModel.VMCommand;
 

@@ -242,7 +242,7 @@ namespace XTBackend2.Classes
 
         public override ErrInfo Edit()
         {
-            if (VMTools.Default.Columns.CustomerColumns.HasEditAccess)
+            if (!VMTools.Default.Columns.CustomerColumns.HasEditAccess)
             {
                 return new ErrInfo(42, Strings.Error_Access, 0, "");
             }

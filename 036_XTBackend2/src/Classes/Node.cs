@@ -60,7 +60,7 @@ namespace XTBackend2.Classes
 		{
 			// A node built without data gets an empty package with AutoID -1. AddChild relies on
 			// this value to tell a new node from an existing one.
-			_data = data ?? new UINode(new PackageData { AutoID = -1 }, new PackageLists(), 0);
+			_data = data ?? new UINode(new PackageData { AutoID = -1, Actual = true }, new PackageLists(), 0);
 		}
 
 		#endregion
@@ -223,7 +223,7 @@ namespace XTBackend2.Classes
 			{
 				if (_attachments == null)
 				{
-					_attachments = new Attachments(_data.Package.AutoID, DataType.Node, AttachmentsCurrentServer.Instance().Server.GetNodeAttachmentInfos(_data.Package.AutoID).Select(ai => UIAttachmentInfo.GetForData(ai)));
+					_attachments = new Attachments(_data.Package.AutoID, DataType.Package, AttachmentsCurrentServer.Instance().Server.GetNodeAttachmentInfos(_data.Package.AutoID, false).Select(ai => UIAttachmentInfo.GetForData(ai)));
 				}
 				return _attachments;
 			}
@@ -232,23 +232,23 @@ namespace XTBackend2.Classes
 		/// <summary>
 		///     Gibt an, ob es Arbeiten im Baum unter dem Knoten gibt
 		/// </summary>
-		public bool TreeHasSessions => CurrentBackend.CurrentServer.Instance().PackageMethods.GetPackageTree(_data.Package.AutoID, 420000).SelectMany(pl => pl.Sessions).Any();
+		public bool TreeHasSessions => CurrentBackend.CurrentServer.Instance().PackageMethods.GetPackageTree(_data.Package.AutoID, 420000, false).SelectMany(pl => pl.Sessions).Any();
 
 		/// <summary>
 		///     Gibt das Erstelldatum der ersten Arbeit im Baum unter diesem Knoten zurück
 		/// </summary>
-		public DateTime TreeFirstSessionDate => CurrentBackend.CurrentServer.Instance().PackageMethods.GetPackageTree(AutoID, 420000).SelectMany(pl => pl.Sessions).Select(se => new UISession(se)).OrderBy(se => se.Session.Date.Date + se.Session.StartTime.TimeOfDay).ToList().First().Date;
+		public DateTime TreeFirstSessionDate => CurrentBackend.CurrentServer.Instance().PackageMethods.GetPackageTree(AutoID, 420000, false).SelectMany(pl => pl.Sessions).Select(se => new UISession(se)).OrderBy(se => se.Session.Date.Date + se.Session.StartTime.TimeOfDay).ToList().First().Date;
 
 		/// <summary>
 		///     Gibt das Erstelldatum der letzten Arbeit im Baum unter diesem Knoten zurück
 		/// </summary>
-		public DateTime TreeLastSessionDate => CurrentBackend.CurrentServer.Instance().PackageMethods.GetPackageTree(AutoID, 420000).SelectMany(pl => pl.Sessions).Select(se => new UISession(se)).OrderBy(se => se.Session.Date.Date + se.Session.StartTime.TimeOfDay).ToList().Last().Date;
+		public DateTime TreeLastSessionDate => CurrentBackend.CurrentServer.Instance().PackageMethods.GetPackageTree(AutoID, 420000, false).SelectMany(pl => pl.Sessions).Select(se => new UISession(se)).OrderBy(se => se.Session.Date.Date + se.Session.StartTime.TimeOfDay).ToList().Last().Date;
 
 		/// <summary>
 		///     Gibt das Enddatum der letzten Arbeit im Baum unter diesem Knoten zurück
 		///     Wenn die Arbeit kein Enddatum hat, wird DateTime.MinValue zurückgegeben
 		/// </summary>
-		public DateTime LastEditDate => CurrentBackend.CurrentServer.Instance().PackageMethods.GetPackageTree(AutoID, 420000).SelectMany(pl => pl.Sessions).Select(se => new UISession(se)).OrderBy(se => se.Session.Date.Date + se.Session.StartTime.TimeOfDay).ToList().Last().End ?? DateTime.MinValue;
+		public DateTime LastEditDate => CurrentBackend.CurrentServer.Instance().PackageMethods.GetPackageTree(AutoID, 420000, false).SelectMany(pl => pl.Sessions).Select(se => new UISession(se)).OrderBy(se => se.Session.Date.Date + se.Session.StartTime.TimeOfDay).ToList().Last().End ?? DateTime.MinValue;
 
 		/// <summary>
 		///     Gibt die Anzahl der direkten Unterknoten dieses Knotens zurück
@@ -861,7 +861,9 @@ namespace XTBackend2.Classes
 				var s = new UISession((session as Session).UISession.Session);
 				if (session.AutoID == -1)
 				{
-					UIApplication.ExecuteCommand(new SessionAddCommandUI(_data.Package, s));
+					// the new session is posted to this node, not to its placeholder node
+					(session as Session).UISession.XTNode = _data;
+					return session.Post();
 				}
 				else
 				{
@@ -988,7 +990,7 @@ namespace XTBackend2.Classes
 				// by the ID the command reports.
 				PackageCopyCommandUI pac = new PackageCopyCommandUI(_data.Parent, _data, true, Dispatcher.CurrentDispatcher);
 				UIApplication.ExecuteCommand(pac);
-				node.UINodeData = UINode.GetUINodeByID(pac.CopyID);
+				node = new Node(UINode.GetUINodeByID(pac.CopyID));
 			}
 			catch (Exception exc)
 			{
@@ -1054,7 +1056,8 @@ namespace XTBackend2.Classes
 				var c = cost as Cost;
 				if (c.UICost.Cost.AutoID == -1)
 				{
-					UIApplication.ExecuteCommand(new CostAddCommandUI(c.UICost));
+					c.UICost.UINode = _data;
+					return c.Post();
 				}
 				else
 				{

@@ -92,7 +92,7 @@ namespace XTBackend2.Classes
             catch (Exception e)
             {
                 // On an exception the node is not appended, so the list stays as it was.
-                return BackendTools.AssignExceptionToErrInfo(e, 42);
+                return Helper.BackendTools.AssignExceptionToErrInfo(e, 42);
             }
             // The node is appended even when the returned ErrInfo reports a nonzero ErrNo.
             _nodes.Add(node);

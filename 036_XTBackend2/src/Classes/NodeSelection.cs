@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Runtime.InteropServices;
 using XTViewModel;
-using XTViewModel.VMCollections;
 using System.Collections.Generic;
 using DalteRen.DataContracts;
 using XTBackend2.Interfaces;

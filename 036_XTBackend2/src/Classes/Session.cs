@@ -10,7 +10,6 @@ using XTBackend2.Helper;
 using XTBackend2.Interfaces;
 using AttachmentsViewModel.ViewModel;
 using AttachmentsViewModel;
-using XTViewModel.VMCollections;
 
 namespace XTBackend2.Classes
 {
@@ -68,7 +67,7 @@ namespace XTBackend2.Classes
                 // Attachment infos are fetched from the server once, on first access; attachments
                 // added elsewhere later are not seen by this instance.
                 if (_attachments == null)
-                    _attachments = new Attachments(this._data.Session.AutoID, Enums.DataType.Session, AttachmentsCurrentServer.Instance(0).Server.GetSessionAttachmentInfos(_data.Session.AutoID).Select(ai => UIAttachmentInfo.GetForData(ai)));
+                    _attachments = new Attachments(this._data.Session.AutoID, DalteRen.Enums.DataType.Session, AttachmentsCurrentServer.Instance(0).Server.GetSessionAttachmentInfos(_data.Session.AutoID).Select(ai => UIAttachmentInfo.GetForData(ai)));
                 return _attachments;
             }
         }
@@ -187,6 +186,8 @@ namespace XTBackend2.Classes
                 // through to the base Post.
                 if (_state == ObjectState.Create)
                 {
+                    // a new session is booked by the logged-in user (ISession sets no employee)
+                    _data.Session.EmployeeID = VMTools.Default.UserID;
                     UIApplication.ExecuteCommand(new SessionAddCommandUI(_data.XTNode.Package, _data));
                 }
                 if (_state == ObjectState.Edit)

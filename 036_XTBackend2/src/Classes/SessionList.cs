@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using DalteRen.DataContracts;
 using XTViewModel;
-using XTViewModel.VMCollections;
 using XTBackend2.Interfaces;
 
 namespace XTBackend2.Classes

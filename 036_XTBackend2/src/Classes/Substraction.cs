@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using DalteRen.DataContracts;
 using XTViewModel;
-using XTViewModel.VMCollections;
 using XTBackend2.Interfaces;
 
 namespace XTBackend2.Classes
@@ -12,5 +11,9 @@ namespace XTBackend2.Classes
     [ClassInterface(ClassInterfaceType.None)]
     public partial class Substraction : ISubstraction
     {
+        public DateTime Date { get; set; }
+        public double Hours { get; set; }
+        public string Description { get; set; }
+        public string Memo { get; set; }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using XTViewModel;
 using System.Collections;
-using XTViewModel.VMCollections;
 using System.Runtime.InteropServices;
 using DalteRen.DataContracts;
 using System.Runtime.InteropServices.CustomMarshalers;
@@ -27,5 +26,7 @@ namespace XTBackend2.Classes
         }
 
         #endregion
+
+        private IEnumerator Enumerator => new List<int> { 1, 2, 3 }.GetEnumerator();
     }
 }

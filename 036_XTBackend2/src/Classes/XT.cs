@@ -186,21 +186,21 @@ namespace XTBackend2.Classes
             // prefix changes no address setting.
             if (hostAddress.StartsWith("http"))
             {
-                System.Configuration.ConfigurationManager.AppSettings["HostHttpAddress"] = hostAddress;
+                WcfShared.WcfShared.Settings["HostHttpAddress"] = hostAddress;
             }
             if (hostAddress.StartsWith("net.tcp"))
             {
-                System.Configuration.ConfigurationManager.AppSettings["HostBaseAdress"] = hostAddress;
+                WcfShared.WcfShared.Settings["HostBaseAdress"] = hostAddress;
             }
             // These settings are written in memory before Server.Init so the connection is built
             // from them.
-            System.Configuration.ConfigurationManager.AppSettings["BackendConnector"] = "WCF";
-            System.Configuration.ConfigurationManager.AppSettings["EndpointAddressIdentity"] = "welridor.de";
+            WcfShared.WcfShared.Settings["BackendConnector"] = "WCF";
+            WcfShared.WcfShared.Settings["EndpointAddressIdentity"] = "welridor.de";
             // Any address containing "localhost" disables WCF security; for other addresses the
             // setting is left unchanged.
             if (hostAddress.IndexOf("localhost") != -1)
             {
-                System.Configuration.ConfigurationManager.AppSettings["DisableWcfSecurity"] = "true";
+                WcfShared.WcfShared.Settings["DisableWcfSecurity"] = "true";
             }
 
             try
@@ -296,7 +296,7 @@ namespace XTBackend2.Classes
         public ErrInfo InitExt(string hostAddress, string endpointIdentity)
         {
             // This value is overwritten by the fixed identity inside Init.
-            System.Configuration.ConfigurationManager.AppSettings["EndpointAddressIdentity"] = endpointIdentity;
+            WcfShared.WcfShared.Settings["EndpointAddressIdentity"] = endpointIdentity;
             return Init(hostAddress);
         }
 

@@ -36,9 +36,9 @@ namespace XTBackend2.Helper
 			// found here.
 			AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler( CurrentDomain_AssemblyResolve );
 
-			foreach (var item in _modules) {
-				item.Init();
-				}
+			// The modules are found and initialised as the desktop finds them (Modules/**/*.xtmodule.dll below basePath).
+			ClientModuleManager.Instance.Init( basePath );
+			_modules = ClientModuleManager.Instance.GetModules().ToList();
 			}
 
 		private Assembly CurrentDomain_AssemblyResolve( object sender, ResolveEventArgs args ) {

@@ -87,7 +87,7 @@ namespace CurrentBackend
                             // A missing BackendConnector setting makes Equals throw
                             // NullReferenceException. A name matching none of the three leaves the
                             // property returning null.
-                            string backendConnectorName = ConfigurationManager.AppSettings["BackendConnector"];
+                            string backendConnectorName = WcfShared.WcfShared.Setting("BackendConnector");
                             if (backendConnectorName.Equals("Core"))
                             {
                                 _server = new CoreClient();
@@ -152,7 +152,7 @@ namespace CurrentBackend
         /// </summary>
         public object GetSessionData()
         {
-            string backendConnectorName = ConfigurationManager.AppSettings["BackendConnector"];
+            string backendConnectorName = WcfShared.WcfShared.Setting("BackendConnector");
             if (backendConnectorName.Equals("Core"))
             {
                 return (Server as CoreClient).GetApplication();

@@ -65,10 +65,13 @@ namespace XtUi.Common
                 catch (Exception ex)
                 {
                     System.Diagnostics.Trace.TraceError("Exception initalizing assembly " + file.FullName + ": " + ex.ToString());
-                    MessageBox.Show(string.Format(Strings.Error_ModuleInitializationException, file.FullName) + ex.ToString(), Strings.Error);
+                    ShowError(string.Format(Strings.Error_ModuleInitializationException, file.FullName) + ex.ToString(), Strings.Error);
                 }
             }
         }
+
+        // A method of its own, so that Init runs where WPF is missing (the COM backend under Mono) until a module fails
+        private static void ShowError(string text, string caption) => MessageBox.Show(text, caption);
 
         /// <summary>
         /// Looks under Modules first, then anywhere under the base path, and takes the first file
