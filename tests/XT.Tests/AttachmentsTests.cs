@@ -82,7 +82,7 @@ namespace XT.Tests
         {
             var tree = _client.GetPackageMethods();
             int node = PackageTreeTests.Add(tree, -1, "Sessions");
-            var day = DateTime.Today;
+            var day = DateTime.Today.AddDays(-1);
             int session = tree.AddSession(tree.GetPackageLists(node).Node, new DalteRen.DataContracts.SessionData { Date = day, StartTime = day.AddHours(7), EndTime = day.AddHours(8), Hours = 1, Description = "meeting", EmployeeID = _userID });
             int minutes = _att.AddAttachment(NewInfo(DataType.Session, session, "minutes.txt"), new byte[] { 4, 5 });
             Assert.Equal(minutes, _att.GetSessionAttachmentInfos(session).Single().AutoID);

@@ -68,7 +68,7 @@ namespace XT.Tests
             int design = PackageTreeTests.Add(_tree, project, "Design");
             int drafts = PackageTreeTests.Add(_tree, design, "Drafts");
             int other = PackageTreeTests.Add(_tree, project, "Other");
-            var day = DateTime.Today;
+            var day = DateTime.Today.AddDays(-1);
             foreach (var leaf in new[] { drafts, other }.Select((id, i) => new { id, start = day.AddHours(8 + 2 * i) }))
             {
                 _tree.AddSession(_tree.GetPackageLists(leaf.id).Node, new SessionData { Date = day, StartTime = leaf.start, EndTime = leaf.start.AddHours(2), Hours = 2, Description = "work", EmployeeID = 1 });

@@ -88,7 +88,7 @@ namespace XT.Tests
         {
             int project = Add(_tree, -1, "Booked");
             int leaf = Add(_tree, project, "Work");
-            var day = DateTime.Today;
+            var day = DateTime.Today.AddDays(-1);
             _tree.AddSession(_tree.GetPackageLists(leaf).Node, new SessionData
             {
                 Date = day, StartTime = day.AddHours(8), EndTime = day.AddHours(9), Hours = 1, Description = "booked", EmployeeID = 1

@@ -145,7 +145,7 @@ namespace XT.Tests
         {
             var tree = _client.GetPackageMethods();
             int leaf = PackageTreeTests.Add(tree, PackageTreeTests.Add(tree, -1, "Calendar"), "Booked");
-            var day = DateTime.Today;
+            var day = DateTime.Today.AddDays(-1);
             tree.AddSession(tree.GetPackageLists(leaf).Node, new SessionData { Date = day, StartTime = day.AddHours(8), EndTime = day.AddHours(11), Hours = 3, Description = "work", EmployeeID = 1 });
 
             var hours = Xml(_wc.ExportHours(Filter(1, day.AddDays(-2), day)));
