@@ -100,12 +100,40 @@ namespace XTDesktop.Controls
 
         private void grdCosts_Deleting( object sender, GridViewDeletingEventArgs e )
         {
+            // As in SessionList: SelectedItems is passed as the parameter, and answering No in
+            // DeleteCostExecuted cancels the grid's own delete so the row stays.
+            if( !DeleteCostCommand.CanExecute( grdCosts.SelectedItems, grdCosts ) )
+            {
+                e.Cancel = true;
+                return;
+            }
 
+            _deleteCancelled = false;
+
+            DeleteCostCommand.Execute( grdCosts.SelectedItems, grdCosts );
+            e.Cancel = _deleteCancelled;
+            e.Handled = true;
         }
 
         private void grdCosts_RowActivated( object sender, RowEventArgs e )
         {
+            // When editing is not allowed, the row opens read-only.
+            if( EditCostCommand.CanExecute( null, grdCosts ) ) EditCostCommand.Execute( null, grdCosts );
+            else ShowCostCommand.Execute( null, grdCosts );
+        }
 
+        private void ctxCosts_Opened( object sender, RoutedEventArgs e )
+        {
+            var ctxMenu = (RadContextMenu)sender;
+            var rowSelected = ctxMenu.GetClickedElement<GridViewRow>();
+
+            if( rowSelected != null )
+            {
+                rowSelected.IsSelected = rowSelected.IsCurrent = true;
+                var cellSelected = ctxMenu.GetClickedElement<GridViewCell>();
+
+                if( cellSelected != null ) cellSelected.IsCurrent = true;
+            }
         }
 
         #region Command CreateCost
@@ -221,6 +249,7 @@ namespace XTDesktop.Controls
                     CommonStrings.Strings.Header_ObjectDelete, MessageBoxButton.YesNo ) == MessageBoxResult.No )
                 {
                     e.Handled = true;
+                    _deleteCancelled = true;
                     return;
                 }
                 try
@@ -374,6 +403,7 @@ namespace XTDesktop.Controls
 
 
         UINode _actNode;
+        private bool _deleteCancelled;
 
         #endregion
     }
