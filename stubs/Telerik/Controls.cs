@@ -12,6 +12,7 @@ using System.Windows.Data;
 using Telerik.Windows.Controls.GridView;
 
 [assembly: System.Windows.Markup.XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls")]
+[assembly: System.Windows.Markup.XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.DragDrop")]
 
 namespace Telerik.Windows
 {

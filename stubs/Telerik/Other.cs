@@ -12,6 +12,10 @@ namespace Telerik.Windows.DragDrop
 
     public static class DragDropManager
     {
+        public static readonly DependencyProperty AllowDragProperty =
+            DependencyProperty.RegisterAttached("AllowDrag", typeof(bool), typeof(DragDropManager));
+        public static bool GetAllowDrag(DependencyObject element) => (bool)element.GetValue(AllowDragProperty);
+        public static void SetAllowDrag(DependencyObject element, bool value) => element.SetValue(AllowDragProperty, value);
         public static void AddDragInitializeHandler(DependencyObject element, EventHandler<DragInitializeEventArgs> handler) { }
         public static void RemoveDragInitializeHandler(DependencyObject element, EventHandler<DragInitializeEventArgs> handler) { }
         public static void AddGiveFeedbackHandler(DependencyObject element, EventHandler<GiveFeedbackEventArgs> handler) { }

@@ -34,8 +34,8 @@ namespace XTDesktop.Windows
         {
             string login = cboLogin.Text;
             string password = edtPassword.Password;
-            // A login without password sets one now, as its first login.
-            if (!Server.HasPassword(login))
+            // A known login without password sets one now, as its first login; an unknown one fails below.
+            if (!Server.HasPassword(login) && Server.GetLoginList().Contains(login, StringComparer.OrdinalIgnoreCase))
             {
                 new CreatePassword { Owner = this }.ShowDialog(ref password);
                 if (password == null) return;

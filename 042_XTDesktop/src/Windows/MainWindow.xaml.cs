@@ -41,6 +41,7 @@ namespace XTDesktop.Windows
         {
             InitializeComponent();
             treeNodes.ItemsSource = RootNode.GetInstance().Childs;
+            LoadFavourites();
             ctlSessions.SessionChanged += session =>
             {
                 foreach (var cmd in ClientModuleManager.Instance.GetCommands(CommandType.Session))
@@ -223,6 +224,9 @@ namespace XTDesktop.Windows
             edit.DefineColumns();
             start(edit);
             window.ShowDialog();
+            // The modules hand out one tab control per mode; the closed edit releases it for the next one.
+            foreach (RadTabItem item in edit.tabctlModules.Items)
+                item.Content = null;
         }
 
         private void mnuNewNode_Click(object sender, RoutedEventArgs e)
@@ -251,6 +255,91 @@ namespace XTDesktop.Windows
             if (window.ShowDialog(_actNode) != true) return;
             UIApplication.ExecuteCommand(new PackageSetProgressCommandUI(_actNode, window.edtProgress.Value));
             NodeSelected(_actNode);
+        }
+
+        /// <summary>
+        /// Runs a command on the selected node through UIApplication, so that it can be undone.
+        /// </summary>
+        private void ExecuteNodeCommand(UICommand command)
+        {
+            if (_actNode == null) return;
+            try
+            {
+                UIApplication.ExecuteCommand(command);
+            }
+            catch (Exception ex)
+            {
+                App.HandleException(ex);
+            }
+            NodeSelected(_actNode);
+        }
+
+        private void mnuBequeathDates_Click(object sender, RoutedEventArgs e)
+        {
+            ExecuteNodeCommand(new BequeathDatesCommand(_actNode));
+        }
+
+        private void mnuBequeathCustomer_Click(object sender, RoutedEventArgs e)
+        {
+            ExecuteNodeCommand(new BequeathCustomerCommand(_actNode));
+        }
+
+        private void mnuBequeathWages_Click(object sender, RoutedEventArgs e)
+        {
+            ExecuteNodeCommand(new BequeathWagesCommand(_actNode));
+        }
+
+        private void mnuBequeathEmployees_Click(object sender, RoutedEventArgs e)
+        {
+            ExecuteNodeCommand(new BequeathEmployeesCommand(_actNode));
+        }
+
+        private void mnuInheritDates_Click(object sender, RoutedEventArgs e)
+        {
+            ExecuteNodeCommand(new PackageInheritDatesCommandUI(_actNode));
+        }
+
+        private void mnuAdjustDates_Click(object sender, RoutedEventArgs e)
+        {
+            ExecuteNodeCommand(new PackageAdjustDatesCommandUI(_actNode));
+        }
+
+        private void mnuCalculateDebitValues_Click(object sender, RoutedEventArgs e)
+        {
+            ExecuteNodeCommand(new PackageCalculateDebitValuesCommandUI(_actNode, false));
+        }
+
+        private void mnuSetDebitToZero_Click(object sender, RoutedEventArgs e)
+        {
+            ExecuteNodeCommand(new PackageCalculateDebitValuesCommandUI(_actNode, true));
+        }
+
+        #endregion
+
+        #region favourites
+
+        /// <summary>
+        /// The favourites tree shows the paths to the user's favourites, expanded down to them.
+        /// </summary>
+        private void LoadFavourites()
+        {
+            var favourites = UIFavNode.GetFavProjects();
+            UIFavNode.AutoExpand(favourites);
+            treeFavourites.ItemsSource = favourites;
+        }
+
+        private void mnuAddFavourite_Click(object sender, RoutedEventArgs e)
+        {
+            if (_actNode == null) return;
+            CurrentServer.Instance().PackageMethods.AddFavourite(_actNode.Package);
+            LoadFavourites();
+        }
+
+        private void mnuRemoveFavourite_Click(object sender, RoutedEventArgs e)
+        {
+            if (_actNode == null) return;
+            CurrentServer.Instance().PackageMethods.RemoveFavourite(new FavouriteNodeData { Node = _actNode.Package });
+            LoadFavourites();
         }
 
         #endregion
