@@ -58,10 +58,10 @@ namespace NodeExportCore
                     // Session Filters
                     var sessFilter = exportSettingsElement.Element("SessionFilter");
                     settings.UsePeriod = getBoolXML(sessFilter, "UsePeriod");
-                    // Dates are stored as yyyyMMdd, e.g. "20240131"; a missing or unparsable value
-                    // throws and the whole entry is skipped.
-                    settings.SessionsFrom = DateTime.ParseExact(sessFilter.Element("PeriodStart").Value, "yyyyMMdd", null);
-                    settings.SessionsUntil = DateTime.ParseExact(sessFilter.Element("PeriodEnd").Value, "yyyyMMdd", null);
+                    // Dates are stored as yyyyMMdd, e.g. "20240131"; a missing value leaves the date
+                    // unset, an unparsable one throws and the whole entry is skipped.
+                    settings.SessionsFrom = sessFilter.Element("PeriodStart") == null ? (DateTime?)null : DateTime.ParseExact(sessFilter.Element("PeriodStart").Value, "yyyyMMdd", null);
+                    settings.SessionsUntil = sessFilter.Element("PeriodEnd") == null ? (DateTime?)null : DateTime.ParseExact(sessFilter.Element("PeriodEnd").Value, "yyyyMMdd", null);
                     settings.OnlyForCustomer = getBoolXML(sessFilter, "UseOnlyClient");
                     settings.CustomerID = sessFilter.Element("OnlyClientID").Value.IntSaveParse();
                     settings.UseEmployeeFilterList = getBoolXML(sessFilter, "UseEmployeeFilter");

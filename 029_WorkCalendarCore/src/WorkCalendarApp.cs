@@ -102,13 +102,21 @@ namespace WorkCalendarCore
         /// </summary>
         protected decimal GetDebitHoursForDay(Int32 employeeID, DateTime day)
         {
-            decimal result = default(decimal);
             // This looks up the entry stored under employee ID 0 for the day, which overrides
             // every employee with zero hours.
             HoursDayData curDayHours = HoursStore.GetDay(0, day);
             if (curDayHours != null && curDayHours.DebitHours == 0)
                 return decimal.Zero;
 
+            return GetWorkdayDebitHours(employeeID, day);
+        }
+
+        /// <summary>
+        /// Debit hours of a day that is no holiday: the workplan, weekend, employee default.
+        /// </summary>
+        internal decimal GetWorkdayDebitHours(Int32 employeeID, DateTime day)
+        {
+            decimal result = default(decimal);
             decimal? workWorkplanHours = WorkplanStore.GetDebitHoursForDay(employeeID, day);
             if (workWorkplanHours.HasValue)
                 return workWorkplanHours.Value;

@@ -129,9 +129,9 @@ namespace XTCoreConnector
 		public UserSettingsData GetUserSettings()
 		{
 			Trace.TraceInformation( ": Requesting user settings" );
-			// Each step is null-conditional, so with no logged-in user or no employee settings
-			// this returns null rather than throwing.
-			var result = _app?.LoginUser?.GetEmployeeSettings( _app )?.SharedSettings;
+			// With no logged-in user this returns null rather than throwing; otherwise the settings
+			// of this session, which SaveUserSettings changes.
+			var result = _app?.LoginUser == null ? null : _app.Settings.UserSettings.SharedSettings;
 			Trace.TraceInformation( " Returning user settings " );
 
 			return result;

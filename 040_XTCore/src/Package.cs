@@ -633,9 +633,9 @@ namespace XTCore
             CostCreditLock = (data.COSTCREDITLOCK != "N");
             _dataTimeStamp = data.DATATIMESTAMP ?? default;
             IsBilled = (data.BILLED != "N");
-            // The structure stamp is taken from the row only on the first assignment. Later
+            // The structure stamp is taken from the row only on the first assignment. Later data
             // refreshes keep the stamp last set or loaded, so a structure change by others stays
-            // detectable through CheckStrucTimeStamp.
+            // detectable through CheckStrucTimeStamp until RefreshAll reads the stamp again.
             if (_strucTimeStamp == default)
                 _strucTimeStamp = data.STRUCTIMESTAMP ?? default;
             ResponsibleID = data.RESPONSIBLE;
@@ -1053,10 +1053,12 @@ namespace XTCore
         /// <param name="ent"></param>
         public virtual void RefreshAll(Entities ent = null)
         {
-            // Sessions and children are reset first, then the data itself is read again.
+            // Sessions and children are reset first, then the data itself and the structure
+            // stamp are read again.
             RefreshSessions();
             RefreshChilds(ent);
             RefreshData(ent, false);
+            ReloadStrucTimeStamp();
         }
 
         /// <summary>

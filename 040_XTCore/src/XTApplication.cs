@@ -787,7 +787,7 @@ namespace XTCore
 
         public ICollection<PackageData> GetFavourites()
         {
-            ICollection<ICollection<int>> dbcol = this.LoginUser.GetEmployeeSettings(this).FavouriteIDs;
+            ICollection<ICollection<int>> dbcol = this.Settings.UserSettings.FavouriteIDs;
             List<PackageData> favsCollection = new List<PackageData>();
 
             foreach (ICollection<int> path in dbcol)

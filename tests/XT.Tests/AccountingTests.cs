@@ -16,12 +16,14 @@ namespace XT.Tests
     /// </summary>
     public class AccountingTests : IClassFixture<CoreFixture>
     {
+        private readonly CoreFixture _core;
         private readonly CoreClient _client;
         private readonly IPackageMethods _tree;
         private readonly AccountingCoreClient _acc = new AccountingCoreClient();
 
         public AccountingTests(CoreFixture core)
         {
+            _core = core;
             _client = core.Login();
             _tree = _client.GetPackageMethods();
             _acc.SetApplication(_client.GetApplication());
@@ -95,6 +97,19 @@ namespace XT.Tests
             Assert.Equal(new[] { leaf }, read.NodeIds);
             Assert.True(read.Step2 && read.Reverse && read.ActionSetToFullProgress && !read.Step1);
             Assert.Equal(filter.EntriesEndDate, read.EntriesEndDate);
+        }
+
+        [Fact]
+        public void FilterOfAUserWithoutStoredSettingsIsSaved()
+        {
+            StaffTests.AddEmployee(_client.GetEmployeeMethods(), "newcomer");
+            var acc = new AccountingCoreClient();
+            acc.SetApplication(_core.Login("newcomer").GetApplication());
+            var filter = acc.GetFilter();
+            filter.NodeIds = new int[0];
+            filter.Step2 = true;
+            acc.SaveFilter(filter);
+            Assert.True(acc.GetFilter().Step2);
         }
 
         [Fact]

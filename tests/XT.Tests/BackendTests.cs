@@ -57,6 +57,34 @@ namespace XT.Tests
         }
 
         [Fact]
+        public void SettingsAndFavouritesAreReadFromTheObjectSavedAfterStaffChanged()
+        {
+            var client = _core.Login();
+            var user = client.GetUserSettings();
+            var tree = client.GetPackageMethods();
+            int project = PackageTreeTests.Add(tree, -1, "Settings");
+            // the employee cache now holds a new copy of the login user
+            StaffTests.AddEmployee(client.GetEmployeeMethods(), "sam");
+            Assert.False(client.GetUserSettings().JustUserAP);
+            Assert.Empty(tree.GetFavourites());
+
+            user.JustUserAP = true;
+            client.SaveUserSettings(user);
+            tree.AddFavourite(tree.GetPackageLists(project).Node);
+            Assert.True(client.GetUserSettings().JustUserAP);
+            Assert.Contains(tree.GetFavourites(), f => f.AutoID == project);
+        }
+
+        [Fact]
+        public void LogoutDropsTheRights()
+        {
+            var client = _core.Login();
+            client.Logout();
+            Assert.ThrowsAny<Exception>(() => client.GetGlobalAccess());
+            Assert.Throws<System.Security.SecurityException>(() => client.GetCustomerMethods().AddCustomer(new CustomerData { Title = "Late" }, new WageData[0]));
+        }
+
+        [Fact]
         public void LicenceDataAndServerVersionReachTheClients()
         {
             XTLicence.Instance.LicenceTaker = "Test Licensee";

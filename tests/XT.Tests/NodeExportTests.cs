@@ -62,6 +62,15 @@ namespace XT.Tests
         }
 
         [Fact]
+        public void ProfileWithoutPeriodIsListedOnceSaved()
+        {
+            var profile = Profile("Open", -1);
+            profile.SessionsFrom = profile.SessionsUntil = null;
+            _export.AddExportFilter(profile);
+            Assert.Null(_export.GetExportFilters().Single(f => f.SettingsName == "Open").SessionsFrom);
+        }
+
+        [Fact]
         public void SubtreeIsExportedWithItsParentsSessionsAndStylesheet()
         {
             int project = PackageTreeTests.Add(_tree, -1, "Export");

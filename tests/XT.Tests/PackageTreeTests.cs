@@ -13,11 +13,13 @@ namespace XT.Tests
     /// </summary>
     public class PackageTreeTests : IClassFixture<CoreFixture>
     {
+        private readonly CoreFixture _core;
         private readonly CoreClient _client;
         private readonly IPackageMethods _tree;
 
         public PackageTreeTests(CoreFixture core)
         {
+            _core = core;
             _client = core.Login();
             _tree = _client.GetPackageMethods();
         }
@@ -47,6 +49,17 @@ namespace XT.Tests
             Assert.True(lists.AccessPackage.HasReadAccess);
             Assert.Equal(DalteRen.Enums.TimeStampResult.Valid, _tree.CheckStrucTimeStamp(child));
             Assert.Contains(_tree.GetAccessColums().Columns, c => c.ColumnID == (int)DalteRen.Enums.ColumnsPackage.DEBITHOURS);
+        }
+
+        [Fact]
+        public void StructureStampIsValidAgainAfterAReload()
+        {
+            int project = Add(_tree, -1, "Stamped");
+            var node = _tree.GetProjects(true).Single(p => p.AutoID == project);
+            Add(_core.Login().GetPackageMethods(), project, "Added elsewhere");
+            Assert.NotEqual(DalteRen.Enums.TimeStampResult.Valid, _tree.CheckStrucTimeStamp(project));
+            _tree.GetNodes(node, true);
+            Assert.Equal(DalteRen.Enums.TimeStampResult.Valid, _tree.CheckStrucTimeStamp(project));
         }
 
         [Fact]

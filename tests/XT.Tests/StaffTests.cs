@@ -59,6 +59,31 @@ namespace XT.Tests
         }
 
         [Fact]
+        public void UndoneDeleteIsReadBackWithItsGroup()
+        {
+            int id = AddEmployee(_staff, "ida");
+            int group = _staff.CreateGroup(new GroupData { Name = "Undo", Description = "", Memo = "" });
+            _staff.SetGroupEmployees(group, new[] { id });
+            _staff.DeleteEmployee(id);
+            _client.UndoLastCommand(SharedConst.ACTION_EMPLOYEEDEL);
+            int restored = _staff.GetEmployeeList().Single(e => e.Login == "ida").AutoID;
+            Assert.Equal("IDA", _staff.GetEmployee(restored).SurName);
+            Assert.Equal(restored, _staff.GetGroupEmployees(group).Single().AutoID);
+        }
+
+        [Fact]
+        public void NewEmployeeIsAddedWithItsGroups()
+        {
+            int group = _staff.CreateGroup(new GroupData { Name = "Joined", Description = "", Memo = "" });
+            var jon = new EmployeeData { Login = "jon", SurName = "JON", FirstName = "F" };
+            jon.GroupIDs = jon.GroupIDs.Concat(new[] { group });
+            int id = _staff.AddEmployee2(jon, new List<WageData>());
+            Assert.Equal(id, _staff.GetGroupEmployees(group).Single().AutoID);
+            _client.UndoLastCommand(SharedConst.ACTION_EMPLOYEEADD);
+            Assert.Empty(_staff.GetGroupEmployees(group));
+        }
+
+        [Fact]
         public void EmployeeOnANodeIsNotDeletedUntilRemovedFromNodes()
         {
             int id = AddEmployee(_staff, "carl");

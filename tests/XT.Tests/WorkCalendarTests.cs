@@ -95,6 +95,18 @@ namespace XT.Tests
         }
 
         [Fact]
+        public void RemovedHolidayGivesBackTheHoursPerDayWithoutWorkplan()
+        {
+            XTLicence.Instance.LicenceTaker = "Test";
+            int emp = AddEmployee("pia");
+            DateTime whitMonday = new DateTime(2021, 5, 24);
+            Assert.Equal(8, Day(emp, whitMonday).DebitHours);
+            _wc.SetHoliday(whitMonday, 1, "Whit Monday");
+            _wc.RemoveHoliday(whitMonday, "no holiday");
+            Assert.Equal(8, Day(emp, whitMonday).DebitHours);
+        }
+
+        [Fact]
         public void VacationAndIllnessAreSetAndRemoved()
         {
             int emp = AddEmployee("victor");

@@ -39,13 +39,12 @@ namespace WorkCalendarCore.Commands
                 throw new ValidationException(CommonStrings.Strings.Error_InvalidMemo + ": " + InterfaceTools.GetInvalidMemoChars(_remark));
 
             reposHours hourRepos = _app.GetHoursStore();
-            reposWorkplan wpRepos = _app.GetWorkplanStore();
             var hours = hourRepos.GetDailyHours(_holiday);
 
             foreach (HoursDayData dayData in hours)
             {
                 _changedHours.Add(dayData.Clone());
-                dayData.DebitHours = wpRepos.GetDebitHoursForDay(dayData.EmployeeID, _holiday) ?? decimal.Zero;
+                dayData.DebitHours = _app.GetWorkdayDebitHours(dayData.EmployeeID, _holiday);
                 dayData.Remark = _remark;
                 hourRepos.SaveHours(dayData,true);
             }

@@ -346,6 +346,9 @@ public class AccessControl
             _packageColumns = null;
             _staffColumns = null;
             _sessionColumns = null;
+            _customerColumns = null;
+            _costColumns = null;
+            GlobalRights = null;
         }
 
         public AccessGlobalData GetDataContract()

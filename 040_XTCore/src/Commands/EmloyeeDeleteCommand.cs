@@ -175,6 +175,8 @@ namespace XTCore.Commands
 
                 details = $"Restoried deleted Employee: {DalteRen.InterfaceTools.LogThis(_deletedEmployee)}\r\n";
                 _app.GetLog().AddLog(DalteRen.SharedConst.ACTION_EMPLOYEEDEL, details, Constants.DATATYPE_EMPLOYEE, _deletedEmployee.AutoID, string.Empty, string.Empty);
+                Employee.RefreshCache();
+                Group.RefreshCache();
             }
 
         }

@@ -14,8 +14,8 @@ using XTCore.Employees;
 namespace XTCore.Commands
 {
    /// <summary>
-   /// Undoable creation of a staff member with their wage rates; Undo deletes the wages and then
-   /// the employee.
+   /// Undoable creation of a staff member with their wage rates and groups; Undo deletes the
+   /// wages, the group memberships and then the employee.
    /// </summary>
    public class EmployeeAddCommand : ICommand
    {
@@ -84,6 +84,13 @@ namespace XTCore.Commands
                   // passed for the other two arguments.
                   pw.InsertIntoDB(ent,-1, NewID, (int)TableID.EMPLOYEE, -1);
                }
+
+               // The new employee joins its groups, as EmployeeEditCommand adds them.
+               foreach (int groupID in _employee.GroupIDs)
+               {
+                  var group = Employees.Group.GetGroup(groupID);
+                  group.SetEmployees(ent, group.Employees.Select(em => em.AutoID).Concat(new[] { NewID }).ToList(), _app, SharedConst.ACTION_GROUPSETEMPLOYEES);
+               }
                ent.SaveChanges();
 
                // Employee and wages are committed together, so a failed wage insert leaves no
@@ -101,9 +108,10 @@ namespace XTCore.Commands
          string newData = InterfaceTools.LogThis(_enteredEmployee.GetEmployeeLists(), typeof(EmployeeLists));
          string descr = string.Format("Created new Employee: {0}\r\n", InterfaceTools.LogThis(_enteredEmployee));
          _app.GetLog().AddLog(SharedConst.ACTION_EMPLOYEEADD, descr, Constants.DATATYPE_EMPLOYEE, _enteredEmployee.AutoID, oldData, newData);
-         // The cache is refreshed only after commit so it never lists an employee that was rolled
-         // back.
+         // The caches are refreshed only after commit so they never list an employee that was
+         // rolled back.
          Employees.Employee.RefreshCache();
+         Employees.Group.RefreshCache();
       }
 
       public void Undo()
@@ -133,6 +141,9 @@ namespace XTCore.Commands
                   {
                      ent.SAETZE.Remove(sa);
                   }
+                  // The group memberships stored by Execute go as well.
+                  ent.Entry(emp).Collection(d => d.GROUPS).Load();
+                  emp.GROUPS.Clear();
                   _enteredEmployee.DeleteInDB(ent);
                   transaction.Commit();
                }

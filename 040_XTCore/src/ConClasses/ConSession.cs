@@ -192,7 +192,7 @@ namespace XTCore.ConClasses
             // to someone else and the user is not local admin on the node.
             bool result = true;
             //Employee options
-            if( app.LoginUser.GetEmployeeSettings( app ).SharedSettings.OnlyShowOwnSessions && _session.EmployeeID != app.LoginUser.AutoID )
+            if( app.Settings.UserSettings.SharedSettings.OnlyShowOwnSessions && _session.EmployeeID != app.LoginUser.AutoID )
             {
                 if( !_session.Node.AccDescriptor.HasLocalAdminAccess() )
                 {

@@ -576,8 +576,8 @@ namespace XTCore.Employees
         }
 
         /// <summary>
-        /// Returns null when there are no stored settings or they cannot be parsed, and logs the
-        /// reason.
+        /// Returns the empty template when there are no stored settings, null when they cannot be
+        /// parsed, and logs the reason.
         /// </summary>
         public XDocument GetEmployeeXMLSettings()
         {
@@ -585,7 +585,7 @@ namespace XTCore.Employees
             if(_entity.XMLSETTINGS == null)
             {
                 Trace.TraceInformation("No XML settings found for employee " + _entity.NAME);
-                return doc;
+                return GetEmptySettingsXML();
             }
 
             try
@@ -617,7 +617,7 @@ namespace XTCore.Employees
 
             XDocument doc = GetEmployeeXMLSettings();
 
-            if (doc == null)
+            if (doc == null || _entity.XMLSETTINGS == null)
             {
                 return;
             }

@@ -139,7 +139,7 @@ namespace DalteRen.DataContracts
     /// array of group ids
     /// </summary>
     [DataMember]
-    public IEnumerable<int> GroupIDs { get; set; }
+    public IEnumerable<int> GroupIDs { get; set; } = new List<int>();
 
     /// <summary>
     /// Constructor (private and business contact are initialized)
