@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ServiceModel;
 using DalteRen;
 using DalteRen.DataContracts;
@@ -111,7 +112,11 @@ namespace WCFConnector2
 
         public PackageLists GetPackageLists(int packageID)
         {
-            return _channel.GetPackageLists(_handle, packageID);
+            var x = _channel.GetPackageLists(_handle, packageID);
+            x.Employees = x.Employees.ToList();
+            x.Groups = x.Groups.ToList();
+
+            return x;
         }
 
         public ICollection<PackageData> GetProjects(bool ForceReload = false)

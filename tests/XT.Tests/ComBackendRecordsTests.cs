@@ -59,6 +59,23 @@ namespace XT.Tests
         }
 
         [Fact]
+        public void SessionJustAddedIsEditedInPlace()
+        {
+            int node = _com.Add(-1, "Fresh session");
+            var session = new Session();
+            session.Date = _day;
+            session.StartTime = _day.AddHours(12);
+            session.EndTime = _day.AddHours(13);
+            session.Hours = 1;
+            session.Description = "new";
+            Ok(_xt.GetNodeForID(node).AddSession(session));
+            Ok(session.Edit());
+            session.Description = "edited";
+            Ok(session.Post());
+            Assert.Equal("edited", Tree.GetPackageLists(node).Sessions.Single().Description);
+        }
+
+        [Fact]
         public void CostsAreAddedWithCategoryAndResponsibleEditedMovedAndDeleted()
         {
             CurrentServer.Instance().Server.AddCostCategory(new CostCategoryData { Name = "Travel", Description = "", Memo = "", Offset = 0.19m });
@@ -118,6 +135,21 @@ namespace XT.Tests
             Ok(attachments[0].Delete());
             attachments.Refresh();
             Assert.Equal(0, attachments.Count);
+        }
+
+        [Fact]
+        public void AttachmentIsAddedWithTheTypeAskedFor()
+        {
+            var type = new AttachmentType();
+            type.Name = "Letter";
+            type.Description = "";
+            type.Memo = "";
+            type.Suffixes = "ltr";
+            Ok(_xt.AttachmentTypes.AddCategory(type));
+            Attachments attachments = _xt.GetNodeForID(_com.Add(-1, "Letters")).Attachments;
+            Ok(attachments.AddAttachment(Path.GetTempFileName(), "reply.txt", new XTRoot().AttachmentTypes["Letter"], "", "", ""));
+            attachments.Refresh();
+            Assert.Equal("Letter", attachments[0].Type.Name);
         }
 
         [Fact]

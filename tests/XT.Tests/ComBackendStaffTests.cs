@@ -122,6 +122,43 @@ namespace XT.Tests
         }
 
         [Fact]
+        public void ObjectsJustAddedAreEditedAndPostedOnce()
+        {
+            var employee = new Employee { LoginName = "fresh", SurName = "Fresh", PreName = "F", HoursPerDay = 8 };
+            var group = new Group { Name = "Fresh", Description = "", Remark = "" };
+            var customer = new Customer { Name = "Fresh" };
+            var category = new CostCategory { Name = "Fresh", Description = "", Memo = "" };
+            var type = new AttachmentType { Name = "Fresh", Description = "", Memo = "", Suffixes = "fr" };
+            Ok(_xt.Employees.AddEmployee(employee));
+            Ok(_xt.Groups.AddGroup(group));
+            Ok(_xt.Customers.AddCustomer(customer));
+            Ok(_xt.CostCategories.AddCategory(category));
+            Ok(_xt.AttachmentTypes.AddCategory(type));
+            foreach (BaseObject added in new BaseObject[] { group, customer, type })
+            {
+                Ok(added.Edit());
+                Ok(added.Post());
+            }
+            Ok(employee.Delete());
+            // the add brings no AutoID back (AddCostCategory returns nothing), so only no second row is checked
+            category.Edit();
+            category.Post();
+            Assert.Single(Staff.GetGroups(), g => g.Name == "Fresh");
+            Assert.Single(CurrentServer.Instance().CustomerMethods.GetCustomers(), c => c.Title == "Fresh");
+            Assert.Single(CurrentServer.Instance().PackageMethods.GetCostCategories(), c => c.Name == "Fresh");
+            Assert.Single(new XTRoot().AttachmentTypes.Cast<AttachmentType>(), t => t.Name == "Fresh");
+        }
+
+        [Fact]
+        public void HalfVacationDayBooksHalfTheHours()
+        {
+            int employee = AddEmployee("halfday").AutoID;
+            var tuesday = new DateTime(2021, 3, 2);
+            Ok(_xt.Hours.SetVacation(employee, tuesday, tuesday, true));
+            Assert.Equal(4, _xt.Hours.GetDay(tuesday, employee).VacationHours);
+        }
+
+        [Fact]
         public void WorkCalendarDaysAreEditedAndVacationAndIllnessSet()
         {
             int employee = AddEmployee("calendar").AutoID;

@@ -67,6 +67,19 @@ namespace XT.Tests
         {
             EditPackageThrough(WcfFixture.Login(new WCFConnector2.XTServiceClient()));
         }
+
+        [Fact]
+        public void PersonInChargeIsAddedThroughTheStandardWcfConnector()
+        {
+            IXT client = WcfFixture.Login(new WCFConnector2.XTServiceClient());
+            IPackageMethods tree = client.GetPackageMethods();
+            int project = PackageTreeTests.Add(tree, -1, "In charge");
+            int employee = client.GetEmployeeMethods().AddEmployee2(new EmployeeData { Login = "charge", SurName = "C", FirstName = "F", ContactBusiness = new ContactInfo(), ContactPrivate = new ContactInfo(), HoursPerDay = 8 }, new List<WageData>());
+            var lists = tree.GetPackageLists(project);
+            lists.Employees.Add(client.GetEmployeeMethods().GetEmployee(employee));
+            tree.EditPackage(lists.Node, lists);
+            Assert.Contains(tree.GetPackageLists(project).Employees, e => e.AutoID == employee);
+        }
     }
 
     /// <summary>

@@ -46,7 +46,9 @@ namespace XTBackend2.Classes
             {
                 if (costCategory.GetID() == -1)
                 {
-                    UIApplication.ExecuteCommand(new AttachmentTypeCreateCommandUI(costCategory.UIAttachmentType));
+                    ErrInfo posted = costCategory.Post();
+                    if (posted.ErrNo != 0)
+                        return posted;
                 }
             }
             catch (Exception ex)

@@ -49,6 +49,7 @@ namespace XTBackend2.Classes
                     DataType = this._dataType,
                     DataID = _parentId,
                     FileName = fileName,
+                    FileTypeId = attachmentType?.GetID() ?? 0,
                     LocalFilePath = filePath,
                     Remark = remark,
                     Memo = memo,

@@ -68,7 +68,9 @@ namespace XTBackend2.Classes
                 // throws, the method returns before the list changes.
                 if (costCategory.AutoID == -1)
                 {
-                    UIApplication.ExecuteCommand(new CostCategoryAddCommandUI(new UICostCategory(costCategory.CostCategoryData)));
+                    ErrInfo posted = costCategory.Post();
+                    if (posted.ErrNo != 0)
+                        return posted;
                 }
             }
             catch (Exception ex)

@@ -62,7 +62,9 @@ namespace XTBackend2.Classes
                 // list. A failure returns before the list changes.
                 if (customer.AutoID == -1)
                 {
-                    UIApplication.ExecuteCommand(new XTViewModel.VMCommand.CustomerAddCommandUI(customer.CustomerData, new WageList()));
+                    ErrInfo posted = customer.Post();
+                    if (posted.ErrNo != 0)
+                        return posted;
                 }
             }
             catch (Exception ex)

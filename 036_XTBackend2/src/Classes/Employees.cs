@@ -68,7 +68,11 @@ namespace XTBackend2.Classes
             try
             {
                 if (employee.AutoID == -1)
-                    XTViewModel.UIApplication.ExecuteCommand(new EmployeeCreateCommandUI(employee.UIEmployee.Employee, new DalteRen.Shared.WageList()));
+                {
+                    ErrInfo posted = employee.Post();
+                    if (posted.ErrNo != 0)
+                        return posted;
+                }
             }
             catch (Exception e)
             {

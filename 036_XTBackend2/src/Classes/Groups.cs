@@ -59,7 +59,11 @@ namespace XTBackend2.Classes
             try
             {
                 if (group.GroupData.AutoID == -1)
-                    XTViewModel.UIApplication.ExecuteCommand(new GroupCreateCommandUI(group.GroupData));
+                {
+                    ErrInfo posted = group.Post();
+                    if (posted.ErrNo != 0)
+                        return posted;
+                }
 
             }
             catch (Exception e)

@@ -60,9 +60,6 @@ namespace XTBackend2.Classes
             } 
             return new ErrInfo();
         }
-        /// <summary>
-        /// The halfday argument is not passed on, so a half day is recorded like a full one.
-        /// </summary>
         public ErrInfo SetVacation(int employeeId, DateTime startDate, DateTime endDate, bool halfday)
         {
             try
@@ -73,6 +70,7 @@ namespace XTBackend2.Classes
                     newVacation.Employee = emp.Employee;
                 newVacation.Start = startDate;
                 newVacation.End = endDate;
+                newVacation.LastDayHalf = halfday;
 
                 XTViewModel.UIApplication.ExecuteCommand(new WorkCalendarViewModel.VMCommand.SetVacationCommand(newVacation));
             }

@@ -24,9 +24,10 @@ namespace XTViewModel.VMCommand
         public bool Execute(int contextHandle)
         {
             int newID = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.AddSession(_package, _uiSession.Session);
-            // The new ID is written back so later edit, delete or move commands address the stored
-            // session.
+            // The new ID and the package are written back so later edit, delete or move commands
+            // address the stored session.
             _uiSession.Session.AutoID = newID;
+            _uiSession.Session.PackageID = _package.AutoID;
             // Once stored, the session is no longer pending, so the unstored copy is cleared and
             // its date kept as the last used date.
             VMTools.Default.UnstoredSession = null;
