@@ -134,11 +134,12 @@ namespace XT.Tests
             Ok(_xt.Customers.AddCustomer(customer));
             Ok(_xt.CostCategories.AddCategory(category));
             Ok(_xt.AttachmentTypes.AddCategory(type));
-            foreach (BaseObject added in new BaseObject[] { group, customer, type })
+            foreach (BaseObject added in new BaseObject[] { employee, group, customer, type })
             {
                 Ok(added.Edit());
                 Ok(added.Post());
             }
+            Ok(group.AddMember(employee));
             Ok(employee.Delete());
             // the add brings no AutoID back (AddCostCategory returns nothing), so only no second row is checked
             category.Edit();

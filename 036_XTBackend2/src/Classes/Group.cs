@@ -38,8 +38,8 @@ namespace XTBackend2.Classes
         internal Group(DalteRen.DataContracts.GroupData data=null)
         {
             // A null argument gets a blank group with AutoID -1, which Groups.AddGroup reads as
-            // "not yet created".
-            _data = data ?? new GroupData() { AutoID = -1 };
+            // "not yet created", and no members yet.
+            _data = data ?? new GroupData() { AutoID = -1, EmployeeIDs = new List<int>() };
         }
 
         internal Group(  XTViewModel.UIGroup data = null)
