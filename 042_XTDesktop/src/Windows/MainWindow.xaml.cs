@@ -244,8 +244,15 @@ namespace XTDesktop.Windows
         private void mnuNodeAccess_Click(object sender, RoutedEventArgs e)
         {
             if (_actNode == null) return;
-            var accessList = CurrentServer.Instance().PackageMethods.GetNodeAccessList(_actNode.Package.AutoID);
-            new NodeAccess { Owner = this }.Show(new VMNodeAccess(_actNode.Package, _actNode.ListData, accessList));
+            try
+            {
+                var accessList = CurrentServer.Instance().PackageMethods.GetNodeAccessList(_actNode.Package.AutoID);
+                new NodeAccess { Owner = this }.Show(new VMNodeAccess(_actNode.Package, _actNode.ListData, accessList));
+            }
+            catch (Exception ex)
+            {
+                App.HandleException(ex);
+            }
         }
 
         private void mnuSetProgress_Click(object sender, RoutedEventArgs e)
@@ -253,8 +260,7 @@ namespace XTDesktop.Windows
             if (_actNode == null) return;
             var window = new SetNodeProgressWindow { Owner = this };
             if (window.ShowDialog(_actNode) != true) return;
-            UIApplication.ExecuteCommand(new PackageSetProgressCommandUI(_actNode, window.edtProgress.Value));
-            NodeSelected(_actNode);
+            ExecuteNodeCommand(new PackageSetProgressCommandUI(_actNode, window.edtProgress.Value));
         }
 
         /// <summary>
