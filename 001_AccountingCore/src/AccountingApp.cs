@@ -351,6 +351,8 @@ namespace AccountingCore
       {
         if (node.OfferedHours != null)
         {
+          if (!NodePassesFilter(node, filter))
+            return deductableHours;
           // When reversing, Step1 alone returns what is prepared; every other step combination
           // returns what was billed.
           if (filter.Reverse)
@@ -422,6 +424,8 @@ namespace AccountingCore
       {
         if (node.OfferedCost != null)
         {
+          if (!NodePassesFilter(node, filter))
+            return deductableCosts;
           if (filter.Reverse)
           {
             if (!filter.Step2 && filter.Step1)
