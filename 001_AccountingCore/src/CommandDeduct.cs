@@ -320,6 +320,16 @@ namespace AccountingCore
                 {
                     _unitStore.Add(node.AutoID, parentUnit);
                 }
+                else if (_unitStore[node.AutoID] == null)
+                {
+                    _unitStore[node.AutoID] = parentUnit;
+                }
+                else if (_unitStore[node.AutoID].IsDeductLeaf == false)
+                {
+                    _unitStore[node.AutoID].AffectedCost += unit.AffectedCost;
+                    _unitStore[node.AutoID].AffectedHours += unit.AffectedHours;
+                    _unitStore[node.AutoID].AffectedWage += unit.AffectedWage;
+                }
                 AddParentDeductUnit(parentUnit);
             }
         }
@@ -353,8 +363,13 @@ namespace AccountingCore
                     totalWage = totalHours * wage.WageExtern.GetValueOrDefault();
                 }
 
+                decimal grossHours = totalHours;
                 totalHours = totalHours - node.BilledHours;
                 totalHours = totalHours - node.PreparedHours;
+                if (billType == BillType.TimeBased && grossHours != 0)
+                {
+                    totalWage = totalWage * totalHours / grossHours;
+                }
 
                 BillType costBillType = _acApp.GetCostBillType(node);
                 if (costBillType == BillType.TimeBased)
