@@ -193,8 +193,8 @@ namespace AttachmentsClient.Controls
             }
 
             // The version number and file name are changed on the selected grid item itself before
-            // the window is shown; a cancelled window leaves these edits in place until Reload
-            // replaces the items.
+            // the window is shown; a cancelled window calls Reload, which replaces the items and
+            // drops these edits.
             attachment.VersionNr += 1;
             attachment.IsNewest = true;
             attachment.FileName = Path.GetFileName(attachment.LocalFilePath);
@@ -214,6 +214,10 @@ namespace AttachmentsClient.Controls
                 {
                     AttachmentHelper.DeleteFile(attachment.LocalFilePath);
                 }
+            }
+            else
+            {
+                Reload();
             }
         }
 
@@ -277,8 +281,8 @@ namespace AttachmentsClient.Controls
                 return;
             }
 
-            // Same in-place edit as for a new version: 3 becomes 4 on the selected item even if
-            // the window is then cancelled.
+            // Same in-place edit as for a new version: 3 becomes 4 on the selected item, and a
+            // cancelled window calls Reload to drop it.
             uiAttachment.VersionNr += 1;
             uiAttachment.IsNewest = true;
 
@@ -304,6 +308,10 @@ namespace AttachmentsClient.Controls
                     AttachmentHelper.DeleteFile(uiAttachment.LocalFilePath);
                 }
 
+                Reload();
+            }
+            else
+            {
                 Reload();
             }
         }
@@ -487,7 +495,7 @@ namespace AttachmentsClient.Controls
         public async void HandleFileDrop(string[] files)
         {
             
-            if (!files.Any())
+            if (!files.Any() || !CanEditData())
             {
                 return;
             }
@@ -531,7 +539,14 @@ namespace AttachmentsClient.Controls
             
             // Unlike the Add button, a drop reads the file here and fills size, owner and UTC time
             // itself instead of going through UploadAttachment.
-            data = File.ReadAllBytes(newAttachment.LocalFilePath);
+            try
+            {
+                data = File.ReadAllBytes(newAttachment.LocalFilePath);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                return;
+            }
             newAttachment.FileSize = data.Length;
             newAttachment.EmployeeID = VMTools.Default.UserID;
             newAttachment.StorageTime = DateTime.UtcNow;
