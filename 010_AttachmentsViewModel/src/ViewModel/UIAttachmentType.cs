@@ -50,7 +50,7 @@ namespace AttachmentsViewModel.ViewModel
 
         public void RemoveSuffix(string suffix)
         {
-            var index = Suffixes.IndexOf(suffix);
+            var index = IndexOfEntry(Suffixes, suffix);
             while (index != -1)
             {
                 // Each match is removed with one separator: "pdf|doc|txt" minus "doc" gives
@@ -59,10 +59,23 @@ namespace AttachmentsViewModel.ViewModel
                     Suffixes = Suffixes.Remove(index - 1, suffix.Length + 1);
                 else
                     Suffixes = Suffixes.Remove(index, Math.Min(suffix.Length + 1, Suffixes.Length));
-                index = Suffixes.IndexOf(suffix);
+                index = IndexOfEntry(Suffixes, suffix);
             }
 
             NotifyPropertyChanged(nameof(SuffixList));
+        }
+
+        private static int IndexOfEntry(string text, string entry)
+        {
+            var index = text.IndexOf(entry, StringComparison.Ordinal);
+            while (index != -1)
+            {
+                var end = index + entry.Length;
+                if ((index == 0 || text[index - 1] == '|') && (end == text.Length || text[end] == '|'))
+                    return index;
+                index = index < text.Length ? text.IndexOf(entry, index + 1, StringComparison.Ordinal) : -1;
+            }
+            return -1;
         }
     }
 }
