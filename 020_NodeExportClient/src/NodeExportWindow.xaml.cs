@@ -175,7 +175,10 @@ namespace NodeExportClient
             // stored on the server.
             DalteRen.InterfaceTools.CloneForType(curProfile, newProfile);
             newProfile.SettingsName = profileName;
-            ((ICollection<ExportFilter>)edtComboBoxProfiles.ItemsSource).Add(newProfile);
+            var profiles = (ICollection<ExportFilter>)edtComboBoxProfiles.ItemsSource;
+            profiles.Add(newProfile);
+            edtComboBoxProfiles.ItemsSource = null;
+            edtComboBoxProfiles.ItemsSource = profiles;
             edtComboBoxProfiles.SelectedItem = newProfile;
             CurrentServer.Server.AddExportFilter(newProfile);
         }
@@ -387,10 +390,11 @@ namespace NodeExportClient
             }
             else if (filter.LastWeek)
             {
-                // DayOfWeek is Sunday=0, so this lands on Monday of the previous week. Example:
-                // Wednesday the 10th has DayOfWeek 3, giving 10-3-6 = the 1st, a Monday; until is
-                // the 7th, a Sunday. On a Sunday it goes back 6 days to the Monday six days ago.
-                DateTime v = now.AddDays(-(int)now.DayOfWeek - 6);
+                // DayOfWeek is Sunday=0, so it is shifted to count days since Monday; this lands on
+                // Monday of the previous week. Example: Wednesday the 10th is 2 days past Monday,
+                // giving 10-2-7 = the 1st, a Monday; until is the 7th, a Sunday. On a Sunday it
+                // goes back 13 days to the Monday of the previous week.
+                DateTime v = now.AddDays(-(((int)now.DayOfWeek + 6) % 7) - 7);
                 radDatePckrFrom.SelectedDate = v;
                 radDatePckrUntil.SelectedDate = v.AddDays(6);
                 filter.LastWeek = true;
