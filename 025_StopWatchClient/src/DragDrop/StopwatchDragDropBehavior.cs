@@ -37,7 +37,10 @@ namespace StopWatchClient.DragDrop
             if (value)
                 behavior.Initialize();
             else
+            {
                 behavior.CleanUp();
+                instances.Remove(ass);
+            }
 
             obj.SetValue(IsEnabledProperty, value);
         }
