@@ -115,7 +115,7 @@ namespace WorkCalendarClient.Controls
                 _viewModel.Employees.Add(employee);
             }
 
-            _viewModel.PeriodFrom = showDate.AddMonths(-1).AddDays(-showDate.Day + 1);
+            _viewModel.PeriodFrom = showDate.AddDays(-showDate.Day + 1).AddMonths(-1);
             _viewModel.XslFilePath = AppSettings.Instance.LastOverviewXslPath;
             if (string.IsNullOrWhiteSpace(_viewModel.XslFilePath))
             {
