@@ -90,6 +90,8 @@ namespace WorkCalendarClient.Workplan
 				}
 				InitData(Data.Employee);
 			}
+			else
+				InitData(Data.Employee);
 		}
 
 		void DeleteWorkplanCommand_CanExecute(object sender, CanExecuteRoutedEventArgs args)
