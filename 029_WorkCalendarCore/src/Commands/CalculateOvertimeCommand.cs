@@ -68,6 +68,7 @@ namespace WorkCalendarCore.Commands
 				Employee emp = Employee.GetEmployee(empID);
 				string oldLog = InterfaceTools.LogThis(emp, typeof(DalteRen.DataContracts.EmployeeData));
 
+				bool hadNoDate = !emp.OvertimeDate.HasValue;
 				if (!emp.OvertimeDate.HasValue)
 				{
 					// An employee never settled before starts at PeriodFrom, with the date set to
@@ -90,6 +91,7 @@ namespace WorkCalendarCore.Commands
 					EmployeeID = empID,
 					UndoOvertime = emp.OvertimeAccount,
 					UndoDate = emp.OvertimeDate.GetValueOrDefault(),
+					UndoDateWasEmpty = hadNoDate,
 				};
 				_undoData.Add(undoEntry);
 
@@ -139,7 +141,7 @@ namespace WorkCalendarCore.Commands
 				string oldLog = InterfaceTools.LogThis(emp, typeof(DalteRen.DataContracts.EmployeeData));
 
 				emp.OvertimeAccount = undoSet.UndoOvertime;
-				emp.OvertimeDate = undoSet.UndoDate;
+				emp.OvertimeDate = undoSet.UndoDateWasEmpty ? (DateTime?)null : undoSet.UndoDate;
 				emp.UpdateInDB();
 
 				string newLog = InterfaceTools.LogThis(emp, typeof(DalteRen.DataContracts.EmployeeData));
@@ -164,6 +166,7 @@ namespace WorkCalendarCore.Commands
 			public int EmployeeID { get; set; }
 			public decimal UndoOvertime { get; set; }
 			public DateTime UndoDate { get; set; }
+			public bool UndoDateWasEmpty { get; set; }
 		}
 	}
 }
