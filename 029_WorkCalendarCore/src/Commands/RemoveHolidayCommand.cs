@@ -50,8 +50,8 @@ namespace WorkCalendarCore.Commands
             }
 
             string logActionHead = "Remove holiday at " + _holiday.ToShortDateString() + ". Remark: " + _remark;
-            string logActionBefore = InterfaceTools.LogThis(hours, typeof(HoursDayData));
-            string logActionAfter = string.Empty;
+            string logActionBefore = InterfaceTools.LogThis(_changedHours, typeof(HoursDayData));
+            string logActionAfter = InterfaceTools.LogThis(hours, typeof(HoursDayData));
 
             _app.XTApp.GetLog().AddLog(SharedConst.ACTION_REMOVEHOLIDAY, logActionHead, 0, 0, logActionBefore, logActionAfter);
     
