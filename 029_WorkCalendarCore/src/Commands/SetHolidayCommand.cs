@@ -59,6 +59,7 @@ namespace WorkCalendarCore.Commands
 
                     _changedHours.Add(dayData.Clone());
                     dayData.DebitHours = decimal.Zero;
+                    dayData.Remark = _remark;
                     hourRepos.SaveHours(dayData,true);
 
                     after.Add(dayData.Clone());
