@@ -156,12 +156,12 @@ namespace WorkCalendarCore.Repositories
                 {
                     // Vacation or ill hours equal to the old debit hours mean a full day off, so
                     // they move to the new value; partial days keep their hours.
-                    if (entry.URLAUBSTUNDEN == entry.SOLLSTUNDEN)
+                    if (entry.SOLLSTUNDEN.GetValueOrDefault() != 0 && entry.URLAUBSTUNDEN == entry.SOLLSTUNDEN)
                     {
                         entry.URLAUBSTUNDEN = wpHours;
                         changedByUser = true;
                     }
-                    if (entry.KRANKSTUNDEN == entry.SOLLSTUNDEN)
+                    if (entry.SOLLSTUNDEN.GetValueOrDefault() != 0 && entry.KRANKSTUNDEN == entry.SOLLSTUNDEN)
                     {
                         entry.KRANKSTUNDEN = wpHours;
                         changedByUser = true;
