@@ -113,36 +113,40 @@ namespace WorkCalendarCore.Repositories
         }
 
         /// <summary>
-        /// The delete is saved before any insert, so a failure while adding leaves the employee
-        /// with no plan at all. Passing an empty list clears every plan.
+        /// The delete and the inserts are committed together, so a failure while adding keeps
+        /// the previous plans. Passing an empty list clears every plan.
         /// </summary>
         public void OverwriteWorkplanForEmployee(IEnumerable<WorkplanData> list, int employeeID)
         {
             WorkCalendarDB.EntitiesWC entWCX = WorkCalendarDB.XTDatabaseWc.GetInstance().GetEnt();
-            var wpsQuery = entWCX.WORKPLAN.Where(workplan => workplan.EMPLOYEEID == employeeID);
-            entWCX.WORKPLAN.RemoveRange(wpsQuery);
-            entWCX.SaveChanges();
-
-            foreach (var wp in list)
+            using (var transaction = entWCX.Database.BeginTransaction())
             {
-                WORKPLAN workplanEntry = new WORKPLAN();
+                var wpsQuery = entWCX.WORKPLAN.Where(workplan => workplan.EMPLOYEEID == employeeID);
+                entWCX.WORKPLAN.RemoveRange(wpsQuery);
+                entWCX.SaveChanges();
 
-                // EmployeeID comes from each item, not from the employeeID argument, so items for
-                // another employee are written under that ID and are not part of the delete.
-                workplanEntry.EMPLOYEEID = wp.EmployeeID;
-                workplanEntry.VALIDFROM = wp.ValidFrom;
-                workplanEntry.VALIDTO = wp.ValidUntil;
-                workplanEntry.HOURSMON = wp.HoursMon;
-                workplanEntry.HOURSTUE = wp.HoursTue;
-                workplanEntry.HOURSWED = wp.HoursWed;
-                workplanEntry.HOURSTHU = wp.HoursThu;
-                workplanEntry.HOURSFRI = wp.HoursFri;
-                workplanEntry.HOURSSAT = wp.HoursSat;
-                workplanEntry.HOURSSUN = wp.HoursSun;
+                foreach (var wp in list)
+                {
+                    WORKPLAN workplanEntry = new WORKPLAN();
 
-                entWCX.WORKPLAN.Add(workplanEntry);
+                    // EmployeeID comes from each item, not from the employeeID argument, so items for
+                    // another employee are written under that ID and are not part of the delete.
+                    workplanEntry.EMPLOYEEID = wp.EmployeeID;
+                    workplanEntry.VALIDFROM = wp.ValidFrom;
+                    workplanEntry.VALIDTO = wp.ValidUntil;
+                    workplanEntry.HOURSMON = wp.HoursMon;
+                    workplanEntry.HOURSTUE = wp.HoursTue;
+                    workplanEntry.HOURSWED = wp.HoursWed;
+                    workplanEntry.HOURSTHU = wp.HoursThu;
+                    workplanEntry.HOURSFRI = wp.HoursFri;
+                    workplanEntry.HOURSSAT = wp.HoursSat;
+                    workplanEntry.HOURSSUN = wp.HoursSun;
+
+                    entWCX.WORKPLAN.Add(workplanEntry);
+                }
+                entWCX.SaveChanges();
+                transaction.Commit();
             }
-            entWCX.SaveChanges();
         }
     }
 }
