@@ -84,8 +84,9 @@ namespace WorkCalendarCore
         }
 
         /// <summary>
-        /// Returns false when vacation or ill hours fall below the debit hours by more than 0.001,
-        /// so a partial vacation or sick day fails the check.
+        /// Returns false when vacation or ill hours exceed the debit hours by more than 0.001
+        /// (CompareFloat gives -1 when the first value is larger), so a partial vacation or sick
+        /// day passes the check.
         /// </summary>
         internal bool CheckDebitHours(HoursDayData hours)
         {
