@@ -68,7 +68,7 @@ namespace WorkCalendarViewModel.VMCommand
                     // report_jdoe.xml.
                     var filename = file + "_" + emp.Login;
 
-                    var fileAndPath = Path.ChangeExtension(Path.Combine(dir, filename), ext);
+                    var fileAndPath = Path.Combine(dir, filename + ext);
 
                     VMTools.createXMLFile(fileAndPath,
                                      _viewModel.XslFilePath,
@@ -77,9 +77,13 @@ namespace WorkCalendarViewModel.VMCommand
                                      entry.Data);
                     if (_viewModel.OpenHtmlFile)
                     {
-                        // Unlike the single-file case, there is no existence check, so this fails
-                        // if no HTML was generated.
-                        Process.Start(fileAndPath.Replace(".xml", ".html"));
+                        // As in the single-file case, the HTML file is opened only if it was
+                        // really written.
+                        var htmlFile = fileAndPath.Replace(".xml", ".html");
+                        if (File.Exists(htmlFile))
+                        {
+                            Process.Start(htmlFile);
+                        }
                     }
 
                 }
