@@ -33,6 +33,10 @@ namespace WorkCalendarViewModel.VMCommand
             {
                 throw new ApplicationException(Strings.Error_WorkplanChangeBeforeOvertimeDate);
             }
+            if (originalEntry.ValidFrom <= model.Employee.OvertimeDate)
+            {
+                throw new ApplicationException(Strings.Error_WorkplanChangeBeforeOvertimeDate);
+            }
 
             // The old period is removed before the changed one goes in, so they never both occupy
             // the list.
