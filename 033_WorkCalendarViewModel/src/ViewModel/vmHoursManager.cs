@@ -81,9 +81,9 @@ namespace WorkCalendarViewModel.ViewModel
 
             do
             {
-                // GetDay may return null, which throws here; a week across two months reloads the
-                // cache at the border.
-                HoursDayData day = this.GetDay(date);
+                // GetDay may return null, which counts as a day with no hours; a week across two
+                // months reloads the cache at the border.
+                HoursDayData day = this.GetDay(date) ?? new HoursDayData();
 
                 hdd.CreditHours += day.CreditHours;
                 hdd.DebitHours += day.DebitHours;
@@ -106,9 +106,9 @@ namespace WorkCalendarViewModel.ViewModel
 
         public void SaveDay(HoursDayData day)
         {
-            // Saves through the default instance, not this manager's context, and does not clear
-            // the cache, so call Invalidate to see the saved day.
-            WorkCalCurrentServer.Instance().Server.SaveDay(day);
+            // Saves through this manager's context, and does not clear the cache, so call
+            // Invalidate to see the saved day.
+            WorkCalCurrentServer.Instance(_contextHandle).Server.SaveDay(day);
         }
 
 
