@@ -41,7 +41,7 @@ namespace XTBackend2.Classes
 
         public ErrInfo AddAttachment(string filePath, string fileName, AttachmentType attachmentType, string remark, string memo, string versionMemo)
         {
-            // A missing file returns a success ErrInfo without adding anything.
+            // A missing file returns an error ErrInfo without adding anything.
             if (System.IO.File.Exists(filePath))
             {
                 var newAttachmentData = new AttachmentInfoData()
@@ -73,6 +73,10 @@ namespace XTBackend2.Classes
                 // The local entry is added only after the command succeeds; its AutoID comes from
                 // the data object as the command left it.
                 _attachments.Add(new Attachment(UIAttachmentInfo.GetForData(newAttachmentData)));
+            }
+            else
+            {
+                return BackendTools.AssignExceptionToErrInfo(new System.IO.FileNotFoundException("File not found.", filePath));
             }
             return new ErrInfo();
 
