@@ -88,7 +88,7 @@ namespace XTClient.Common.Controls
                 return;
 
             // Items is empty until the control has loaded, so an ID set before then selects
-            // nothing and is not retried on load.
+            // nothing here and is applied by the load handler instead.
             foreach (var user in c.comboClients.Items)
             {
                 if (((CustomerData)user).AutoID == (int)eventArgs.NewValue)
@@ -156,6 +156,17 @@ namespace XTClient.Common.Controls
                 if (this.Value != null)
                 {
                     SetSelectedItem(this.Value);
+                }
+                else if (this.CustomerID != -1)
+                {
+                    foreach (var item in comboClients.Items)
+                    {
+                        if (((CustomerData)item).AutoID == this.CustomerID)
+                        {
+                            comboClients.SelectedItem = item;
+                            break;
+                        }
+                    }
                 }
             }
         }
