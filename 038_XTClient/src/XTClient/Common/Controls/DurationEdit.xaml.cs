@@ -320,7 +320,7 @@ namespace XTClient.Common.Controls
             if (newtext == ":" || newtext == "," || newtext == ".")
             {
                 t.Text = "0";
-                pos = 1;
+                pos = 2;
                 newtext = newtext.Insert(0, "0");
             }
 
