@@ -32,6 +32,7 @@ namespace XTClient.Common.Controls
         public void ResetBequeath()
         {
             btnBequathResponsibility.IsChecked = false;
+            Bequeath = false;
         }
 
         /// <summary>
@@ -116,7 +117,7 @@ namespace XTClient.Common.Controls
         private void btnBequathResponsibility_Click(object sender, RoutedEventArgs e)
         {
             // Bequeath is a plain property with no change notification, so bindings will not see
-            // updates; it is not reset when ResetBequeath unchecks the toggle.
+            // updates; ResetBequeath clears it together with the toggle.
             Bequeath = btnBequathResponsibility.IsChecked.GetValueOrDefault();
         }
     }
