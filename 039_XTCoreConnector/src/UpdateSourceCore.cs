@@ -59,7 +59,7 @@ namespace XTCoreConnector
 
         private void wc_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
         {
-            if (!e.Cancelled)
+            if (!e.Cancelled && e.Error == null)
             {
                 var data = e.Result;
                 if (data == null)
