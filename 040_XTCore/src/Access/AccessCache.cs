@@ -95,17 +95,23 @@ namespace XTCore.Access
         }
 
         /// <summary>
-        /// Accessed without a lock.
+        /// Accessed only while holding _empCachesLock.
         /// </summary>
         Dictionary<int, EmpAccCache> _empCaches = new Dictionary<int, EmpAccCache>();
+        private readonly object _empCachesLock = new object();
 
         public IEnumerable<ZUGRIFFE> GetEmpEntries(int empID)
         {
-            if (!_empCaches.ContainsKey(empID))
+            EmpAccCache cache;
+            lock (_empCachesLock)
             {
-                _empCaches.Add(empID, new EmpAccCache(empID));
+                if (!_empCaches.TryGetValue(empID, out cache))
+                {
+                    cache = new EmpAccCache(empID);
+                    _empCaches.Add(empID, cache);
+                }
             }
-            return _empCaches[empID].GetEntries();
+            return cache.GetEntries();
         }
 
         /// <summary>
@@ -118,9 +124,15 @@ namespace XTCore.Access
             {
                 throw new ArgumentOutOfRangeException("MitarbeiterID must be given!");
             }
-            if (_empCaches.ContainsKey(dbEntry.MITARBEITERID))
+            EmpAccCache cache;
+            bool found;
+            lock (_empCachesLock)
             {
-                _empCaches[dbEntry.MITARBEITERID].UpdateEntry(dbEntry);
+                found = _empCaches.TryGetValue(dbEntry.MITARBEITERID, out cache);
+            }
+            if (found)
+            {
+                cache.UpdateEntry(dbEntry);
             }
         }
 
