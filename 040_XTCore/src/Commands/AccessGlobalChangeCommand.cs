@@ -39,7 +39,7 @@ namespace XTCore.Commands
                 throw new SecurityException( CommonStrings.Strings.Error_Access );
             }
             //log Original
-            string logOldData = InterfaceTools.LogThis( _application.Access.GetDataContract() );
+            string logOldData = InterfaceTools.LogThis( _originalAccess );
 
             AccessControl _accControl = new AccessControl( _employeeID );
             _accControl.ApplyGlobalChanges( _newAccess );
