@@ -127,6 +127,7 @@ namespace XTCore.Commands
                 string details = $"Undo action: 'add new customer': {DalteRen.InterfaceTools.LogThis(_enteredCustomer)}\r\n";
                 string aft = String.Empty;
                 _app.GetLog().AddLog(DalteRen.SharedConst.ACTION_CUSTOMERDEL, details, Constants.DATATYPE_CUSTOMER, _enteredCustomer.AutoID, bef, aft);
+                Customer.RefreshCache();
             }
 
         }
