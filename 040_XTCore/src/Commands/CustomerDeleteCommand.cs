@@ -123,6 +123,7 @@ namespace XTCore.Commands
 
                         entities.SaveChanges();
                         dbContextTransaction.Commit();
+                        _customerID = _deletedCustomer.AutoID;
 
                     }
                 }
