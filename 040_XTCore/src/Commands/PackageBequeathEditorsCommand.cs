@@ -53,8 +53,8 @@ namespace XTCore.Commands
         private void CollectOldValues(UserPackage node, IDictionary<int, Tuple<IEnumerable<int>, IEnumerable<int>>> dictOldValues)
         {
             dictOldValues.Add(node.AutoID, Tuple.Create(
-                                            node.Employees.Select(em => em.AutoID),
-                                            node.Groups.Select(gr => gr.AutoID)));
+                                            (IEnumerable<int>)node.Employees.Select(em => em.AutoID).ToList(),
+                                            (IEnumerable<int>)node.Groups.Select(gr => gr.AutoID).ToList()));
 
             foreach (UserPackage childNode in node.Childs)
                 CollectOldValues(childNode, dictOldValues);
