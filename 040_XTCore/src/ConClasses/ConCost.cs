@@ -122,11 +122,14 @@ namespace XTCore.ConClasses
                 throw new System.ApplicationException(CommonStrings.Strings.Error_StructureChange);
             #endregion
 
-            // The per-project locks serialise net-cost changes. Two moves in opposite directions
-            // take them in opposite order.
-            lock (XTApplication.GetNetCostLock(orgNode.GetProjectID()))
+            // The per-project locks serialise net-cost changes. They are always taken in ascending
+            // project order, whichever direction the move goes.
+            object orgLock = XTApplication.GetNetCostLock(orgNode.GetProjectID());
+            object targetLock = XTApplication.GetNetCostLock(targetNode.GetProjectID());
+            bool orgFirst = System.Collections.Generic.Comparer<object>.Default.Compare(orgNode.GetProjectID(), targetNode.GetProjectID()) <= 0;
+            lock (orgFirst ? orgLock : targetLock)
             {
-                lock (XTApplication.GetNetCostLock(targetNode.GetProjectID()))
+                lock (orgFirst ? targetLock : orgLock)
                 {
                     Entities ent = XTDatabase.XTDatabase.GetContext();
 
