@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Entity;
 using System.Security;
 using XTCore;
@@ -63,11 +64,14 @@ namespace XTCore.ConClasses
                 oldPackage.CheckStrucTimeStamp() != TimeStampResult.Unchanged )
                 throw new ApplicationException( CommonStrings.Strings.Error_StructureChange );
 
-            // Locks are taken source project first, then target project. When both packages share
+            // Locks are taken in project ID order, lower ID first. When both packages share
             // a project the same lock object is re-entered, which Monitor allows on one thread.
-            lock( XTApplication.GetCreditHourLock( oldPackage.GetProjectID() ) )
+            var sourceLock = XTApplication.GetCreditHourLock( oldPackage.GetProjectID() );
+            var targetLock = XTApplication.GetCreditHourLock( targetNode.GetProjectID() );
+            bool sourceFirst = IsOrderedFirst( oldPackage.GetProjectID(), targetNode.GetProjectID() );
+            lock( sourceFirst ? sourceLock : targetLock )
             {
-                lock( XTApplication.GetCreditHourLock( targetNode.GetProjectID() ) )
+                lock( sourceFirst ? targetLock : sourceLock )
                 {
                     //if local call to refresh SessionCache is avaliable, model should not be save here because
                     //other session could be in the context
@@ -93,6 +97,11 @@ namespace XTCore.ConClasses
                     context.SaveChanges();
                 }//end of lock targetNode
             }//end of lock oldPackage
+        }
+
+        private static bool IsOrderedFirst<T>( T first, T second )
+        {
+            return Comparer<T>.Default.Compare( first, second ) <= 0;
         }
         #endregion
 
