@@ -55,13 +55,14 @@ namespace XTCore
 
                     // Count() runs its own query before the rows are enumerated, so the table is
                     // read twice while the cache is filled.
-                    _customerCache = new Dictionary<long, Customer>(result.Count());
+                    var cache = new Dictionary<long, Customer>(result.Count());
 
                     foreach (var entity in result)
                     {
                         // Add throws on a duplicate key, so KUNDENID must be unique in the table.
-                        _customerCache.Add(entity.KUNDENID, new Customer(entity));
+                        cache.Add(entity.KUNDENID, new Customer(entity));
                     }
+                    _customerCache = cache;
                 }
             }
         }
@@ -69,13 +70,15 @@ namespace XTCore
         {
             get
             {
-                if (_customerCache == null)
+                var cache = _customerCache;
+                while (cache == null)
                 {
                     LoadCache();
+                    cache = _customerCache;
                 }
                 // The values view belongs to the live dictionary; a later refresh replaces the
                 // dictionary and leaves a held view on the old one.
-                return _customerCache.Values;
+                return cache.Values;
             }
         }
 
@@ -92,9 +95,14 @@ namespace XTCore
         }
         public static Customer GetCustomer(long customerID)
         {
-            LoadCache();
+            var cache = _customerCache;
+            while (cache == null)
+            {
+                LoadCache();
+                cache = _customerCache;
+            }
             // The indexer throws KeyNotFoundException for an unknown ID instead of returning null.
-            return _customerCache[customerID];
+            return cache[customerID];
         }
 
         internal XTModel.KUNDEN GetDBObj(XTModel.Entities ent = null)
