@@ -21,9 +21,9 @@ namespace XTCore
 
         public int GetHashCode(T obj)
         {
-            // The hash comes from the object itself and not from cmp; two items that cmp treats as
-            // equal but that hash differently will not be matched in hashed collections.
-            return obj.GetHashCode();
+            // cmp gives no hash, so every item shares one hash and cmp alone decides equality
+            // in hashed collections.
+            return 0;
         }
 
         public Func<T, T, bool> cmp { get; set;}
