@@ -22,14 +22,14 @@ namespace XTCore.Log
         /// <param name="data">The data.</param>
         private void SetDataFromDB(XTModel.LOGS data)
         {
-            // Every nullable column is read with .Value, so a log row with a missing user, action,
-            // data, type or timestamp throws here.
-            UserID = data.USERID.Value;
-            ActionID = data.ACTIONID.Value;
+            // Every nullable column is read with its default value when missing, so a log row with
+            // a missing user, action, data, type or timestamp still loads.
+            UserID = data.USERID.GetValueOrDefault();
+            ActionID = data.ACTIONID.GetValueOrDefault();
             AutoID = data.AUTOID;
-            DataID = data.DATAID.Value;
-            DataTypeID = data.TYPEID.Value;
-            LogDate = data.LOGTIMESTAMP.Value;
+            DataID = data.DATAID.GetValueOrDefault();
+            DataTypeID = data.TYPEID.GetValueOrDefault();
+            LogDate = data.LOGTIMESTAMP.GetValueOrDefault();
             LogText = data.LOGTEXT;
             DataBefore = data.DATABEFORE;
             DataAfter = data.DATAAFTER;
