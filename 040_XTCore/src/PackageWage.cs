@@ -96,9 +96,9 @@ namespace XTCore
             dbWage.SOURCETABLE = sourceTable;
             dbWage.VALIDFROM = ValidFrom;
             dbWage.VALIDUNTIL = ValidUntil;
-            // A null wage is stored as 0, not as the -1 that reads back as null.
-            dbWage.STUNDENSATZEXTERN = WageExtern.GetValueOrDefault();
-            dbWage.STUNDENSATZINTERN = WageIntern.GetValueOrDefault();
+            // A null wage is stored as -1, which reads back as null.
+            dbWage.STUNDENSATZEXTERN = WageExtern.GetValueOrDefault(-1);
+            dbWage.STUNDENSATZINTERN = WageIntern.GetValueOrDefault(-1);
 
             ent.SAETZE.Add(dbWage);
             // The id is read right after Add, before any save, so it holds whatever the new entity
