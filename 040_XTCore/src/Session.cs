@@ -129,9 +129,9 @@ namespace XTCore
 			data.ARBEITSPAKETID = node.AutoID;
 			data.BEARBEITERID = user.AutoID;
 			data.ABZURECHNEN = "N";
+			_node = node;
 			InternalDBUpdate(data);
 
-			_node = node;
 			EmployeeID = user.AutoID;
 
 			ent.ARBSIT.Add(data);
@@ -179,7 +179,7 @@ namespace XTCore
 			{
 				{
 					var mdate = TimeZoneInfo.ConvertTime(
-						data.DATUM,
+						data.DATUM.Date + data.STARTZEIT,
 						Constants.DefaultSessionTimeZone,
 						timeZone);
 					Date = mdate.Date;
@@ -260,8 +260,9 @@ namespace XTCore
 			{
 				employeeID = application.LoginUser.AutoID;
 			}
+			var minDate = utcStart.Date.AddDays(-1);
 			var query = entity.ARBSIT.Where(s => s.MITARBEI.MITARBEITERID == employeeID
-				&& (s.DATUM >= utcStart && s.DATUM <= utcEnd));
+				&& (s.DATUM >= minDate && s.DATUM <= utcEnd));
 
 			var sessions = new System.Collections.Generic.List<Session>();
 			foreach (var session in query)
