@@ -55,7 +55,7 @@ namespace XTCore
 			double full = Math.Floor(hours);
 			double decMinutes = (hours - full) * 60;
 			int iHour = Convert.ToInt32(Math.Floor(full));
-			int iMinute = Convert.ToInt32(Math.Floor(decMinutes));
+			int iMinute = Convert.ToInt32(Math.Round(decMinutes));
 			string sMinutes = iMinute.ToString();
 			while (sMinutes.Length < 2)
 			{
