@@ -740,7 +740,7 @@ namespace XTCore
             if (!origList.ListIsEqualTo(Wages))
             {
                 // Delete old ones ...
-                foreach (SAETZE s in node.SAETZE.ToList())
+                foreach (SAETZE s in node.SAETZE.Where(s => s.MITARBEITERID == null).ToList())
                 {
                     ent.SAETZE.Remove(s);
                 }
