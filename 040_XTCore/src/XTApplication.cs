@@ -678,6 +678,7 @@ namespace XTCore
             }
 
             List<ARBPAK> foundPackages = new List<ARBPAK>();
+            bool firstTerm = true;
             foreach (string searchStr in searchStrings)
             {
                 List<ARBPAK> dbPackages = new List<ARBPAK>();
@@ -691,9 +692,10 @@ namespace XTCore
                     dbPackages = qPackages.Where(node => node.NAME.ToUpper().Contains(searchStr.ToUpper())).ToList();
                 }
 
-                if (searchCond.ConnectOr || foundPackages.Count == 0)
+                if (searchCond.ConnectOr || firstTerm)
                 {
                     foundPackages.AddRange(dbPackages);
+                    firstTerm = false;
                 }
                 else
                 {
