@@ -46,6 +46,12 @@ namespace XTDesktop
 
         private static Mutex _mutexXT;
 
+        private bool _updateShutdownRequested;
+
+        // Set when this start only handed its link to the running instance. Nothing was loaded,
+        // so Application_Exit must not save or delete anything.
+        private bool _handedToRunningInstance;
+
 
         private static bool IsSingleInstance()
         {
@@ -95,7 +101,9 @@ namespace XTDesktop
                             path = path.Substring("projektxt:".Length);
                             path = WebUtility.UrlDecode(path);
                             NamedPipeHelper.SendPathToServer(path);
+                            _handedToRunningInstance = true;
                             Shutdown();
+                            return;
                         }
                     }
                 }
@@ -173,6 +181,10 @@ namespace XTDesktop
             if (CurrentBackend.CurrentServer.Instance().Server.GetUpdateState(mySemVer.ToString()).State == UpdateState.updateRequired)
             {
                 HandleUpdateRequired();
+                if (_updateShutdownRequested)
+                {
+                    return;
+                }
             }
 
             try
@@ -198,18 +210,22 @@ namespace XTDesktop
                     var updateDlg = new Windows.UpdateDialog();
                     updateDlg.ShowForRequiredUpdate();
                     // Both forced-update shutdowns use exit code 42.
+                    _updateShutdownRequested = true;
                     Shutdown(42);
                 }
             }
             else
             {
                 MessageBox.Show(CommonStrings.Strings.Phrase_UpdateRequired, CommonStrings.Strings.Error, MessageBoxButton.OK);
+                _updateShutdownRequested = true;
                 Shutdown(42);
             }
         }
 
         private void Application_Exit(object sender, ExitEventArgs e)
         {
+            if (_handedToRunningInstance)
+                return;
             ClientModuleManager.Instance.DeInit();
             try
             {
