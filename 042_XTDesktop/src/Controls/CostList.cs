@@ -46,11 +46,13 @@ namespace XTDesktop.Controls
 
                 if( node.Costs.Any() )
                 {
-                    // Selecting the last cost runs after a short delay off the UI thread so the
-                    // grid has generated its rows before scrolling to the end.
+                    // Selecting the last cost runs on the UI thread after a short delay waited off
+                    // the UI thread, so the grid has generated its rows before scrolling to the end.
                     Task.Run(() =>
                                  {
                                      Thread.Sleep(30);
+                                     Dispatcher.Invoke(new Action(() =>
+                                 {
                                      if( grdCosts.Items.Count == 0 )
                                          return;
 
@@ -59,6 +61,7 @@ namespace XTDesktop.Controls
                                      // by default.
                                      grdCosts.ScrollIntoViewAsync( grdCosts.Items[grdCosts.Items.Count - 1],
                                          f => { grdCosts.SelectedItem = grdCosts.ItemsSource.Cast<UICost>().Last(); grdCosts.CurrentItem = grdCosts.ItemsSource.Cast<UICost>().Last(); } );
+                                 } ));
                                  } );
                 }
             }
