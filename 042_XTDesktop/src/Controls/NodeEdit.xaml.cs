@@ -127,6 +127,7 @@ namespace XTDesktop.Controls
                         if (boxResult == MessageBoxResult.No)
                         {
                             isHandled = false;
+                            doClose = false;
                             return;
                         }
                     }
@@ -158,7 +159,7 @@ namespace XTDesktop.Controls
             finally
             {
                 // Always clears the busy indicator; Finished is raised only when no exception was
-                // caught.
+                // caught and the child-progress prompt was not declined.
                 this.Dispatcher.Invoke(() =>
                     {
                         this.busyIndicator.IsBusy = false;
