@@ -45,7 +45,7 @@ namespace XTDesktop.Controls
             if (node.isRoot) return;
             foreach (var wage in node.Parent.ListData.Wages)
             {
-                if (!node.ListData.Wages.Any(wag => wag.AutoID == wage.AutoID))
+                if (!this.ctlWages.Value.Any(wag => wag.AutoID == wage.AutoID))
                 {
                     this.ctlWages.Value.InsertEntry(wage);
                     this.ctlWages.RefreshItemsSource();
