@@ -79,19 +79,22 @@ namespace XTDesktop.Controls
                 var sessions = node.Sessions.ToList();
                 grdSessions.ItemsSource = sessions;
 
-                // Runs on a pool thread. The 30 ms sleep gives the grid time to pick up the new
+                // The wait runs on a pool thread and the grid is accessed on the dispatcher. The 30 ms sleep gives the grid time to pick up the new
                 // ItemsSource, and if the grid still has no items the step is skipped. The grid is
                 // then scrolled to the last row, and that row becomes the selected and current
                 // item.
                 if (node.Sessions.Any()) Task.Run(delegate
                 {
                     Thread.Sleep(30);
-                    if (grdSessions.Items.Count == 0) return;
-
-                    grdSessions.ScrollIntoViewAsync(grdSessions.Items[grdSessions.Items.Count - 1], delegate
+                    Dispatcher.Invoke(() =>
                     {
-                        grdSessions.SelectedItem = ((System.Collections.Generic.IEnumerable<UISession>)grdSessions.ItemsSource).Last();
-                        grdSessions.CurrentItem = ((System.Collections.Generic.IEnumerable<UISession>)grdSessions.ItemsSource).Last();
+                        if (grdSessions.Items.Count == 0) return;
+
+                        grdSessions.ScrollIntoViewAsync(grdSessions.Items[grdSessions.Items.Count - 1], delegate
+                        {
+                            grdSessions.SelectedItem = ((System.Collections.Generic.IEnumerable<UISession>)grdSessions.ItemsSource).Last();
+                            grdSessions.CurrentItem = ((System.Collections.Generic.IEnumerable<UISession>)grdSessions.ItemsSource).Last();
+                        });
                     });
                 });
             }
