@@ -75,6 +75,12 @@ namespace XTDesktop.Windows
                         edtMemo.Text = ((CustomerData)this.grdCustomer.SelectedItem).Memo;
                     }
             }
+            else
+            {
+                // The cached customer list holds the object the cancelled dialog wrote into.
+                VMTools.Default.RefreshCustomers();
+                this.ReloadSource();
+            }
             e.Handled = true;
         }
 
