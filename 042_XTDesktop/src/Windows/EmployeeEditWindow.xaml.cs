@@ -152,6 +152,9 @@ namespace XTDesktop.Windows
 
         EmployeeData _originalData;
 
+        // Set when the read-only window shows the current user's own record.
+        private bool _showOwnData;
+
         /// <summary>
         /// Start the Windows in ReadOnly-Mode
         /// </summary>
@@ -199,6 +202,9 @@ namespace XTDesktop.Windows
             // Check if this ReadOnlyEmployee is the User using XT.
             if (employee.AutoID == VMTools.Default.UserID)
             { // If the Employee is the User using XT, then he should see all of his Contactdata.
+                _showOwnData = true;
+                // The column rights still decide every field not listed below.
+                DefineColumns();
                 lblBusinessFax.Visibility = edtBusinessFax.Visibility = Visibility.Visible;
                 lblBusinessMail.Visibility = edtBusinessMail.Visibility = Visibility.Visible;
                 lblBusinessPhone.Visibility = edtBusinessPhone.Visibility = Visibility.Visible;
@@ -240,6 +246,9 @@ namespace XTDesktop.Windows
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            // Closing an edit with the window's close button drops the edits as Cancel does.
+            if (DialogResult != true && _originalData != null)
+                (DataContext as UIEmployee).Employee = _originalData;
             // Dropping the DataContext on close detaches the bindings from the employee object.
             DataContext = null;
         }
@@ -274,8 +283,11 @@ namespace XTDesktop.Windows
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Runs again when the window loads, after the calls made through Init. The last call
-            // decides the visibility.
-            DefineColumns();
+            // decides the visibility. The user's own record keeps all of its fields visible.
+            if (!_showOwnData)
+            {
+                DefineColumns();
+            }
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
