@@ -42,7 +42,13 @@ namespace XTDesktop.Windows
             // into emp while the dialog is open.
             _originalData = emp.Clone();
             DataContext = emp;
-            return ShowDialog();
+            Nullable<bool> result = ShowDialog();
+            if (result != true)
+            {
+                _changedData.OvertimeAccount = _originalData.OvertimeAccount;
+                _changedData.OvertimeDate = _originalData.OvertimeDate;
+            }
+            return result;
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
