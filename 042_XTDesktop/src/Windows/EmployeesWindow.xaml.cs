@@ -106,7 +106,7 @@ namespace XTDesktop.Windows
             }
 
             var wnd = new EmployeeEditWindow(okHandler) { Owner = this };
-            var lists = CurrentBackend.CurrentServer.Instance(0).EmployeeMethods.GetEmployeeLists(emp.Employee.AutoID);
+            var lists = CurrentBackend.CurrentServer.Instance(VMTools.Default.CurrentInstanceIndex).EmployeeMethods.GetEmployeeLists(emp.Employee.AutoID);
             wnd.StartEdit(emp, new WageList(lists.Wages));
             // A confirmed dialog reloads the grid through ChkShowArchive_Checked. That sets the
             // source to the active or all employees list, without the extra login user entry added
@@ -420,6 +420,13 @@ namespace XTDesktop.Windows
 
             var wnd = new GroupEditWindow(okHandler) { Owner = this };
             wnd.StartEdit(uiGroup.Group);
+            // The cached group holds what the cancelled dialog wrote into it.
+            if (wnd.DialogResult != true)
+            {
+                VMTools.Default.RefreshGroups();
+                grdGroups.ItemsSource = null;
+                grdGroups.ItemsSource = VMTools.Default.Groups;
+            }
             wnd.Owner = null;
             e.Handled = true;
         }
@@ -516,13 +523,16 @@ namespace XTDesktop.Windows
             var group = grdGroups?.SelectedItem as UIGroup;
             if (group == null)
                 return;
-            await Task.Run(() =>
+            groupEmployees = null;
+            var loaded = await Task.Run(() =>
             {
                 // The server call runs on a worker thread. The null-conditional operators leave
-                // groupEmployees null when there is no server instance or no result.
-                groupEmployees = CurrentBackend.CurrentServer.Instance(VMTools.Default.CurrentInstanceIndex)?.EmployeeMethods.GetGroupEmployees(group.Group.AutoID)?.ToList();
-                return groupEmployees;
+                // the result null when there is no server instance or no result.
+                return CurrentBackend.CurrentServer.Instance(VMTools.Default.CurrentInstanceIndex)?.EmployeeMethods.GetGroupEmployees(group.Group.AutoID)?.ToList();
             });
+            if (grdGroups?.SelectedItem != group)
+                return;
+            groupEmployees = loaded;
             grdGroupEmployees.ItemsSource = null;
             grdGroupEmployees.ItemsSource = groupEmployees;
 
@@ -692,6 +702,7 @@ namespace XTDesktop.Windows
                 var keyBinding = new KeyBinding(command, shortCutKey);
 
                 keyBinding.CommandParameter = employee;
+                RemoveModuleShortCut(command);
                 InputBindings.Add(keyBinding);
             }
         }
