@@ -283,6 +283,10 @@ namespace XTDesktop.Windows
             {
                 package.CostBilltype = BillType.None;
             }
+            if (rdbCostBilltypeMixed.IsChecked != null && (rdbCostBilltypeMixed.IsChecked.Value && rdbCostBilltypeMixed.IsEnabled))
+            {
+                package.CostBilltype = BillType.Mixed;
+            }
 
 
             // Same rule for the hours bill type: a disabled group leaves Package.Billtype as
@@ -298,6 +302,10 @@ namespace XTDesktop.Windows
             if (rdbHoursBilltypeNone.IsChecked != null && (rdbHoursBilltypeNone.IsChecked.Value && rdbHoursBilltypeNone.IsEnabled))
             {
                 package.Billtype = BillType.None;
+            }
+            if (rdbHoursBilltypeMixed.IsChecked != null && (rdbHoursBilltypeMixed.IsChecked.Value && rdbHoursBilltypeMixed.IsEnabled))
+            {
+                package.Billtype = BillType.Mixed;
             }
 
             // The wage grid edits a copy built in StartEdit or StartCreate; only here is that list
