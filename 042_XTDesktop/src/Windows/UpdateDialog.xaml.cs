@@ -100,7 +100,11 @@ namespace XTDesktop.Windows
         private void updateSource_DownloadCompleted(object sender, AsyncCompletedEventArgs e)
         {
             this.Dispatcher.Invoke(() => {
-                if(!e.Cancelled)
+                if(e.Error != null || e.UserState == null)
+                {
+                    lblConnectionProblem.Visibility = Visibility.Visible;
+                }
+                else if(!e.Cancelled)
                 {
                     var config = new XTUpdate.XTUpdateConfig(); config.BackupFolderClient = "_backup"; config.WorkFolderClient = "_update";
                     var xtupdate = new XTUpdate.XTUpdateManager { Config = config };
