@@ -30,8 +30,9 @@ namespace XTViewModel.VMCommand
 		}
 		public bool Undo(int contextHandle)
 		{
-			// Undo neither catches exceptions nor refreshes the node.
+			// Undo does not catch exceptions.
 			CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+			_node.RefreshData(false, false);
 			return true;
 		}
 		public string GetHeader()
