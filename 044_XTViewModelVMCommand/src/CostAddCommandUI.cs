@@ -16,8 +16,11 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            // _cost.UINode is dereferenced here before the null check below, so a cost without a
-            // node throws.
+            // A cost without a node has no package to add to, so nothing is done for it.
+            if (_cost.UINode == null)
+            {
+                return false;
+            }
             CurrentBackend.CurrentServer.Instance().Server.GetPackageMethods().AddCost(_cost.UINode.Package, _cost.Cost);
             if (_cost.UINode != null)
             {
