@@ -32,12 +32,17 @@ namespace XTViewModel.VMCommand
                 newtargetNodeID = (_targetnode as UINode).Package.AutoID;
             }
             var pm = CurrentBackend.CurrentServer.Instance().PackageMethods;
+            var sourceNodes = _costs.Select(c => c.UINode).Where(n => n != null).Distinct().ToList();
             // Each cost is moved in its own server call, with no rollback if a later one fails.
             foreach (var cost in _costs)
             {
                 pm.MoveCost(cost.Cost.AutoID, newtargetNodeID);
             }
             (_targetnode as UINode)?.Refresh(false, false);
+            foreach (var sourceNode in sourceNodes)
+            {
+                sourceNode.Refresh(false, false);
+            }
             return true;
         }
 
