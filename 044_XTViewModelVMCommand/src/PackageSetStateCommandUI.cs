@@ -51,8 +51,7 @@ namespace XTViewModel.VMCommand
         }
 
         /// <summary>
-        /// Only the top node is refreshed here, so descendants can still show the state set by
-        /// Execute.
+        /// RefreshData(true) refreshes the top node and, through it, every loaded descendant.
         /// </summary>
         public bool Undo(int contextHandle)
         {
