@@ -149,13 +149,19 @@ namespace XTViewModel.JsonComparer
 
         foreach (JsonProperty prop in jsRootBefore.EnumerateObject())
         {
+          if (!jsRootAfter.TryGetProperty(prop.Name, out JsonElement afterProp))
+          {
+            var removed = new List<string>(ancestors);
+            removed.Add(prop.Name);
+            compRes.Add(new ComparisonResult(fetchAutoID(jsRootBefore), removed, $"Deleted entry", $"{prop.Value}", String.Empty));
+            continue;
+          }
           if (prop.Value.ValueKind == JsonValueKind.Array)
           {
             var childs = new List<string>(ancestors);
             childs.Add(prop.Name);
             JsonElement elemA = prop.Value;
-            // GetProperty throws KeyNotFoundException when the after object lacks the name, so
-            // both versions must share the same property set.
+            // The after object holds this name here; names it lacks were reported as deleted above.
             JsonElement elemB = jsRootAfter.GetProperty(prop.Name);
             // Arguments are passed as (after, before) so arrayHandler iterates the before list,
             // reporting entries no longer present.
@@ -195,10 +201,11 @@ namespace XTViewModel.JsonComparer
       }
       else
       { // check for newly created nodes
-        // Only arrays are inspected here; modified atoms and nested objects were already reported
-        // by the forward pass, which avoids reporting them twice.
+        // Only arrays are inspected here; modified atoms and empty nested objects were already
+        // reported by the forward pass, so nested objects are only walked to reach their arrays.
         foreach (JsonProperty prop in jsRootAfter.EnumerateObject())
         {
+          if (!jsRootBefore.TryGetProperty(prop.Name, out JsonElement otherProp)) { continue; }
           if (prop.Value.ValueKind == JsonValueKind.Array)
           {
             var childs = new List<string>(ancestors);
@@ -208,6 +215,12 @@ namespace XTViewModel.JsonComparer
             // Iterating the after list against the before list surfaces entries present only after
             // the change.
             arrayHandler(mode, elemA, elemB, childs, compRes, "Newly added list object");
+          }
+          else if (prop.Value.ValueKind == JsonValueKind.Object && prop.Value.ToString() != "{}" && otherProp.ToString() != "{}")
+          {
+            var childs = new List<string>(ancestors);
+            childs.Add(prop.Name);
+            compRes = Compare(mode, otherProp, prop.Value, compRes, childs);
           }
         }
 
