@@ -128,7 +128,7 @@ namespace XTViewModel
             int loginReturn = await Task.Run(()=>CurrentServer.Instance(handle).Server.Login(userName, password));
             if (loginReturn>=0)
             {
-                LocalContext session = LocalContext._instances[handle];
+                LocalContext session = Instance(handle);
                 session.Tools.UserID = loginReturn;
                 session.Tools.UserName = userName;
                 session.UserPersistance = new PersistenceBase();
@@ -160,8 +160,11 @@ namespace XTViewModel
         {
             CurrentServer.DeleteSession(handle);
             RootNode.RemoveClientSession(handle);
-            // Unlike Instance and CreateNewSessionHandle, this removal is not done under the lock.
-            _instances.Remove(handle);
+            // Like Instance and CreateNewSessionHandle, this removal is done under the lock.
+            lock (_instances)
+            {
+                _instances.Remove(handle);
+            }
             
         }
 
@@ -191,6 +194,9 @@ namespace XTViewModel
             {
                 parentNode = await GetUINodeByPath(nodeIDs.Reverse().Skip(1).Reverse());
             }
+            // An ancestor that could not be resolved leaves the whole path unresolved.
+            if (parentNode == null)
+                return null;
             parentNode.IsExpanded = true;
 
 
@@ -213,9 +219,11 @@ namespace XTViewModel
             //If resolve path again the user options to expand the nodes gets lost, should go root, level by level
             //Expand only the childs of the found node, but we need to store the child into the node store and return it at the end of the query
             output = await GetUINodeByPath(pathList.Node.PathIDs);
-            // If the path could not be resolved, output is null and this throws
-            // NullReferenceException.
-            AddToNodeStore(output);
+            // If the path could not be resolved, output is null and is returned without caching.
+            if (output != null)
+            {
+                AddToNodeStore(output);
+            }
 
             return output;
         }
@@ -233,6 +241,8 @@ namespace XTViewModel
                 UINode node = await GetUINodeByID(nodeID);
                 parent = node;
             }
+            if (parent == null)
+                return null;
             parent.IsExpanded = true;
             return await Task.Run(() => parent?.Childs.Select(no => AddToNodeStore(no)));
         }
@@ -262,8 +272,8 @@ namespace XTViewModel
             if (_commandStack.Any())
             {
                 UICommandKeeper lastCommand = _commandStack.Last();
-                // The undo receives handle 0, not this context's handle.
-                Task<bool> undoResult = lastCommand.Undo(0);
+                // The undo receives this context's handle.
+                Task<bool> undoResult = lastCommand.Undo(_handle);
                 await undoResult;
                 if (!undoResult.Result)
                 {
