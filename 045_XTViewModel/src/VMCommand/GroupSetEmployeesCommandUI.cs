@@ -16,6 +16,7 @@ namespace XTViewModel.VMCommand
 	{
 		private GroupData _group;
 		private List<EmployeeData> _employees;
+		private List<int> _oldEmployeeIDs;
 
 		// ================================================================
         /// <summary>
@@ -42,6 +43,7 @@ namespace XTViewModel.VMCommand
         // ----------------------------------------------------------------
         public bool Execute(int contextHandle)
 		{
+			_oldEmployeeIDs = _group.EmployeeIDs?.ToList() ?? new List<int>();
 			// The server call comes first. If it throws, neither the group nor any employee view
 			// model has been changed locally.
 			CurrentServer.Instance(contextHandle).EmployeeMethods.SetGroupEmployees(_group.AutoID, _employees.Select(emp => emp.AutoID));
@@ -132,10 +134,29 @@ namespace XTViewModel.VMCommand
         // ----------------------------------------------------------------
         public bool Undo(int contextHandle)
 		{
-			// Undo depends on the server's last command being this one. No local GroupIDs are
-			// reverted here, so the view models keep their state until they are reloaded.
+			// Undo depends on the server's last command being this one. The local group and
+			// employee GroupIDs are then set back to the members held before Execute.
 			CurrentServer.Instance(contextHandle).Server.UndoLastCommand(SharedConst.ACTION_GROUPSETEMPLOYEES);
+			_group.EmployeeIDs = _oldEmployeeIDs;
+			foreach (UIEmployee emp in VMTools.Default.ActiveEmployees.ToList())
+				RestoreMembership(emp);
+			foreach (UIEmployee emp in VMTools.Default.AllEmployees.ToList())
+				RestoreMembership(emp);
 			return true;
+		}
+
+		private void RestoreMembership(UIEmployee emp)
+		{
+			bool member = _oldEmployeeIDs.Contains(emp.Employee.AutoID);
+			if (member == emp.Employee.GroupIDs.Contains(_group.AutoID))
+				return;
+			List<int> group = emp.Employee.GroupIDs.ToList();
+			if (member)
+				group.Add(_group.AutoID);
+			else
+				group.Remove(_group.AutoID);
+			emp.Employee.GroupIDs = group;
+			emp.NotifyPropertyChanged(string.Empty);
 		}
 	}
 }
