@@ -78,7 +78,6 @@ namespace CommonStrings
         public static string Error_FutureBookingDenied => ResourceManager.GetString("Error_FutureBookingDenied", Culture);
         public static string Error_InvalidChar => ResourceManager.GetString("Error_InvalidChar", Culture);
         public static string Error_InvalidEmployee => ResourceManager.GetString("Error_InvalidEmployee", Culture);
-        public static string Error_InvalidFied => ResourceManager.GetString("Error_InvalidFied", Culture);
         public static string Error_InvalidField => ResourceManager.GetString("Error_InvalidField", Culture);
         public static string Error_InvalidMailAddress => ResourceManager.GetString("Error_InvalidMailAddress", Culture);
         public static string Error_InvalidMemo => ResourceManager.GetString("Error_InvalidMemo", Culture);

@@ -55,7 +55,7 @@ namespace DalteRen.DataContracts
     /// </summary>
     [DataMember]
     [Display(ResourceType = typeof(CommonStrings.Strings), Name = "Caption_Department")]
-    [RegularExpression(@"^[\w_\-?!, _/'§&(){}#:;+<>|*€%'^$=""\[\]\x20-\x7F\0.]*$", ErrorMessageResourceType = typeof(CommonStrings.Strings), ErrorMessageResourceName = "Error_InvalidFied")]
+    [RegularExpression(@"^[\w_\-?!, _/'§&(){}#:;+<>|*€%'^$=""\[\]\x20-\x7F\0.]*$", ErrorMessageResourceType = typeof(CommonStrings.Strings), ErrorMessageResourceName = "Error_InvalidField")]
     [Required(AllowEmptyStrings = true, ErrorMessageResourceType = typeof(CommonStrings.Strings), ErrorMessageResourceName = "Error_FieldRequired")]
     public string Department { get; set; } = string.Empty;
     /// <summary>
