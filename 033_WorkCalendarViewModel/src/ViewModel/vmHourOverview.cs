@@ -150,10 +150,10 @@ namespace WorkCalendarViewModel.ViewModel
                 _lastWeek = value;
                 if (_lastWeek)
                 {
-                    // Sunday counts as day 0, so on a Wednesday (3) this steps back 9 days to the
-                    // Monday of the week before, and PeriodTo is the Sunday six days later. On a
-                    // Sunday it steps back only 6 days.
-                    DateTime temp = DateTime.Now.AddDays(-(int)DateTime.Now.DayOfWeek-6);
+                    // Sunday counts as day 0, so it is shifted to count days since Monday: on a
+                    // Wednesday this steps back 9 days to the Monday of the week before, and PeriodTo
+                    // is the Sunday six days later. On a Sunday it steps back 13 days.
+                    DateTime temp = DateTime.Now.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7) - 7);
                     PeriodFrom = temp.Date;
                     PeriodTo = temp.AddDays(6).Date;
 
