@@ -113,10 +113,10 @@ namespace WorkCalendarViewModel.ViewModel
                 _lastWeek = value;
                 if (_lastWeek)
                 {
-                    // DayOfWeek counts Sunday as 0, so this lands on a Monday. On a Wednesday (3)
-                    // it goes back 9 days, giving Monday to Sunday of the previous week. On a
-                    // Sunday (0) it goes back 6 days, so the range ends today.
-                    DateTime dtDate = DateTime.Now.AddDays(-(int)DateTime.Now.DayOfWeek - 6); 
+                    // DayOfWeek counts Sunday as 0, so it is shifted to count days since Monday. On a
+                    // Wednesday it goes back 9 days, giving Monday to Sunday of the previous week. On
+                    // a Sunday it goes back 13 days, to the Monday of the previous week.
+                    DateTime dtDate = DateTime.Now.AddDays(-(((int)DateTime.Now.DayOfWeek + 6) % 7) - 7); 
                     PeriodFrom = dtDate.Date;
                     PeriodTo = dtDate.AddDays(6).Date;
                     SetOutPutFilePath();
