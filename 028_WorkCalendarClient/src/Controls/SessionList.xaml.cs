@@ -126,7 +126,7 @@ namespace WorkCalendarClient.Controls
 
 			// First day of the previous month: for a showDate on day 15, going back one month and
 			// then 14 days lands on day 1 of that month.
-			_viewModel.PeriodFrom = showDate.AddMonths(-1).AddDays(-showDate.Day + 1);
+			_viewModel.PeriodFrom = showDate.AddDays(-showDate.Day + 1).AddMonths(-1);
 			_viewModel.XslFilePath = AppSettings.Instance.LastOverviewXslPath;
 			if (string.IsNullOrWhiteSpace(_viewModel.XslFilePath))
 			{
