@@ -336,6 +336,8 @@ namespace WorkCalendarClient.Controls
                     XTDesktop.App.HandleException(ex);
                 }
             }
+            else
+                RefreshCalendar();
             
         }
 
@@ -388,6 +390,8 @@ namespace WorkCalendarClient.Controls
                     XTDesktop.App.HandleException(ex);
                 }
             }
+            else
+                RefreshCalendar();
         }
 
         private void commandReload_Executed(object sender, ExecutedRoutedEventArgs args)
