@@ -32,7 +32,7 @@ namespace AccountingUI.VMCommand {
             InterfaceTools.CloneForType<AccountingFilter>(_viewModel, filter);
             Result = CurrentServer.Server.DeductNode(filter);
             XtUi.Common.UITools.createXMLFile(_viewModel.OutputFilePath, _viewModel.XslFilePath, _viewModel.GenerateHtmlFile, Result.ExportData);
-            if(_viewModel.OpenHtmlFile) {
+            if(_viewModel.OpenHtmlFile && System.IO.File.Exists(_viewModel.OutputFilePath.Replace(".xml", ".html"))) {
                 // Replace changes every ".xml" in the path, not only the extension.
                 Process.Start(_viewModel.OutputFilePath.Replace(".xml", ".html"));
             }
