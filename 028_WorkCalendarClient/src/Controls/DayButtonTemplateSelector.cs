@@ -85,7 +85,7 @@ namespace WorkCalendarClient.Controls
                    {
                        vm.GetDay(WorkCalendarMain.calendarControl.DisplayDateStart.Value.AddDays(15)); // по среднему выбранному месяцу проходим, чтобы прогнался запрос по неделям
                    }
-                   HoursDayData hours = vm.GetDay(calDate);
+                   HoursDayData hours = vm.GetDay(calDate) ?? new HoursDayData();
 
                    // Totals appear only when hours are due, worked or special; a day with only
                    // vacation or sick hours gets an empty totals field.
