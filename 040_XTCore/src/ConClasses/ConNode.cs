@@ -694,12 +694,12 @@ namespace XTCore.ConClasses
                     Node = ((PackageData)child).Clone()
                 }, typeof(PackageLists));
 
-                // The recorded values are lazy Select queries over the child's collections. They
-                // are not copies taken at this point.
+                // The recorded values are copies taken at this point, so later changes to the
+                // child's collections do not alter what Undo restores.
                 dictOldValues.Add(child.AutoID,
                                   new Tuple<IEnumerable<int>, IEnumerable<int>>(
-                                        child.Employees.Select(em => em.AutoID),
-                                        child.Groups.Select(gr => gr.AutoID)));
+                                        child.Employees.Select(em => em.AutoID).ToList(),
+                                        child.Groups.Select(gr => gr.AutoID).ToList()));
 
                 child.SetEmployees(_package.Employees);
                 child.SetGroups(_package.Groups);
