@@ -273,17 +273,13 @@ namespace XTCore.Commands
             {
                 newParent.RefreshData();
             }
-            // When there is no parent the project key is 0. Locks are always taken old project
-            // first, then new.
-            object oldProjLock = XTApplication.GetCreditHourLock(oldParent != null
-                                                                    ? oldParent.GetProjectID()
-                                                                    : 0);
-            object newProjLock = XTApplication.GetCreditHourLock(newParent != null
-                                                                    ? newParent.GetProjectID()
-                                                                    : 0);
-            lock (oldProjLock)
+            // When there is no parent the project key is 0. Locks are always taken in ascending
+            // project order, whichever direction the move goes.
+            int oldProjID = oldParent != null ? oldParent.GetProjectID() : 0;
+            int newProjID = newParent != null ? newParent.GetProjectID() : 0;
+            lock (XTApplication.GetCreditHourLock(Math.Min(oldProjID, newProjID)))
             {
-                lock (newProjLock)
+                lock (XTApplication.GetCreditHourLock(Math.Max(oldProjID, newProjID)))
                 {
                     var ent = XTDatabase.XTDatabase.GetContext();
                     try
