@@ -46,17 +46,13 @@ namespace XTCore.Employees
             AssignBaseValues(baseObj);
         }
 
-        protected static void LoadCache()
+        protected static Dictionary<int, Group> LoadCache()
         {
             lock (cacheLock)
             {
-                // Entries older than ten minutes are dropped so the next lookup rebuilds the whole
-                // cache from the database.
-                if (cacheTime + new TimeSpan(0, 10, 0) < DateTime.UtcNow)
-                {
-                    groupsCache = null;
-                }
-                if (groupsCache == null)
+                // Entries older than ten minutes are rebuilt from the database; the new dictionary
+                // replaces the old one only once it is full.
+                if (groupsCache == null || cacheTime + new TimeSpan(0, 10, 0) < DateTime.UtcNow)
                 {
                     Entities context = XTDatabase.XTDatabase.GetContext();
                     var grs = from gr in context.GROUPS
@@ -67,13 +63,15 @@ namespace XTCore.Employees
                                            select em.MITARBEITERID
                               };
                     var grsList = grs.ToList();
-                    groupsCache = new Dictionary<int, Group>(grsList.Count);
+                    var cache = new Dictionary<int, Group>(grsList.Count);
                     foreach(var g in grsList)
                     {
-                        groupsCache.Add(g.dataObj.AUTOID, new Group(g.dataObj,g.EmpIDs));
+                        cache.Add(g.dataObj.AUTOID, new Group(g.dataObj,g.EmpIDs));
                     }
+                    groupsCache = cache;
                     cacheTime = DateTime.UtcNow;
                 }
+                return groupsCache;
             }
         }
 
@@ -98,19 +96,17 @@ namespace XTCore.Employees
         public static Group GetGroup(int groupID)
         {
             Group gr;
-            LoadCache();
             // Throws KeyNotFoundException when the ID is not cached; there is no fallback to the
             // database.
-            gr = groupsCache[groupID];
+            gr = LoadCache()[groupID];
             return gr;
         }
 
         public static ICollection<Group> GetGroups()
         {
-            LoadCache();
-            // This hands back the live value collection, which LoadCache or RefreshCache can later
-            // swap out from under the caller.
-            return groupsCache.Values;
+            // This hands back the value collection of the dictionary current at this moment; a
+            // later LoadCache or RefreshCache replaces that dictionary, not its contents.
+            return LoadCache().Values;
         }
 
         public static void RefreshCache()
