@@ -69,23 +69,19 @@ namespace XTCore.Employees
 
 
         /// <summary>
-        /// Builds or refreshes the static cache under cacheLock; callers must call this before
-        /// reading employeesCache.
+        /// Builds or refreshes the static cache under cacheLock and returns it; callers read the
+        /// returned dictionary, not employeesCache.
         /// </summary>
-        protected static void LoadCache()
+        protected static Dictionary<long, Employee> LoadCache()
         {
             lock (cacheLock)
             {
-                // Entries older than ten minutes are dropped and rebuilt from the database, so
-                // edits made by other processes show up within that time.
-                if (cacheTime + new TimeSpan(0, 10, 0) < DateTime.UtcNow)
+                // Entries older than ten minutes are rebuilt from the database, so edits made by
+                // other processes show up within that time. The new dictionary replaces the old
+                // one only once it is full.
+                if (employeesCache == null || cacheTime + new TimeSpan(0, 10, 0) < DateTime.UtcNow)
                 {
-                    employeesCache = null;
-                }
-
-                if (employeesCache == null)
-                {
-                    employeesCache = new Dictionary<long, Employee>();
+                    var cache = new Dictionary<long, Employee>();
 
                     // Both active and archived employees go into the cache, so GetEmployee also
                     // finds archived staff.
@@ -93,11 +89,13 @@ namespace XTCore.Employees
                     {
                         // Add throws on a duplicate key; AutoID comes from the primary key, so
                         // each ID occurs once.
-                        employeesCache.Add(empl.AutoID, empl);
+                        cache.Add(empl.AutoID, empl);
                     }
 
+                    employeesCache = cache;
                     cacheTime = DateTime.UtcNow;
                 }
+                return employeesCache;
             }
         }
 
@@ -107,14 +105,14 @@ namespace XTCore.Employees
         /// </summary>
         public static Employee GetEmployee(long employeeID)
         {
-            LoadCache();
+            var cache = LoadCache();
 
-            if (!employeesCache.ContainsKey(employeeID))
+            if (!cache.ContainsKey(employeeID))
             {
                 return null;
             }
 
-            return employeesCache[employeeID];
+            return cache[employeeID];
         }
 
         /// <summary>
@@ -553,10 +551,8 @@ namespace XTCore.Employees
 
         public void ValidateForInsert()
         {
-            LoadCache();
-
             // The login check runs against the cache, which may be up to ten minutes old.
-            if (employeesCache.Values.Count(e => e.Login == Login) > 0)
+            if (LoadCache().Values.Count(e => e.Login == Login) > 0)
             {
                 throw new ValidationException(Strings.Error_DuplicateLogin);
             }
