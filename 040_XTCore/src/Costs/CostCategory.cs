@@ -106,9 +106,8 @@ namespace XTCore.Costs
         {
             // LoadCache can rebuild the dictionary, so unknown ids return null rather than
             // throwing.
-            LoadCache();
             CostCategory result = null;
-            categoriesCache.TryGetValue(autoID, out result);
+            LoadCache().TryGetValue(autoID, out result);
             return result;
         }
 
@@ -142,28 +141,28 @@ namespace XTCore.Costs
             return resultSet;
         }
 
-        protected static void LoadCache()
+        protected static Dictionary<long, CostCategory> LoadCache()
         {
-            // The lock guarantees a single rebuild at a time. GetCategory reads the dictionary
-            // after the lock is released, so it holds the reference that was current at that
-            // moment.
+            // The lock guarantees a single rebuild at a time. GetCategory reads the returned
+            // dictionary after the lock is released, so it holds the reference that was current
+            // at that moment.
             lock (cacheLock)
             {
                 // After 10 minutes, for example when loaded at 12:00 and read at 12:10:01, the
-                // cache is dropped and reloaded.
-                if (cacheTime + new TimeSpan(0, 10, 0) < DateTime.UtcNow)
-                    categoriesCache = null;
-                if (categoriesCache == null)
+                // cache is rebuilt; the new dictionary replaces the old one only once it is full.
+                if (categoriesCache == null || cacheTime + new TimeSpan(0, 10, 0) < DateTime.UtcNow)
                 {
-                    categoriesCache = new Dictionary<long, CostCategory>();
+                    var cache = new Dictionary<long, CostCategory>();
                     foreach (var cc in GetCategories())
                     {
-                        // Add throws on a duplicate AutoID, which would leave a partial dictionary
-                        // behind.
-                        categoriesCache.Add(cc.AutoID, cc);
+                        // Add throws on a duplicate AutoID, which leaves the previous dictionary
+                        // in place.
+                        cache.Add(cc.AutoID, cc);
                     }
+                    categoriesCache = cache;
                     cacheTime = DateTime.UtcNow;
                 }
+                return categoriesCache;
             }
         }
 
