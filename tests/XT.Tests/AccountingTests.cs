@@ -84,6 +84,27 @@ namespace XT.Tests
         }
 
         [Fact]
+        public void ReversePreviewSkipsNodesOutsideTheFilter()
+        {
+            int leaf = AddOffered("Unfinished", 10);
+            Deduct(new AccountingFilter { NodeIds = new[] { leaf }, Step1 = true, PerformDeduction = true });
+            Assert.Equal(10, Node(leaf).PreparedHours);
+            var amounts = _acc.GetDeductables(new AccountingFilter { NodeIds = new[] { leaf }, Step1 = true, Reverse = true, OnlyFullProgressNodes = true });
+            Assert.Equal(0, amounts.HoursDeductable);
+        }
+
+        [Fact]
+        public void ParentUnitSumsAllSelectedChildren()
+        {
+            int project = PackageTreeTests.Add(_tree, -1, "Siblings");
+            int a = _tree.AddPackage(project, new PackageData { Caption = "A", Actual = true, Billtype = BillType.Offered, OfferedHours = 3 }, PackageTreeTests.NewLists());
+            int b = _tree.AddPackage(project, new PackageData { Caption = "B", Actual = true, Billtype = BillType.Offered, OfferedHours = 4 }, PackageTreeTests.NewLists());
+            var xml = Deduct(new AccountingFilter { NodeIds = new[] { a, b }, Step1 = true, PerformDeduction = false });
+            var parent = xml.Root.Elements("DeductUnit").Single(u => u.Element("Node").Attribute("ID").Value == "PR" + project);
+            Assert.Equal("7", parent.Element("AffectedHours").Value.Split('.', ',')[0]);
+        }
+
+        [Fact]
         public void FilterIsSavedAndRestored()
         {
             int leaf = AddOffered("Filter", 5);

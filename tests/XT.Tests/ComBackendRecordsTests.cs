@@ -135,6 +135,11 @@ namespace XT.Tests
             Ok(attachments[0].Delete());
             attachments.Refresh();
             Assert.Equal(0, attachments.Count);
+
+            // a file that is not there is not reported as added
+            Assert.NotEqual(0, attachments.AddAttachment(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), "gone.txt", null, "", "", "").ErrNo);
+            attachments.Refresh();
+            Assert.Equal(0, attachments.Count);
         }
 
         [Fact]

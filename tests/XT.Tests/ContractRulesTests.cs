@@ -107,6 +107,7 @@ namespace XT.Tests
             Assert.Equal(1, InterfaceTools.CompareFloat(1m, 2m, 0.001m));
             Assert.Equal(-1, InterfaceTools.CompareFloat(2m, 1m, 0.001m));
             Assert.Equal("1:15", 1.2583m.DurationToStr());
+            Assert.Equal("1:01", (61m / 60).DurationToStr());
             Assert.Equal("-", decimal.MaxValue.DurationToStr());
             Assert.Equal(1.25m, InterfaceTools.SnapDuration(1.2m, 15));
             Assert.Equal(decimal.MaxValue, InterfaceTools.SnapDuration(decimal.MaxValue, 15));

@@ -94,6 +94,8 @@ namespace XT.Tests
 
             var found = _tree.SearchNodes(new SearchNodesData { SearchText = "level", MaxResults = 10 });
             Assert.Contains(found, l => l.Node.AutoID == child);
+            // all words must match: a first word found nowhere finds nothing
+            Assert.DoesNotContain(_tree.SearchNodes(new SearchNodesData { SearchText = "nowhere level", MaxResults = 10 }), l => l.Node.AutoID == child);
         }
 
         [Fact]

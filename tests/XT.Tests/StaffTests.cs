@@ -126,6 +126,12 @@ namespace XT.Tests
             global.HasCostAccess = true;
             _staff.SetEmployeeGlobalAccess(id, global);
             Assert.True(_staff.GetEmployeeGlobalAccess(id).HasCostAccess);
+            // the log's before-image holds the employee's former rights, not the supervisor's
+            var filter = _client.GetFilterOptions();
+            filter.StartTime = DateTime.Now.AddHours(-1);
+            filter.EndTime = DateTime.Now.AddHours(1);
+            filter.ActionIDs = new List<int> { SharedConst.ACTION_CHANGEACCESS };
+            Assert.Contains("<HasCostAccess>false</HasCostAccess>", _client.GetLogEntries(filter).OrderBy(l => l.AutoID).Last().DataBefore);
 
             var sessions = _staff.GetEmployeeSessionAccess(id);
             sessions.HasEditAccess = true;
@@ -156,6 +162,11 @@ namespace XT.Tests
             customers.EditCustomer(acme, new[] { Wage(90, 2026) });
             Assert.Equal("Hamburg", customers.GetCustomers().Single(c => c.AutoID == id).Place);
             Assert.Equal(90, customers.GetCustomerWages(id).Single().WageIntern);
+            // a rate left blank is read back as blank, not as 0
+            var blank = Wage(95, 2026);
+            blank.WageExtern = null;
+            customers.EditCustomer(acme, new[] { blank });
+            Assert.Null(customers.GetCustomerWages(id).Single().WageExtern);
 
             customers.DeleteCustomer(id);
             Assert.DoesNotContain(customers.GetCustomers(), c => c.AutoID == id);

@@ -64,5 +64,13 @@ namespace XT.Tests
             UIApplication.ExecuteCommand(new AttachmentTypeDeleteCommandUI(type.AutoID));
             Assert.DoesNotContain(VMAttTools.Default.AttachmentTypes, t => t.AutoID == type.AutoID);
         }
+
+        [Fact]
+        public void RemovingASuffixKeepsEntriesThatContainIt()
+        {
+            var type = new UIAttachmentType { Suffixes = "pdf|df" };
+            type.RemoveSuffix("df");
+            Assert.Equal("pdf", type.Suffixes);
+        }
     }
 }

@@ -81,6 +81,7 @@ namespace XT.Tests
             Assert.Equal(80, a.Costs.Single().Cost.NetCost);
 
             UIApplication.ExecuteCommand(new CostMoveCommandUI(a.Costs, b));
+            Assert.Empty(a.Costs);
             a.Refresh();
             Assert.Empty(a.Costs);
             Assert.Equal(80, b.Package.NetCost);

@@ -61,6 +61,11 @@ namespace XT.Tests
 
             UIApplication.ExecuteCommand(new GroupSetEmployeesCommandUI(group, new[] { dora }));
             Assert.Equal("Developers", VMTools.Default.AllEmployees.Single(e => e.Employee.AutoID == dora.AutoID).GroupsText);
+            // undo takes the membership back in the loaded employees too
+            Assert.Equal(SharedConst.ACTION_GROUPSETEMPLOYEES, ViewModelFixture.Undo());
+            Assert.Equal(string.Empty, VMTools.Default.AllEmployees.Single(e => e.Employee.AutoID == dora.AutoID).GroupsText);
+            Assert.Empty(group.EmployeeIDs);
+            UIApplication.ExecuteCommand(new GroupSetEmployeesCommandUI(group, new[] { dora }));
 
             group.Name = "Engineers";
             UIApplication.ExecuteCommand(new GroupEditCommandUI(group));

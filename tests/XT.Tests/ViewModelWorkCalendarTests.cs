@@ -115,6 +115,38 @@ namespace XT.Tests
         }
 
         [Fact]
+        public void OvertimeOfEmployeesWithDottedLoginsGoesIntoOneFileEach()
+        {
+            var anna = AddEmployee("ot.anna");
+            var bert = AddEmployee("ot.bert");
+            string dir = Path.Combine(TestDatabase.Folder, "overtime-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            // no HTML is written, so the one to open is not there
+            var overview = new vmHourOverview { AllowPeriodFromChange = true, PeriodFrom = Monday, PeriodTo = Monday.AddDays(6), GenerateHtmlFile = false, OpenHtmlFile = true };
+            overview.Employees.Add(new UIEmployee(anna));
+            overview.Employees.Add(new UIEmployee(bert));
+            overview.OutputFilePath = Path.Combine(dir, "overtime.xml");
+            UIApplication.ExecuteCommand(new CalculateOvertimeCommand(overview, dir));
+
+            Assert.True(File.Exists(Path.Combine(dir, "overtime_ot.anna.xml")));
+            Assert.True(File.Exists(Path.Combine(dir, "overtime_ot.bert.xml")));
+        }
+
+        [Fact]
+        public void WorkplanPeriodStartingBeforeTheOvertimeDateIsNotEdited()
+        {
+            var walt = AddEmployee("walt");
+            UIApplication.ExecuteCommand(new WorkplanAddCommandUI(new vmWorkplan(Server.GetWorkplan(walt.AutoID), walt), new vmWorkplanEntry(new WorkplanData { EmployeeID = walt.AutoID, ValidFrom = new DateTime(2021, 5, 1), ValidUntil = new DateTime(2021, 12, 31), HoursMon = 4, HoursTue = 4, HoursWed = 4, HoursThu = 4, HoursFri = 4 })));
+            var plan = new vmWorkplan(Server.GetWorkplan(walt.AutoID), new EmployeeData { AutoID = walt.AutoID, OvertimeDate = new DateTime(2021, 5, 31) });
+            var edited = plan.Periods.Single(p => p.ValidFrom == new DateTime(2021, 5, 1));
+            var original = (WorkplanData)edited.Clone();
+            edited.ValidFrom = new DateTime(2021, 6, 1);
+
+            Assert.ThrowsAny<Exception>(() => UIApplication.ExecuteCommand(new WorkplanEditCommandUI(plan, edited, original)));
+            Assert.Contains(Server.GetWorkplan(walt.AutoID), p => p.ValidFrom == new DateTime(2021, 5, 1));
+        }
+
+        [Fact]
         public void WorkplanPeriodsAreAddedEditedDeletedAndUndone()
         {
             var wilma = AddEmployee("wilma");

@@ -85,6 +85,7 @@ namespace XT.Tests
 
             _wc.SetHoliday(easter, 1, "Easter Monday");
             Assert.Equal(0, Day(emp, easter).DebitHours);
+            Assert.Equal("Easter Monday", Day(emp, easter).Remark);
             _client.UndoLastCommand(4500);
             Assert.Equal(6, Day(emp, easter).DebitHours);
 
@@ -150,6 +151,7 @@ namespace XT.Tests
 
             _client.UndoLastCommand((short)WorkCalendarInterface.ActionID.ACTION_CALCOVERTIME);
             Assert.Equal(0, _staff.GetEmployee(emp).OvertimeAccount);
+            Assert.Null(_staff.GetEmployee(emp).OvertimeDate);
         }
 
         [Fact]
@@ -174,11 +176,15 @@ namespace XT.Tests
         {
             int emp = AddEmployee("wilma");
             Assert.Equal(-42, _wc.GetWorkplan(emp).Single().AutoID);
+            // a stored free Saturday that the plan gives hours gets no vacation or ill hours
+            _wc.SaveDay(Day(emp, new DateTime(2021, 5, 1)));
 
-            var period = new WorkplanData { EmployeeID = emp, ValidFrom = new DateTime(2021, 5, 1), ValidUntil = new DateTime(2021, 12, 31), HoursMon = 4, HoursTue = 4, HoursWed = 4, HoursThu = 4, HoursFri = 4 };
+            var period = new WorkplanData { EmployeeID = emp, ValidFrom = new DateTime(2021, 5, 1), ValidUntil = new DateTime(2021, 12, 31), HoursMon = 4, HoursTue = 4, HoursWed = 4, HoursThu = 4, HoursFri = 4, HoursSat = 2 };
             _wc.SetWorkplan(emp, new[] { period });
             Assert.Equal(4, _wc.GetWorkplan(emp).Single().HoursMon);
             Assert.Equal(4, Day(emp, new DateTime(2021, 5, 3)).DebitHours);
+            var saturday = Day(emp, new DateTime(2021, 5, 1));
+            Assert.Equal(new[] { 2m, 0m, 0m }, new[] { saturday.DebitHours, saturday.VacationHours, saturday.IllHours });
 
             // stored days of the period follow the changed plan
             period.HoursMon = 6;
