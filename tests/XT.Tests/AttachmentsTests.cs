@@ -16,7 +16,7 @@ namespace XT.Tests
     {
         public AttachmentsFixture()
         {
-            AttachmentsDB.AttachmentsDatabase.Init(TestDatabase.EntityString("AttachmentsContext", TestDatabase.Create("files", "018_AttachmentsDB/sql/XTFiles.sql")));
+            AttachmentsDB.AttachmentsDatabase.Init(TestDatabase.EntityString("AttachmentsContext", TestDatabase.Create("files", "AttachmentsDB/sql/XTFiles.sql")));
         }
     }
 

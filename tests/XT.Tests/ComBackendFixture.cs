@@ -17,7 +17,7 @@ namespace XT.Tests
 
         public ComBackendFixture()
         {
-            AttachmentsDB.AttachmentsDatabase.Init(TestDatabase.EntityString("AttachmentsContext", TestDatabase.Create("files", "018_AttachmentsDB/sql/XTFiles.sql")));
+            AttachmentsDB.AttachmentsDatabase.Init(TestDatabase.EntityString("AttachmentsContext", TestDatabase.Create("files", "AttachmentsDB/sql/XTFiles.sql")));
             // the reset of the view models logs in through the connector XT.Init selects, setting the first password
             WcfShared.WcfShared.Settings["BackendConnector"] = "WCF";
             ViewModelFixture.Start();

@@ -18,7 +18,7 @@ namespace XT.Tests
 
         public CoreFixture()
         {
-            Db = TestDatabase.Create(GetType().Name, "041_XTModel/sql/XTModel.sql");
+            Db = TestDatabase.Create(GetType().Name, "XTModel/sql/XTModel.sql");
             XTDatabase.XTDatabase.ProviderConnStr = Db;
             XTDatabase.XTDatabase.Init(TestDatabase.EntityString("XTModel", Db));
             SetStatic(typeof(XTApplication), "_initDone", true);

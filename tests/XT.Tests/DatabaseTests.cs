@@ -21,7 +21,7 @@ namespace XT.Tests
         [Fact]
         public void InitUpgradesAFreshDatabaseAndLeavesTheUpgradedOneAlone()
         {
-            string db = TestDatabase.Create("upgrade", "041_XTModel/sql/XTModel.sql");
+            string db = TestDatabase.Create("upgrade", "XTModel/sql/XTModel.sql");
             Assert.Equal(38, Version(db));
             XTDatabase.XTDatabase.Init(TestDatabase.EntityString("XTModel", db));
             Assert.Equal(45, Version(db));

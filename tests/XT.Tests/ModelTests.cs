@@ -11,7 +11,7 @@ namespace XT.Tests
     /// </summary>
     public class ModelTests
     {
-        private static readonly string Db = TestDatabase.Create("model", "041_XTModel/sql/XTModel.sql");
+        private static readonly string Db = TestDatabase.Create("model", "XTModel/sql/XTModel.sql");
 
         static ModelTests()
         {
@@ -95,7 +95,7 @@ namespace XT.Tests
         [Fact]
         public void AttachmentFilesGetTheirGeneratedKey()
         {
-            string files = TestDatabase.Create("files", "018_AttachmentsDB/sql/XTFiles.sql");
+            string files = TestDatabase.Create("files", "AttachmentsDB/sql/XTFiles.sql");
             AttachmentsDB.AttachmentsDatabase.Init(TestDatabase.EntityString("AttachmentsContext", files));
             var file = new AttachmentsDB.FILES { FILENAME = "a.txt", FILEDATA = new byte[] { 1, 2, 3 } };
             using (var ent = AttachmentsDB.AttachmentsDatabase.GetContext())
