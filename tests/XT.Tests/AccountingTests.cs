@@ -12,7 +12,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Job 23: deduct and its filter, lock and undo, through AccountingCoreClient as the accounting window calls it
+    /// Deduct and its filter, lock and undo, through AccountingCoreClient as the accounting window calls it
     /// </summary>
     public class AccountingTests : IClassFixture<CoreFixture>
     {

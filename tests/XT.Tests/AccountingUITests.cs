@@ -4,7 +4,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Job 35: the accounting window's connector (004 CurrentServer) takes the session from the backend by itself
+    /// The accounting window's connector (AccountingUI's CurrentServer) takes the session from the backend by itself
     /// </summary>
     public class AccountingUITests : IClassFixture<ViewModelFixture>
     {

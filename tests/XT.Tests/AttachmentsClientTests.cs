@@ -12,7 +12,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Job 36 as the attachments tab runs it (006 AttachmentHelper without its file dialogs): a file is added, checked
+    /// Attachments as the attachments tab handles them (AttachmentHelper without its file dialogs): a file is added, checked
     /// out into the temporary folder, edited there and stored back as the next version
     /// </summary>
     public class AttachmentsClientTests : IClassFixture<ViewModelAttachmentsFixture>

@@ -21,7 +21,7 @@ namespace XT.Tests
     }
 
     /// <summary>
-    /// Job 24: attachments and attachment types through AttachmentsCoreClient as the attachments control calls it
+    /// Attachments and attachment types through AttachmentsCoreClient as the attachments control calls it
     /// </summary>
     public class AttachmentsTests : IClassFixture<AttachmentsFixture>
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Jobs 1-7: backend start, login, passwords, settings, global access, licence data, audit log, update check,
+    /// Backend start, login, passwords, settings, global access, licence data, audit log, update check,
     /// through CoreClient as the clients create it
     /// </summary>
     public class BackendTests : IClassFixture<CoreFixture>
@@ -125,7 +125,7 @@ namespace XT.Tests
     }
 
     /// <summary>
-    /// Jobs 2-3 on a database whose first user has no password yet
+    /// Login on a database whose first user has no password yet
     /// </summary>
     public class LoginTests : IClassFixture<CoreFixture>
     {

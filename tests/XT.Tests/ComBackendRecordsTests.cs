@@ -14,7 +14,7 @@ using XTRoot = XTBackend2.Classes.XT;
 namespace XT.Tests
 {
     /// <summary>
-    /// COM jobs C10-C13 (job 29): sessions, costs, attachments and attachment types of nodes over WCF against the
+    /// COM backend: sessions, costs, attachments and attachment types of nodes over WCF against the
     /// server stand-in
     /// </summary>
     public class ComBackendRecordsTests : IClassFixture<ComBackendFixture>

@@ -12,7 +12,7 @@ using XTRoot = XTBackend2.Classes.XT;
 namespace XT.Tests
 {
     /// <summary>
-    /// COM jobs C14-C19 (job 29): employees, groups, customers, cost categories, the work calendar and the local
+    /// COM backend: employees, groups, customers, cost categories, the work calendar and the local
     /// contacts over WCF against the server stand-in. A new root object reads the lists anew.
     /// </summary>
     public class ComBackendStaffTests : IClassFixture<ComBackendFixture>

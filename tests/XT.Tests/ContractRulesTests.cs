@@ -12,7 +12,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// The validation rules of the data contracts (037) and the texts they report
+    /// The validation rules of the data contracts (DalteRen) and the texts they report
     /// </summary>
     public class ContractRulesTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Job 1: the shipped schema and XTDatabase.Init's upgrade 38 -> 45
+    /// The shipped schema and XTDatabase.Init's upgrade 38 -> 45
     /// </summary>
     public class DatabaseTests
     {

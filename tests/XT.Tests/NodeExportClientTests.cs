@@ -4,7 +4,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Job 40: the export command's connector (020 CurrentServer) takes the session from the backend by itself
+    /// The export command's connector (NodeExportClient's CurrentServer) takes the session from the backend by itself
     /// </summary>
     public class NodeExportClientTests : IClassFixture<ViewModelFixture>
     {

@@ -13,7 +13,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Job 25: export profiles and the XML export of nodes, through NodeExportCoreClient as the export window calls it
+    /// Export profiles and the XML export of nodes, through NodeExportCoreClient as the export window calls it
     /// </summary>
     public class NodeExportTests : IClassFixture<CoreFixture>
     {

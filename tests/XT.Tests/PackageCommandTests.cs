@@ -10,7 +10,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Jobs 11-15 and 5: package commands through PackageClient, and the undo of the last command
+    /// Package commands through PackageClient, and the undo of the last command
     /// </summary>
     public class PackageCommandTests : IClassFixture<CoreFixture>
     {

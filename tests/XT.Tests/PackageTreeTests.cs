@@ -9,7 +9,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Jobs 8-10: browsing the tree, favourites, open by path, search and last booked, through PackageClient
+    /// Browsing the tree, favourites, open by path, search and last booked, through PackageClient
     /// </summary>
     public class PackageTreeTests : IClassFixture<CoreFixture>
     {

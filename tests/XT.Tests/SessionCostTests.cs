@@ -8,7 +8,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Jobs 16-18: sessions, daily sessions, costs, cost categories and the exceeded-hours report through PackageClient
+    /// Sessions, daily sessions, costs, cost categories and the exceeded-hours report through PackageClient
     /// and CoreClient
     /// </summary>
     public class SessionCostTests : IClassFixture<CoreFixture>

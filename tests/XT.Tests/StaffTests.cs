@@ -9,7 +9,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Jobs 19-22: employees, groups, access rights and customers through EmployeeClient and CustomerClient
+    /// Employees, groups, access rights and customers through EmployeeClient and CustomerClient
     /// </summary>
     public class StaffTests : IClassFixture<CoreFixture>
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Jobs 41 and 19 below the stopwatch pane (025 vmStopwatch): the watch runs, is kept and restored as the
+    /// What runs below the stopwatch pane (vmStopwatch): the watch runs, is kept and restored as the
     /// desktop keeps it, and its time is booked as a session of its node
     /// </summary>
     public class StopWatchClientTests : IClassFixture<ViewModelFixture>

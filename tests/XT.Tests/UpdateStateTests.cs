@@ -6,7 +6,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Job 7: the update check reads the published update state
+    /// The update check reads the published update state
     /// </summary>
     public class UpdateStateTests
     {

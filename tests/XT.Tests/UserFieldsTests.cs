@@ -5,7 +5,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Job 27: the user fields of a node, through PrivoZoClient as the node's property tab calls it
+    /// The user fields of a node, through PrivoZoClient as the node's property tab calls it
     /// </summary>
     public class UserFieldsTests : IClassFixture<CoreFixture>
     {

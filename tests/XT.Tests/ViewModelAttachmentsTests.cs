@@ -13,7 +13,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// View-model jobs 25-28: attachments and attachment types as the attachments control runs them; the attachments
+    /// View models: attachments and attachment types as the attachments control runs them; the attachments
     /// connector takes its session from the view models' backend by itself
     /// </summary>
     public class ViewModelAttachmentsTests : IClassFixture<ViewModelAttachmentsFixture>

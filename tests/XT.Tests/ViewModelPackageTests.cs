@@ -11,7 +11,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// View-model jobs 1-9: the tree through RootNode and UINode, and the package commands as the node windows and
+    /// View models: the tree through RootNode and UINode, and the package commands as the node windows and
     /// the COM objects run them through UIApplication
     /// </summary>
     public class ViewModelPackageTests : IClassFixture<ViewModelFixture>

@@ -9,7 +9,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// View-model jobs 14-20: sessions, costs and cost categories as the session list, cost list and cost category
+    /// View models: sessions, costs and cost categories as the session list, cost list and cost category
     /// windows run them
     /// </summary>
     public class ViewModelSessionCostTests : IClassFixture<ViewModelFixture>

@@ -10,7 +10,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// View-model jobs 11 and 21-24: employees, groups and customers as the employee and customer windows run them,
+    /// View models: employees, groups and customers as the employee and customer windows run them,
     /// and the undo stack of UIApplication
     /// </summary>
     public class ViewModelStaffTests : IClassFixture<ViewModelFixture>

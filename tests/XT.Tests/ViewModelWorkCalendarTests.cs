@@ -16,7 +16,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// View-model jobs 29-33: the work calendar commands with their undo as the calendar windows run them; the work
+    /// View models: the work calendar commands with their undo as the calendar windows run them; the work
     /// calendar connector takes its session from the view models' backend. March 2021 begins on a Monday.
     /// </summary>
     public class ViewModelWorkCalendarTests : IClassFixture<ViewModelFixture>

@@ -38,7 +38,7 @@ namespace XT.Tests
     }
 
     /// <summary>
-    /// Job 28: login and a package edit through each IXT client family (046 and 026)
+    /// Login and a package edit through each IXT client family (XTWCFConnector and WCFConnector2)
     /// </summary>
     public class WcfTests : IClassFixture<WcfFixture>
     {
@@ -83,7 +83,7 @@ namespace XT.Tests
     }
 
     /// <summary>
-    /// Job 28: one job of each plug-in through its WCF client, on the session handle of a logged-in WFCClient
+    /// One use of each plug-in through its WCF client, on the session handle of a logged-in WFCClient
     /// </summary>
     public class WcfPluginTests : IClassFixture<WcfFixture>
     {
@@ -118,7 +118,7 @@ namespace XT.Tests
         [Fact]
         public void UserFieldsAreSavedOverWcf()
         {
-            // the user-fields client of 016, the one class there that implements FieldMethods
+            // the user-fields client of ZalreTro, the one class there that implements FieldMethods
             var type = System.Reflection.Assembly.Load("ZalreTro").GetTypes().Single(t => typeof(BelriLio.FieldMethods).IsAssignableFrom(t));
             var fields = (BelriLio.FieldMethods)System.Activator.CreateInstance(type);
             fields.SetSessionData(_client.GetHandle());

@@ -15,7 +15,7 @@ using Xunit;
 namespace XT.Tests
 {
     /// <summary>
-    /// Job 26: hours, holidays, vacation, illness, overtime, exports and workplans, through WorkCalendarCoreClient
+    /// Hours, holidays, vacation, illness, overtime, exports and workplans, through WorkCalendarCoreClient
     /// as the work calendar's view models call it. March 2021 begins on a Monday.
     /// </summary>
     public class WorkCalendarTests : IClassFixture<CoreFixture>
