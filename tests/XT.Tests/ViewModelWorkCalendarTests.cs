@@ -57,13 +57,13 @@ namespace XT.Tests
 
             UIApplication.ExecuteCommand(new SetHolidayCommand(easter, 1, "Easter Monday"));
             Assert.Equal(0, Day(emp, easter).DebitHours);
-            Assert.Equal(4500, ViewModelFixture.Undo());
+            Assert.Equal((short)ActionID.ACTION_SETHOLIDAY, ViewModelFixture.Undo());
             Assert.Equal(8, Day(emp, easter).DebitHours);
 
             UIApplication.ExecuteCommand(new SetHolidayCommand(easter, 1, "Easter Monday"));
             UIApplication.ExecuteCommand(new RemoveHolidayCommand(easter, "no holiday"));
             Assert.Equal(8, Day(emp, easter).DebitHours);
-            Assert.Equal(4511, ViewModelFixture.Undo());
+            Assert.Equal((short)ActionID.ACTION_REMOVEHOLIDAY, ViewModelFixture.Undo());
             Assert.Equal(0, Day(emp, easter).DebitHours);
         }
 

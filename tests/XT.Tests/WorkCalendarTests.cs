@@ -11,6 +11,7 @@ using WorkCalendarInterface.DataContracts;
 using XTCore.Encryption;
 using XTCoreConnector;
 using Xunit;
+using WorkCalendarInterface;
 
 namespace XT.Tests
 {
@@ -86,7 +87,7 @@ namespace XT.Tests
             _wc.SetHoliday(easter, 1, "Easter Monday");
             Assert.Equal(0, Day(emp, easter).DebitHours);
             Assert.Equal("Easter Monday", Day(emp, easter).Remark);
-            _client.UndoLastCommand(4500);
+            _client.UndoLastCommand((short)ActionID.ACTION_SETHOLIDAY);
             Assert.Equal(6, Day(emp, easter).DebitHours);
 
             _wc.SetHoliday(easter, 1, "Easter Monday");

@@ -7,6 +7,7 @@ using DalteRen;
 using DalteRen.DataContracts;
 using WorkCalendarCore.Repositories;
 using WorkCalendarInterface.DataContracts;
+using WorkCalendarInterface;
 
 namespace WorkCalendarCore.Commands
 {
@@ -81,7 +82,7 @@ namespace WorkCalendarCore.Commands
 
         public short GetActionID()
         {
-            return 4511;
+            return (short)ActionID.ACTION_REMOVEHOLIDAY;
         }
     }
 }

@@ -5,6 +5,7 @@ using DalteRen;
 using XTCore.Commands;
 using WorkCalendarCore.Repositories;
 using WorkCalendarInterface.DataContracts;
+using WorkCalendarInterface;
 
 namespace WorkCalendarCore.Commands
 {
@@ -46,7 +47,7 @@ namespace WorkCalendarCore.Commands
             string logActionAfter = InterfaceTools.LogThis(_hours, typeof(HoursDayData));
 
             _app.GetHoursStore().SaveHours(_hours,true);
-            _app.XTApp.GetLog().AddLog((short)4512, "Saved hours at: " + _hours.Date.ToString(), (int)XTCore.Constants.DATATYPE_HOURS, _hours.AutoID, logActionBefore, logActionAfter);
+            _app.XTApp.GetLog().AddLog((short)ActionID.ACTION_SAVEHOURS, "Saved hours at: " + _hours.Date.ToString(), (int)XTCore.Constants.DATATYPE_HOURS, _hours.AutoID, logActionBefore, logActionAfter);
     
         }
 
@@ -65,7 +66,7 @@ namespace WorkCalendarCore.Commands
             string logActionAfter = InterfaceTools.LogThis(_originalHours, typeof(HoursDayData));
 
             _app.GetHoursStore().SaveHours(_originalHours,true);
-            _app.XTApp.GetLog().AddLog((short)4512, "Undo Saved hours at: " + _hours.Date.ToString(), (int)XTCore.Constants.DATATYPE_HOURS, _hours.AutoID, logActionBefore, logActionAfter);
+            _app.XTApp.GetLog().AddLog((short)ActionID.ACTION_SAVEHOURS, "Undo Saved hours at: " + _hours.Date.ToString(), (int)XTCore.Constants.DATATYPE_HOURS, _hours.AutoID, logActionBefore, logActionAfter);
     
         }
     }

@@ -8,6 +8,7 @@ using DalteRen.DataContracts;
 using WorkCalendarCore.Repositories;
 using WorkCalendarInterface.DataContracts;
 using XTCore.Encryption;
+using WorkCalendarInterface;
 
 namespace WorkCalendarCore.Commands
 {
@@ -103,7 +104,7 @@ namespace WorkCalendarCore.Commands
 
         public short GetActionID()
         {
-            return 4500;
+            return (short)ActionID.ACTION_SETHOLIDAY;
         }
     }
 }

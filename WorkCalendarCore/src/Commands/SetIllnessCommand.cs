@@ -8,6 +8,7 @@ using WorkCalendarInterface.DataContracts;
 using XTModel;
 using WorkCalendarCore.Repositories;
 using DalteRen.DataContracts;
+using WorkCalendarInterface;
 
 namespace WorkCalendarCore.Commands
 {
@@ -81,7 +82,7 @@ namespace WorkCalendarCore.Commands
 
         public short GetActionID()
         {
-            return 4503;
+            return (short)ActionID.ACTION_SETILLNESS;
         }
     }
 }

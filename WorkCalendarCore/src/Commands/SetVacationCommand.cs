@@ -8,6 +8,7 @@ using XTCore.Employees;
 using WorkCalendarInterface.DataContracts;
 using XTModel;
 using WorkCalendarCore.Repositories;
+using WorkCalendarInterface;
 
 namespace WorkCalendarCore.Commands
 {
@@ -112,7 +113,7 @@ namespace WorkCalendarCore.Commands
 
         public short GetActionID()
         {
-            return 4501;
+            return (short)ActionID.ACTION_SETVACATION;
         }
     }
 

@@ -3,6 +3,7 @@ using System;
 using DalteRen;
 using XTCore.Commands;
 using WorkCalendarInterface.DataContracts;
+using WorkCalendarInterface;
 
 namespace WorkCalendarCore.Commands
 {
@@ -33,7 +34,7 @@ namespace WorkCalendarCore.Commands
 
         public short GetActionID()
         {
-            return 4507;
+            return (short)ActionID.ACTION_ADDWORKPLANENTRY;
         }
 
         public void Undo()

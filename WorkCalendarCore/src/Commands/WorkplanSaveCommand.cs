@@ -5,6 +5,7 @@ using DalteRen;
 using XTCore.Employees;
 using XTCore.Commands;
 using WorkCalendarInterface.DataContracts;
+using WorkCalendarInterface;
 
 namespace WorkCalendarCore.Commands
 {
@@ -42,7 +43,7 @@ namespace WorkCalendarCore.Commands
 
         public short GetActionID()
         {
-            return 4510;
+            return (short)ActionID.ACTION_SAVEWORKPLAN;
         }
 
         public void Undo()

@@ -101,7 +101,7 @@ namespace WorkCalendarViewModel.VMCommand
         /// </summary>
         public bool Undo(int contextHandle = 0)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4505);
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand((short)ActionID.ACTION_CALCOVERTIME);
 
             return true;
         }
@@ -112,7 +112,7 @@ namespace WorkCalendarViewModel.VMCommand
         }
         public short GetActionID()
         {
-            return 4505;
+            return (short)ActionID.ACTION_CALCOVERTIME;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public short GetActionID()
         {
-            return 4506;
+            return (short)ActionID.ACTION_FILLVACATION;
         }
 
         public string GetHeader()
@@ -43,7 +43,7 @@ namespace WorkCalendarViewModel.VMCommand
         public bool Undo(int contextHandle = 0)
         {
             // Reverses the backend's last command recorded under 4506, matching GetActionID.
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4506);
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand((short)ActionID.ACTION_FILLVACATION);
             return true;
         }
 

@@ -30,7 +30,7 @@ namespace WorkCalendarViewModel.VMCommand
         public bool Undo(int contextHandle = 0)
         {
             // The action ID here must match GetActionID so the backend reverses the right command.
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4511);
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand((short)ActionID.ACTION_REMOVEHOLIDAY);
             // Reload after undo so the restored holiday shows again.
             XTViewModel.VMTools.Default.RefreshEmployees();
             return true;
@@ -42,7 +42,7 @@ namespace WorkCalendarViewModel.VMCommand
         }
         public short GetActionID()
         {
-            return 4511;
+            return (short)ActionID.ACTION_REMOVEHOLIDAY;
         }
     }
 }

@@ -41,7 +41,7 @@ namespace WorkCalendarViewModel.VMCommand
         }
         public short GetActionID()
         {
-            return 4504;
+            return (short)ActionID.ACTION_REMOVEILLNESS;
         }
     }
 }

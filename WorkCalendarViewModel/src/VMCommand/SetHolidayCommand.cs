@@ -37,7 +37,7 @@ namespace WorkCalendarViewModel.VMCommand
         public bool Undo(int contextHandle = 0)
         {
             // The ID must match GetActionID so the backend reverses this command.
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4500);
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand((short)ActionID.ACTION_SETHOLIDAY);
             return true;
         }
 
@@ -48,7 +48,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public short GetActionID()
         {
-            return 4500;
+            return (short)ActionID.ACTION_SETHOLIDAY;
         }
     }
 }

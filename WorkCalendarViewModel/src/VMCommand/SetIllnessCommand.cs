@@ -39,7 +39,7 @@ namespace WorkCalendarViewModel.VMCommand
         }
         public short GetActionID()
         {
-            return 4503;
+            return (short)ActionID.ACTION_SETILLNESS;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace WorkCalendarViewModel.VMCommand
         }
         public short GetActionID()
         {
-            return 4501;
+            return (short)ActionID.ACTION_SETVACATION;
         }
     }
 }

@@ -6,6 +6,7 @@ using DalteRen.TimePeriod;
 using XTViewModel.VMCommand;
 using WorkCalendarInterface.DataContracts;
 using System.Linq;
+using WorkCalendarInterface;
 
 namespace WorkCalendarViewModel.VMCommand
 {
@@ -55,7 +56,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public short GetActionID()
         {
-            return 4507;
+            return (short)ActionID.ACTION_ADDWORKPLANENTRY;
         }
 
         public string GetHeader()
@@ -65,7 +66,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public bool Undo(int contextHandle = 0)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4510);
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand((short)ActionID.ACTION_SAVEWORKPLAN);
             return true;
         }
 	}

@@ -5,6 +5,7 @@ using DalteRen;
 using DalteRen.TimePeriod;
 using XTViewModel.VMCommand;
 using WorkCalendarInterface.DataContracts;
+using WorkCalendarInterface;
 
 namespace WorkCalendarViewModel.VMCommand
 {
@@ -48,7 +49,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public short GetActionID()
         {
-            return 4509;
+            return (short)ActionID.ACTION_DELETEWORKPLANENTRY;
         }
 
         public string GetHeader()
@@ -58,7 +59,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public bool Undo(int contextHandle = 0)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4510);
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand((short)ActionID.ACTION_SAVEWORKPLAN);
             return true;
         }
 	}

@@ -5,6 +5,7 @@ using DalteRen;
 using DalteRen.TimePeriod;
 using XTViewModel.VMCommand;
 using WorkCalendarInterface.DataContracts;
+using WorkCalendarInterface;
 
 namespace WorkCalendarViewModel.VMCommand
 {
@@ -52,7 +53,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public short GetActionID()
         {
-            return 4508;
+            return (short)ActionID.ACTION_EDITWORKPLANENTRY;
         }
 
         public string GetHeader()
@@ -62,7 +63,7 @@ namespace WorkCalendarViewModel.VMCommand
 
         public bool Undo(int contextHandle = 0)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(4510);
+            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand((short)ActionID.ACTION_SAVEWORKPLAN);
             return true;
         }
 	}
