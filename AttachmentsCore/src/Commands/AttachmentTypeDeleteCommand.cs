@@ -49,11 +49,11 @@ namespace AttachmentsCore.Commands
             var deletedXml = InterfaceTools.LogThis(type, typeof(AttachmentsInterface.DataContracts.AttachmentTypeData));
             // A delete has no after state, so the second snapshot is left empty.
             var undeletedXml = string.Empty;
-            _app.XTApp.GetLog().AddLog(4802, "Delete Filetype : " + type.Title, Constants.DATATYPE_ATTACHMENTTYPE, type.AutoID, deletedXml, undeletedXml);
+            _app.XTApp.GetLog().AddLog((short)AttachmentsInterface.ActionID.ACTION_ATTACHMENTTYPEDELETE, "Delete Filetype : " + type.Title, Constants.DATATYPE_ATTACHMENTTYPE, type.AutoID, deletedXml, undeletedXml);
         }
         public short GetActionID()
         {
-            return 4802;
+            return (short)AttachmentsInterface.ActionID.ACTION_ATTACHMENTTYPEDELETE;
         }
 
         public void Undo()

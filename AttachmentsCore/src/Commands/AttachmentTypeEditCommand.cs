@@ -48,11 +48,11 @@ namespace AttachmentsCore.Commands
             ctx.SaveChanges();
             AttachmentType.RefreshCache();
             var deletedXml = InterfaceTools.LogThis(_type, typeof(AttachmentsInterface.DataContracts.AttachmentTypeData));
-            _app.XTApp.GetLog().AddLog(4801, "Edit Filetype : " + type.Title, Constants.DATATYPE_ATTACHMENTTYPE, type.AutoID, undeletedXml, deletedXml);
+            _app.XTApp.GetLog().AddLog((short)AttachmentsInterface.ActionID.ACTION_ATTACHMENTTYPEEDIT, "Edit Filetype : " + type.Title, Constants.DATATYPE_ATTACHMENTTYPE, type.AutoID, undeletedXml, deletedXml);
         }
         public short GetActionID()
         {
-            return 4801;
+            return (short)AttachmentsInterface.ActionID.ACTION_ATTACHMENTTYPEEDIT;
         }
 
         public void Undo()

@@ -1,5 +1,6 @@
 using CurrentBackend;
 using XTViewModel.VMCommand;
+using AttachmentsInterface;
 
 namespace AttachmentsViewModel.VMCommand
 {
@@ -26,9 +27,9 @@ namespace AttachmentsViewModel.VMCommand
         {
             // Check-in and check-out use separate IDs so the server undoes the correct direction.
             if (_undo)
-                return 4809;
+                return (short)ActionID.ACTION_ATTACHMENTCANCELEDIT;
 
-            return 4808;
+            return (short)ActionID.ACTION_ATTACHMENTCHECKOUT;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using AttachmentsViewModel.ViewModel;
 using AttachmentsWcfConnector;
 using CurrentBackend;
 using XTViewModel.VMCommand;
+using AttachmentsInterface;
 
 namespace AttachmentsViewModel.VMCommand
 {
@@ -30,7 +31,7 @@ namespace AttachmentsViewModel.VMCommand
         /// </summary>
         public short GetActionID()
         {
-            return 4800;
+            return (short)ActionID.ACTION_ATTACHMENTTYPECREATE;
         }
 
         public string GetHeader()

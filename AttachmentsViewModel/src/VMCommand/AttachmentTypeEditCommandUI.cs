@@ -27,7 +27,7 @@ namespace AttachmentsViewModel.VMCommand
 
         public short GetActionID()
         {
-            return 4801;
+            return (short)ActionID.ACTION_ATTACHMENTTYPEEDIT;
 
         }
 
