@@ -31,15 +31,15 @@ namespace StopWatchClient.DragDrop
 
         public static void SetIsEnabled(DependencyObject obj, bool value)
         {
-            var ass = (obj as FrameworkElement).ParentOfType<SessionStopwatch>();
-            var behavior = StopwatchDragDropBehavior.GetAttachedBehavior(ass);
-            behavior.AssociatedObject = ass;
+            var stopwatch = (obj as FrameworkElement).ParentOfType<SessionStopwatch>();
+            var behavior = StopwatchDragDropBehavior.GetAttachedBehavior(stopwatch);
+            behavior.AssociatedObject = stopwatch;
             if (value)
                 behavior.Initialize();
             else
             {
                 behavior.CleanUp();
-                instances.Remove(ass);
+                instances.Remove(stopwatch);
             }
 
             obj.SetValue(IsEnabledProperty, value);
