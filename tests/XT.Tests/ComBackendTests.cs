@@ -13,7 +13,7 @@ using XTRoot = XTBackend2.Classes.XT;
 namespace XT.Tests
 {
     /// <summary>
-    /// COM backend: the root object, the tree and the node jobs over WCF against the server stand-in.
+    /// COM backend: the root object, the tree and the node operations over WCF against the server stand-in.
     /// A new root object reads the tree anew, as a client's next CreateObject does.
     /// </summary>
     public class ComBackendTests : IClassFixture<ComBackendFixture>
