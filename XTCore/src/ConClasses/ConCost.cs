@@ -126,7 +126,7 @@ namespace XTCore.ConClasses
             // project order, whichever direction the move goes.
             object orgLock = XTApplication.GetNetCostLock(orgNode.GetProjectID());
             object targetLock = XTApplication.GetNetCostLock(targetNode.GetProjectID());
-            bool orgFirst = System.Collections.Generic.Comparer<object>.Default.Compare(orgNode.GetProjectID(), targetNode.GetProjectID()) <= 0;
+            bool orgFirst = orgNode.GetProjectID() <= targetNode.GetProjectID();
             lock (orgFirst ? orgLock : targetLock)
             {
                 lock (orgFirst ? targetLock : orgLock)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data.Entity;
 using System.Security;
 using XTCore;
@@ -68,7 +67,7 @@ namespace XTCore.ConClasses
             // a project the same lock object is re-entered, which Monitor allows on one thread.
             var sourceLock = XTApplication.GetCreditHourLock( oldPackage.GetProjectID() );
             var targetLock = XTApplication.GetCreditHourLock( targetNode.GetProjectID() );
-            bool sourceFirst = IsOrderedFirst( oldPackage.GetProjectID(), targetNode.GetProjectID() );
+            bool sourceFirst = oldPackage.GetProjectID() <= targetNode.GetProjectID();
             lock( sourceFirst ? sourceLock : targetLock )
             {
                 lock( sourceFirst ? targetLock : sourceLock )
@@ -97,11 +96,6 @@ namespace XTCore.ConClasses
                     context.SaveChanges();
                 }//end of lock targetNode
             }//end of lock oldPackage
-        }
-
-        private static bool IsOrderedFirst<T>( T first, T second )
-        {
-            return Comparer<T>.Default.Compare( first, second ) <= 0;
         }
         #endregion
 
