@@ -566,6 +566,8 @@ namespace NodeExportCore
                                         continue;
                                     }
                                 }
+                                // Costs the user cannot view are left out like sessions.
+                                if (new ConCost(cost).CanView(xtApp))
                                 {
                                     status.Costs.Add(cost.AutoID, cost);
 

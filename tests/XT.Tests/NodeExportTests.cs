@@ -17,12 +17,14 @@ namespace XT.Tests
     /// </summary>
     public class NodeExportTests : IClassFixture<CoreFixture>
     {
+        private readonly CoreFixture _core;
         private readonly CoreClient _client;
         private readonly IPackageMethods _tree;
         private readonly NodeExportCoreClient _export = new NodeExportCoreClient();
 
         public NodeExportTests(CoreFixture core)
         {
+            _core = core;
             _client = core.Login();
             _tree = _client.GetPackageMethods();
             _export.SetApplication(_client.GetApplication());
@@ -88,6 +90,29 @@ namespace XT.Tests
             Assert.Equal(new[] { "PK" + design, "PK" + drafts, "PR" + project }, xml.Root.Elements("ExportUnit").Select(u => u.Attribute("NodeID").Value).OrderBy(id => id));
             Assert.Equal("PK" + drafts, xml.Root.Elements("Session").Single().Element("NodeID").Value);
             Assert.Equal("PK" + design, xml.Root.Element("ExportSettings").Element("ExportNode").Value);
+        }
+
+        [Fact]
+        public void CostsOfOthersAreLeftOutForAUserWhoSeesOnlyOwnSessions()
+        {
+            _client.AddCostCategory(new CostCategoryData { Name = "Fees", Description = "", Memo = "" });
+            int category = _tree.GetCostCategories().Single(c => c.Name == "Fees").AutoID;
+            int project = PackageTreeTests.Add(_tree, -1, "Fees");
+            _tree.AddCost(_tree.GetPackageLists(project).Node, new CostData { Date = DateTime.Today.AddDays(-1), NetCost = 100, GrossCost = 119, CategoryID = category, Description = "Fee", EmployeeID = 1, ResponsibleID = 1 });
+            Assert.Single(XDocument.Load(new MemoryStream(_export.XMLExport(Profile("Fees", project)).ExportData)).Root.Elements("Cost"));
+
+            var staff = _client.GetEmployeeMethods();
+            int viewer = StaffTests.AddEmployee(staff, "viewer");
+            var access = staff.GetEmployeeNodeAccess(viewer, project);
+            access.HasReadAccess = true;
+            staff.SetEmployeeNodeAccess(viewer, project, access);
+            var app = (XTCore.XTApplication)_core.Login("viewer").GetApplication();
+            app.Settings.UserSettings.SharedSettings.OnlyShowOwnSessions = true;
+            var export = new NodeExportCoreClient();
+            export.SetApplication(app);
+            var xml = XDocument.Load(new MemoryStream(export.XMLExport(Profile("Fees", project)).ExportData));
+            Assert.Empty(xml.Root.Elements("Cost"));
+            Assert.Empty(xml.Root.Elements("ExportUnit"));
         }
     }
 }

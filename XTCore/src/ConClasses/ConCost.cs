@@ -80,6 +80,16 @@ namespace XTCore.ConClasses
             return result;
         }
 
+        /// <summary>
+        /// Same rule as ConSession.CanView: another employee's cost is hidden when only the own
+        /// sessions are to be shown and the user is not local admin on the node.
+        /// </summary>
+        public bool CanView(XTApplication app)
+        {
+            return !app.Settings.UserSettings.SharedSettings.OnlyShowOwnSessions || _cost.EmployeeID == app.LoginUser.AutoID
+                || _cost.Node.AccDescriptor.HasLocalAdminAccess();
+        }
+
         public void MoveTo(UserPackage targetNode)
         {
             #region Prüfungen
