@@ -207,7 +207,8 @@ public class AccessControl
 
                                 object nativeObject = directoryEntry.NativeObject;
                             
-                            pwCorrect = true;
+                            // An empty password binds anonymously, which proves nothing.
+                            pwCorrect = passWord.Length > 0;
                         }
                         catch (Exception)
                         {
