@@ -74,8 +74,7 @@ namespace AttachmentsClient.Controls
             {
                 Owner = this
             };
-            // The selected instance is edited in place, so its changed values stay in the grid
-            // even if the dialog is cancelled or the save fails.
+            // The selected instance is edited in place, so a cancelled dialog reloads the types.
             dlg.StartCreate(data, (fileType) =>
             {
                 try
@@ -94,6 +93,12 @@ namespace AttachmentsClient.Controls
 
                 return false;
             });
+            if (dlg.DialogResult != true)
+            {
+                VMAttTools.Default.Refresh();
+                grdAttachmentTypes.ItemsSource = null;
+                grdAttachmentTypes.ItemsSource = VMAttTools.Default.AttachmentTypes;
+            }
             e.Handled = true;
         }
 
