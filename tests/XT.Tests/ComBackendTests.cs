@@ -167,12 +167,17 @@ namespace XT.Tests
             int employee = staff.AddEmployee2(new EmployeeData { Login = "pic", SurName = "Charge", FirstName = "P", HoursPerDay = 8 }, new System.Collections.Generic.List<WageData>());
             staff.CreateGroup(new GroupData { Name = "Crew", Description = "", Memo = "" });
             CurrentServer.Instance().CustomerMethods.AddCustomer(new CustomerData { Title = "ACME" }, new System.Collections.Generic.List<WageData>());
+            CurrentServer.Instance().CustomerMethods.AddCustomer(new CustomerData { Title = "Globex" }, new System.Collections.Generic.List<WageData>());
             VMTools.Default.RefreshLists();
             var xt = new XTRoot();
 
             int id = Add(-1, "Links");
-            Ok(_xt.GetNodeForID(id).SetCustomer(xt.Customers["ACME"]));
+            var node = _xt.GetNodeForID(id);
+            Ok(node.SetCustomer(xt.Customers["ACME"]));
             Assert.Equal("ACME", Tree.GetPackageLists(id).Customer.Title);
+            Assert.Equal("ACME", node.Customer.Name);
+            Ok(node.SetCustomer(xt.Customers["Globex"]));
+            Assert.Equal("Globex", node.Customer.Name);
             Ok(_xt.GetNodeForID(id).LinkPIC(xt.Employees["pic"]));
             Assert.Equal(new[] { employee }, Tree.GetPackageLists(id).Employees.Select(e => e.AutoID));
             Ok(_xt.GetNodeForID(id).LinkGroup(xt.Groups["Crew"]));

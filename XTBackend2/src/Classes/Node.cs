@@ -889,6 +889,7 @@ namespace XTBackend2.Classes
 			try
 			{
 				_data.ListData.Customer = customer.CustomerData;
+				_customer = null;
 				UIApplication.ExecuteCommand(new PackageEditCommandUI(_data, false, false));
 			}
 			catch (Exception exc)
