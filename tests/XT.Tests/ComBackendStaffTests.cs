@@ -48,8 +48,11 @@ namespace XT.Tests
             Ok(stored.Edit());
             stored.Remark = "Test remark";
             stored.Department = "Sales";
+            stored.PersonalPostalcode = "12345";
+            stored.PersonalPlace = "Springfield";
             Ok(stored.Post());
             Assert.Equal("Sales", Staff.GetEmployee(stored.AutoID).Department);
+            Assert.Equal(new[] { "12345", "Springfield" }, new[] { Staff.GetEmployee(stored.AutoID).ContactPrivate.PostalCode, new XTRoot().Employees["jdoe"].PersonalPlace });
             Assert.Equal("Test remark", new XTRoot().Employees["jdoe"].Remark);
 
             Ok(new XTRoot().Employees["jdoe"].Delete());

@@ -119,9 +119,8 @@ namespace XTBackend2.Classes
 
         public string PersonalPlace
         {
-            // This reads and writes PostalCode, so it shares its value with PersonalPostalcode.
-            get { return _data.Employee.ContactPrivate.PostalCode; }
-            set { CheckSetter(() => { _data.Employee.ContactPrivate.PostalCode = value; }); }
+            get { return _data.Employee.ContactPrivate.Place; }
+            set { CheckSetter(() => { _data.Employee.ContactPrivate.Place = value; }); }
         }
 
         public string PersonalPhone
