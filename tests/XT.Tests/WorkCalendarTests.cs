@@ -153,6 +153,16 @@ namespace XT.Tests
             _client.UndoLastCommand((short)WorkCalendarInterface.ActionID.ACTION_CALCOVERTIME);
             Assert.Equal(0, _staff.GetEmployee(emp).OvertimeAccount);
             Assert.Null(_staff.GetEmployee(emp).OvertimeDate);
+
+            // a day of illness before the account date is compensated on the stored balance
+            _wc.CalculateHours(Filter(emp, Monday, Monday.AddDays(6)));
+            using (var ent = XTDatabase.XTDatabase.GetContext())
+            {
+                ent.MITARBEI.Find(emp).STUNDENKONTO = 10;
+                ent.SaveChanges();
+            }
+            _wc.SetIllness(new VacationData { EmployeeID = emp, Start = Monday.AddDays(2), End = Monday.AddDays(2), Remark = "Flu" });
+            Assert.Equal(18, _staff.GetEmployee(emp).OvertimeAccount);
         }
 
         [Fact]

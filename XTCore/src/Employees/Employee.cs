@@ -129,18 +129,21 @@ namespace XTCore.Employees
 
         public static void ReloadEmployee(long employeeID, Entities context)
         {
-            if (employeesCache != null)
+            lock (cacheLock)
             {
-                MITARBEI dBemp = context.MITARBEI.Where(e => e.MITARBEITERID == employeeID).FirstOrDefault();
-                if (dBemp == null)
+                if (employeesCache != null)
                 {
-                    // Reloading an ID that no longer exists is treated as an error instead of
-                    // silently dropping the entry.
-                    throw new InvalidDataException("Employee with ID " + employeeID.ToString() + " cannot be found in database!");
+                    MITARBEI dBemp = context.MITARBEI.Where(e => e.MITARBEITERID == employeeID).FirstOrDefault();
+                    if (dBemp == null)
+                    {
+                        // Reloading an ID that no longer exists is treated as an error instead of
+                        // silently dropping the entry.
+                        throw new InvalidDataException("Employee with ID " + employeeID.ToString() + " cannot be found in database!");
+                    }
+                    Employee emp = new Employee(dBemp, context);
+                    // Replaces only this entry, leaving the cache time unchanged.
+                    employeesCache[employeeID] = emp;
                 }
-                Employee emp = new Employee(dBemp, context);
-                // Replaces only this entry, leaving the cache time unchanged.
-                employeesCache[employeeID] = emp;
             }
         }
 
@@ -149,7 +152,10 @@ namespace XTCore.Employees
         /// </summary>
         public static void RefreshCache()
         {
-            employeesCache = null;
+            lock (cacheLock)
+            {
+                employeesCache = null;
+            }
         }
 
 
@@ -334,6 +340,8 @@ namespace XTCore.Employees
             if ((OvertimeDate.GetValueOrDefault().Date).AddDays(1) > Date)
             {
                 Entities ent = XTDatabase.XTDatabase.GetContext();
+                // Like the session overload, the increment goes onto the stored balance.
+                RefreshData(ent);
                 OvertimeAccount += compensationHours;
                 UpdateInDB(ent);
                 app.GetLog().AddLog(SharedConst.ACTION_CHANGEACCOUNTDATA, "Add " + compensationHours + " hours to overtime account due compensation (prob. WorkCalendar). New value: " + OvertimeAccount, Constants.DATATYPE_EMPLOYEE, AutoID);
