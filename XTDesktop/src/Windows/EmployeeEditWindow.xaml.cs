@@ -94,7 +94,7 @@ namespace XTDesktop.Windows
             lblPrivateStreet.Visibility = edtPrivateStreet.Visibility = employeeColumns.GetColumnByID(4).Enabled ? Visibility.Visible : Visibility.Hidden;
             lblSurName.Visibility = edtSurName.Visibility = employeeColumns.GetColumnByID(2).Enabled ? Visibility.Visible : Visibility.Hidden;
             lblVacationDaysLeft.Visibility = edtVacationDaysLeft.Visibility = employeeColumns.GetColumnByID(16).Enabled ? Visibility.Visible : Visibility.Hidden;
-            lblVacationDaysPA.Visibility = edtVacationDaysPA.Visibility = employeeColumns.GetColumnByID(18).Enabled ? Visibility.Visible : Visibility.Hidden;
+            lblVacationDaysPA.Visibility = edtVacationDaysPA.Visibility = employeeColumns.GetColumnByID(15).Enabled ? Visibility.Visible : Visibility.Hidden;
             // The wage grid follows the same column ID as the internal wage field, so both are
             // shown or hidden together.
             lblWageIntern.Visibility = ctlWages.Visibility = edtWageIntern.Visibility = employeeColumns.GetColumnByID(13).Enabled ? Visibility.Visible : Visibility.Hidden;
