@@ -94,6 +94,18 @@ namespace XT.Tests
             Assert.Empty(target.Childs);
             Assert.Equal(SharedConst.ACTION_DELETENODE, ViewModelFixture.Undo());
             Assert.Single(target.Childs);
+
+            // commands of a second context go to its own server session, and a project deleted
+            // there leaves that context's project list
+            ViewModelFixture.Create(null, "Gone");
+            int handle = LocalContext.Login("admin", "secret").Result;
+            UINode gone = RootNode.GetInstance(handle).Childs.Single(n => n.Title == "Gone");
+            LocalContext.Instance(handle).ExecuteCommand(new PackageAdjustDatesCommandUI(gone));
+            Assert.Equal(CommonStrings.Strings.Header_AdjustDates, CurrentServer.Instance(handle).Server.GetLastCommandHeader());
+            LocalContext.Instance(handle).ExecuteCommand(new PackageCalculateDebitValuesCommandUI(gone, false));
+            Assert.Equal(CommonStrings.Strings.Header_CalculateDebitValues, CurrentServer.Instance(handle).Server.GetLastCommandHeader());
+            LocalContext.Instance(handle).ExecuteCommand(new PackageDeleteCommandUI(gone));
+            Assert.DoesNotContain(RootNode.GetInstance(handle).Childs, n => n.Title == "Gone");
         }
 
         [Fact]

@@ -33,8 +33,7 @@ namespace XTViewModel.VMCommand
         // ----------------------------------------------------------------
         public bool Execute(int contextHandle)
 		{
-			// This uses the default server instance, not the one for contextHandle.
-			CurrentServer.Instance().PackageMethods.AdjustDates(_node.Package.AutoID);
+			CurrentServer.Instance(contextHandle).PackageMethods.AdjustDates(_node.Package.AutoID);
 			_node.RefreshData(false, true);
 			return true;
 		}
@@ -53,7 +52,7 @@ namespace XTViewModel.VMCommand
 			// caller can leave the command on its stack.
 			try
 			{
-				CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+				CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
 			}
 			catch (Exception)
 			{

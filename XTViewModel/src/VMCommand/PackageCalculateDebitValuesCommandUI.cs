@@ -35,9 +35,8 @@ namespace XTViewModel.VMCommand
         // ----------------------------------------------------------------
         public bool Execute(int contextHandle)
 		{
-            // This uses the default server instance, not the one for contextHandle. The flag
-            // chooses between calculating and clearing.
-            CurrentServer.Instance().PackageMethods.CalcDebitValues(_node.Package.AutoID, _setToZero);
+            // The flag chooses between calculating and clearing.
+            CurrentServer.Instance(contextHandle).PackageMethods.CalcDebitValues(_node.Package.AutoID, _setToZero);
 			_node.RefreshData(true, true);
             return true;
 		}
@@ -75,7 +74,7 @@ namespace XTViewModel.VMCommand
         // ----------------------------------------------------------------
         public bool Undo(int contextHandle)
 		{
-			CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+			CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
 			_node.RefreshData(true, true);
 			return true;
 		}

@@ -22,24 +22,24 @@ namespace XTViewModel.VMCommand
             // The server call runs on a worker thread so the caller is not blocked; the tree is
             // only synced after it completes.
             await Task.Run(() => { packageMethods.DeletePackage(_nodeToDelete.Package.AutoID); });
-            SyncTree();
+            SyncTree(contextHandle);
             return true;
         }
 
-        public void SyncTree()
+        public void SyncTree(int contextHandle = 0)
         {
             // A node without a parent is a top-level project, so the root's project list is
             // resynced instead of a parent's children.
             if (_nodeToDelete.Parent != null)
                 _nodeToDelete.Parent.SyncChilds(false);
             else
-                RootNode.GetInstance(0).SyncProjects();
+                RootNode.GetInstance(contextHandle).SyncProjects();
         }
 
         public bool Execute(int contextHandle)
         {
             CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.DeletePackage(_nodeToDelete.Package.AutoID);
-            SyncTree();
+            SyncTree(contextHandle);
             return true;
         }
 
@@ -57,8 +57,7 @@ namespace XTViewModel.VMCommand
         {
             await Task.Run(() =>
             {
-                // Undo always goes through context instance 0, whatever handle is passed in.
-                CurrentBackend.CurrentServer.Instance(0).Server.UndoLastCommand(GetActionID());
+                CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             });
             _nodeToDelete.Parent?.ForceRefresh();
             return true;
@@ -66,7 +65,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance(0).Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             _nodeToDelete.Parent?.ForceRefresh();
             return true;
         }
