@@ -81,11 +81,13 @@ namespace XT.Tests
         {
             int a = Add(-1, "Source");
             int b = Add(-1, "Target");
-            int moved = Add(a, "Moved");
+            int moved = _tree.AddPackage(a, new PackageData { Caption = "Moved", Actual = true, Billtype = BillType.Offered, OfferedHours = 5 }, PackageTreeTests.NewLists());
             Add(moved, "Inner");
 
             _tree.MovePackage(b, Node(moved), false);
             Assert.Equal(b, Node(moved).ParentID);
+            // the source, left without children, keeps no offered hours
+            Assert.Equal(0, Node(a).OfferedHours);
             Assert.Equal(CommonStrings.Strings.Header_MovePackage, _client.GetLastCommandHeader());
 
             int copy = _tree.CopyPackage(a, moved, false);

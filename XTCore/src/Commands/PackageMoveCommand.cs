@@ -186,11 +186,15 @@ namespace XTCore.Commands
                 }
                 oldParent.RefreshChilds(ent);
                 // The moved node's offered and calculated totals are subtracted only when they are
-                // set, so a null on the node leaves the parent's value unchanged.
-                if (nodeMoved.OfferedHours != null) oldParent.OfferedHours = oldParent.OfferedHours - nodeMoved.OfferedHours;
-                if (nodeMoved.OfferedCost != null) oldParent.OfferedCost = oldParent.OfferedCost - nodeMoved.OfferedCost;
-                if (nodeMoved.CalculatedHours != null) oldParent.CalculatedHours = oldParent.CalculatedHours - nodeMoved.CalculatedHours;
-                if (nodeMoved.CalculatedCost != null) oldParent.CalculatedCost = oldParent.CalculatedCost - nodeMoved.CalculatedCost;
+                // set, so a null on the node leaves the parent's value unchanged. A parent left
+                // without children was zeroed above and keeps its zeros.
+                if (oldParent.Childs.Count > 0)
+                {
+                    if (nodeMoved.OfferedHours != null) oldParent.OfferedHours = oldParent.OfferedHours - nodeMoved.OfferedHours;
+                    if (nodeMoved.OfferedCost != null) oldParent.OfferedCost = oldParent.OfferedCost - nodeMoved.OfferedCost;
+                    if (nodeMoved.CalculatedHours != null) oldParent.CalculatedHours = oldParent.CalculatedHours - nodeMoved.CalculatedHours;
+                    if (nodeMoved.CalculatedCost != null) oldParent.CalculatedCost = oldParent.CalculatedCost - nodeMoved.CalculatedCost;
+                }
                 oldParent.CalculateHours(false, ent);
                 oldParent.CalculateProgress(ent);
                 oldParent.CheckBilled(ent);
