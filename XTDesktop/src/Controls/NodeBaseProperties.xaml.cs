@@ -37,7 +37,7 @@ namespace XTDesktop.Controls
 
         #region Private methods
 
-        private void ExecuteEditCommand(UINode node)
+        private async void ExecuteEditCommand(UINode node)
         {
             if (node.IsReadOnly)
             {
@@ -48,7 +48,8 @@ namespace XTDesktop.Controls
             {
                 XTDesktop.Windows.MainWindow.GetInstance().busyIndicator.IsBusy = true;
 
-                var im = Task.Run(() =>
+                // Awaited, so an exception of the command reaches the catch below.
+                await Task.Run(() =>
                     {
                         // The edit command receives the current bequeath choice, so membership
                         // changes can be passed down to sub-items.
