@@ -17,7 +17,7 @@ namespace XTViewModel.VMCommand
         }
         public bool Execute(int contextHandle)
         {
-            var pm = CurrentBackend.CurrentServer.Instance().PackageMethods;
+            var pm = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
             try
             {
                 // A server failure is returned as false, and the node is not refreshed then.
@@ -36,7 +36,7 @@ namespace XTViewModel.VMCommand
             try
             {
                 // Undo goes by the action ID, so it undoes the server's last action of this type.
-                CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+                CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             }
             catch (Exception)
             {

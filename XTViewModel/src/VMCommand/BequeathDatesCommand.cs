@@ -16,7 +16,7 @@ namespace XTViewModel.VMCommand
         }
         public bool Execute(int contextHandle)
         {
-            var pm = CurrentBackend.CurrentServer.Instance().PackageMethods;
+            var pm = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
             // Unlike the other bequeath commands, a server exception here propagates to the
             // caller.
             pm.BequeathDates(_node.Package.AutoID);
@@ -27,7 +27,7 @@ namespace XTViewModel.VMCommand
         {
             try
             {
-                CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+                CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             }
             catch (Exception)
             {

@@ -17,7 +17,7 @@ namespace XTViewModel.VMCommand
         }
         public bool Execute(int contextHandle)
         {
-            var pm = CurrentBackend.CurrentServer.Instance().PackageMethods;
+            var pm = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
             try
             {
                 // Any exception is caught, so Execute returns false and the tree stays
@@ -35,7 +35,7 @@ namespace XTViewModel.VMCommand
         {
             try
             {
-                CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+                CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             }
             catch (Exception)
             {

@@ -16,7 +16,7 @@ namespace XTViewModel.VMCommand
 		}
 		public bool Execute(int contextHandle)
 		{
-            var pm = CurrentBackend.CurrentServer.Instance().PackageMethods;
+            var pm = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
             try
             {
                 pm.BequeathWages(_node.Package.AutoID);
@@ -31,7 +31,7 @@ namespace XTViewModel.VMCommand
 		public bool Undo(int contextHandle)
 		{
 			// Undo does not catch exceptions.
-			CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+			CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
 			_node.RefreshData(false, false);
 			return true;
 		}

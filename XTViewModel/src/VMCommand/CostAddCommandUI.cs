@@ -21,7 +21,7 @@ namespace XTViewModel.VMCommand
             {
                 return false;
             }
-            CurrentBackend.CurrentServer.Instance().Server.GetPackageMethods().AddCost(_cost.UINode.Package, _cost.Cost);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.GetPackageMethods().AddCost(_cost.UINode.Package, _cost.Cost);
             if (_cost.UINode != null)
             {
                 _cost.UINode.Refresh(false, false);
@@ -31,7 +31,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             if (_cost.UINode != null)
             {
                 _cost.UINode.Refresh(false, false);

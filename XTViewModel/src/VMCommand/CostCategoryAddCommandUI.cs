@@ -18,7 +18,7 @@ namespace XTViewModel.VMCommand
         {
             // Category lists are global, so the refresh goes through VMTools rather than a tree
             // node.
-            CurrentBackend.CurrentServer.Instance().Server.AddCostCategory(this.category.CostCategory);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.AddCostCategory(this.category.CostCategory);
             XTViewModel.VMTools.Default.RefreshLists();
             return true;
         }
@@ -33,7 +33,7 @@ namespace XTViewModel.VMCommand
         }
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             XTViewModel.VMTools.Default.RefreshLists();
             return true;
         }

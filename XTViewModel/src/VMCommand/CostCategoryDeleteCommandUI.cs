@@ -17,7 +17,7 @@ namespace XTViewModel.VMCommand
         public bool Execute(int contextHandle)
         {
             // Undo restores the category through the server's undo for this action ID.
-            CurrentBackend.CurrentServer.Instance().Server.DeleteCostCategory(this.category.CostCategory);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.DeleteCostCategory(this.category.CostCategory);
             XTViewModel.VMTools.Default.RefreshLists();
             return true;
         }
@@ -32,7 +32,7 @@ namespace XTViewModel.VMCommand
         }
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             XTViewModel.VMTools.Default.RefreshLists();
             return true;
         }

@@ -18,7 +18,7 @@ namespace XTViewModel.VMCommand
         {
             // Execute does not reload the lists, though Undo does; the edited object is already
             // shown.
-            CurrentBackend.CurrentServer.Instance().Server.EditCostCategory(category.CostCategory);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.EditCostCategory(category.CostCategory);
             return true;
         }
 
@@ -32,7 +32,7 @@ namespace XTViewModel.VMCommand
         }
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             XTViewModel.VMTools.Default.RefreshLists();
             return true;
         }

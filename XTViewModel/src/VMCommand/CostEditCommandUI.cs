@@ -16,7 +16,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.GetPackageMethods().EditCost(_cost.Cost);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.GetPackageMethods().EditCost(_cost.Cost);
             // The refresh runs after the edit is sent, so it shows the stored change.
             _cost.UINode.Refresh(false, false);
             return true;
@@ -34,7 +34,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             if (_cost.UINode != null)
             {
                 _cost.UINode.Refresh(false, false);

@@ -31,7 +31,7 @@ namespace XTViewModel.VMCommand
             {
                 newtargetNodeID = (_targetnode as UINode).Package.AutoID;
             }
-            var pm = CurrentBackend.CurrentServer.Instance().PackageMethods;
+            var pm = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
             var sourceNodes = _costs.Select(c => c.UINode).Where(n => n != null).Distinct().ToList();
             // Each cost is moved in its own server call, with no rollback if a later one fails.
             foreach (var cost in _costs)
@@ -58,7 +58,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             (_targetnode as UINode)?.Refresh(false, false);
             // Undo also refreshes the source node, taken from the first cost, so all costs are
             // assumed to come from the same package.

@@ -20,7 +20,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            int customerID = CurrentBackend.CurrentServer.Instance().CustomerMethods.AddCustomer(customerToAdd, wages);
+            int customerID = CurrentBackend.CurrentServer.Instance(contextHandle).CustomerMethods.AddCustomer(customerToAdd, wages);
             // The new ID is stored on the customer object, so a later edit or delete of this same
             // object hits the right record.
             customerToAdd.AutoID = customerID;
@@ -40,7 +40,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             VMTools.Default.RefreshCustomers();
             return true;
         }

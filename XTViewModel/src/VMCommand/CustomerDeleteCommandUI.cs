@@ -17,7 +17,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().CustomerMethods.DeleteCustomer(customerToDelete.AutoID);
+            CurrentBackend.CurrentServer.Instance(contextHandle).CustomerMethods.DeleteCustomer(customerToDelete.AutoID);
             VMTools.Default.RefreshCustomers();
             return true;
         }
@@ -34,7 +34,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             VMTools.Default.RefreshCustomers();
             return true;
         }

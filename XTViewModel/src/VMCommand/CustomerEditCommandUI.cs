@@ -21,7 +21,7 @@ namespace XTViewModel.VMCommand
         public bool Execute(int contextHandle)
         {
 			// Execute does not reload the customers; only Undo does.
-			CurrentBackend.CurrentServer.Instance().CustomerMethods.EditCustomer(customerToEdit, wages);
+			CurrentBackend.CurrentServer.Instance(contextHandle).CustomerMethods.EditCustomer(customerToEdit, wages);
 			return true;
         }
 
@@ -37,7 +37,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             VMTools.Default.RefreshCustomers();
             return true;
         }

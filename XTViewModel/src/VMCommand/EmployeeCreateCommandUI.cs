@@ -22,7 +22,7 @@ namespace XTViewModel.VMCommand
         {
             // The server's new ID is written back into the employee object so later edits refer to
             // the stored record.
-            _employee.AutoID = CurrentBackend.CurrentServer.Instance().EmployeeMethods.AddEmployee2(_employee, _wages);
+            _employee.AutoID = CurrentBackend.CurrentServer.Instance(contextHandle).EmployeeMethods.AddEmployee2(_employee, _wages);
             VMTools.Default.RefreshEmployees();
             return true;
         }
@@ -39,7 +39,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(SharedConst.ACTION_EMPLOYEEADD);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(SharedConst.ACTION_EMPLOYEEADD);
             VMTools.Default.RefreshEmployees();
             return true;
         }

@@ -17,7 +17,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().EmployeeMethods.DeleteEmployee(_employee.AutoID);
+            CurrentBackend.CurrentServer.Instance(contextHandle).EmployeeMethods.DeleteEmployee(_employee.AutoID);
             VMTools.Default.RefreshEmployees();
             return true;
         }
@@ -34,7 +34,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             VMTools.Default.RefreshEmployees();
             return true;
         }

@@ -21,7 +21,7 @@ namespace XTViewModel.VMCommand
         public bool Execute(int contextHandle)
         {
             // The whole wage collection is sent along with the employee in one call.
-            CurrentBackend.CurrentServer.Instance().EmployeeMethods.EditEmployee2(_employee, _wages);
+            CurrentBackend.CurrentServer.Instance(contextHandle).EmployeeMethods.EditEmployee2(_employee, _wages);
             VMTools.Default.RefreshEmployees();
             return true;
         }
@@ -38,7 +38,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(SharedConst.ACTION_EDITEMPLOYEE);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(SharedConst.ACTION_EDITEMPLOYEE);
             VMTools.Default.RefreshEmployees();
             return true;
         }

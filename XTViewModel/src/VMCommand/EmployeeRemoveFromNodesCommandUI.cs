@@ -19,7 +19,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().EmployeeMethods.RemoveFromNodes(_employeeID, _withFinished);
+            CurrentBackend.CurrentServer.Instance(contextHandle).EmployeeMethods.RemoveFromNodes(_employeeID, _withFinished);
             return true;
         }
 
@@ -36,7 +36,7 @@ namespace XTViewModel.VMCommand
         public bool Undo(int contextHandle)
         {
             // No list is refreshed after the undo.
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             return true;
         }
     }

@@ -17,7 +17,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            _group.AutoID = CurrentBackend.CurrentServer.Instance().EmployeeMethods.CreateGroup(_group);
+            _group.AutoID = CurrentBackend.CurrentServer.Instance(contextHandle).EmployeeMethods.CreateGroup(_group);
             VMTools.Default.RefreshGroups();
             return true;
         }
@@ -34,7 +34,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(SharedConst.ACTION_GROUPCREATE);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(SharedConst.ACTION_GROUPCREATE);
             VMTools.Default.RefreshGroups();
             return true;
         }

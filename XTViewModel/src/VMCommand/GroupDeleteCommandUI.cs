@@ -17,7 +17,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().EmployeeMethods.DeleteGroup(_group.AutoID);
+            CurrentBackend.CurrentServer.Instance(contextHandle).EmployeeMethods.DeleteGroup(_group.AutoID);
             VMTools.Default.RefreshGroups();
             return true;
         }
@@ -34,7 +34,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(SharedConst.ACTION_GROUPDELETE);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(SharedConst.ACTION_GROUPDELETE);
             VMTools.Default.RefreshGroups();
             return true;
         }

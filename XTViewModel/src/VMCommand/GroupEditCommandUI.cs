@@ -17,7 +17,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().EmployeeMethods.EditGroup(_group);
+            CurrentBackend.CurrentServer.Instance(contextHandle).EmployeeMethods.EditGroup(_group);
             VMTools.Default.RefreshGroups();
             return true;
         }
@@ -34,7 +34,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(SharedConst.ACTION_GROUPEDIT);
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(SharedConst.ACTION_GROUPEDIT);
             VMTools.Default.RefreshGroups();
             return true;
         }

@@ -42,7 +42,7 @@ namespace XTViewModel.VMCommand
                 newarentID = targetNode.Package.AutoID;
             }
 
-            var pm = CurrentBackend.CurrentServer.Instance().PackageMethods;
+            var pm = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
             // The ID of the new copy is kept in CopyID for the caller.
             CopyID = pm.CopyPackage(newarentID, _nodeToCopy.Package.AutoID, _copyAccess);
             // The tree collections are bound to WPF, so they are synchronised on the UI thread
@@ -55,7 +55,7 @@ namespace XTViewModel.VMCommand
                 }
                 else
                 {
-                    RootNode.GetInstance().SyncProjects();
+                    RootNode.GetInstance(contextHandle).SyncProjects();
                 }
 
                 // The source's parent is also synced, since it can be a different branch than the

@@ -96,7 +96,7 @@ namespace XTViewModel.VMCommand
 	    {
 			// Only a parent is refreshed. After undoing a top-level creation, the project list is
 			// not resynced here.
-			await Task.Run(() => CurrentServer.Instance().Server.UndoLastCommand(GetActionID()));
+			await Task.Run(() => CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID()));
 			if (_node.Parent != null) _node.Parent.ForceRefresh();
 			return true;
 	    }
@@ -139,7 +139,7 @@ namespace XTViewModel.VMCommand
         // ----------------------------------------------------------------
         public bool Undo(int contextHandle)
 		{
-			CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+			CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
 			if (_node.Parent != null) _node.Parent.ForceRefresh();
 			return true;
 		}

@@ -19,7 +19,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().PackageMethods.FinishNode(this._node.Package.AutoID, this._finish);
+            CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.FinishNode(this._node.Package.AutoID, this._finish);
             // Refreshes with true as its first argument, unlike the other commands, which pass
             // false.
             this._node.RefreshData(true, false);
@@ -38,7 +38,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(this.GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(this.GetActionID());
             this._node.RefreshData(true, false);
             return true;
         }

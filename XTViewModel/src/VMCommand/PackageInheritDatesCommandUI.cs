@@ -24,7 +24,7 @@ namespace XTViewModel.VMCommand
                 _node.Package.TargetDate = _node.Parent.Package.TargetDate;
                 // The change is stored as a normal package edit, so Undo has to undo
                 // ACTION_EDITNODE instead of this command's own ID.
-                CurrentBackend.CurrentServer.Instance().PackageMethods.EditPackage(_node.Package, _node.ListData, false, false);
+                CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods.EditPackage(_node.Package, _node.ListData, false, false);
                 _node.RefreshData(false, false);
                 return true;
             }
@@ -45,7 +45,7 @@ namespace XTViewModel.VMCommand
         {
             if (_node.ListData.AccessPackage.HasEditAccess && !(_node.isRoot))
             {
-                CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(SharedConst.ACTION_EDITNODE);
+                CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(SharedConst.ACTION_EDITNODE);
                 // A forced refresh reloads the dates restored by the server, because the local
                 // Package object still holds the inherited values.
                 _node.ForceRefresh();

@@ -32,7 +32,7 @@ namespace XTViewModel.VMCommand
         {
             int targetID;
 
-            IPackageMethods iXTPackageMethods = CurrentBackend.CurrentServer.Instance().PackageMethods;
+            IPackageMethods iXTPackageMethods = CurrentBackend.CurrentServer.Instance(contextHandle).PackageMethods;
             UINode targetNode = null;
 
             // A root target means top level, sent to the server as parent ID -1; targetNode stays
@@ -92,7 +92,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            var back = CurrentBackend.CurrentServer.Instance();
+            var back = CurrentBackend.CurrentServer.Instance(contextHandle);
             back.Server.UndoLastCommand(this.GetActionID());
 
             // Taken before moving back so the parent it is leaving can be refreshed too.

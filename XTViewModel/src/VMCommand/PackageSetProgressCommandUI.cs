@@ -21,7 +21,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            var db = CurrentBackend.CurrentServer.Instance();
+            var db = CurrentBackend.CurrentServer.Instance(contextHandle);
 
             db.PackageMethods.SetNodeProgress(_node.Package.AutoID, _progress);
 
@@ -40,7 +40,7 @@ namespace XTViewModel.VMCommand
         /// </summary>
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance().Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
 
             _node.RefreshData(true);
 

@@ -36,7 +36,7 @@ namespace XTViewModel.VMCommand
 
         public bool Execute(int contextHandle)
         {
-            var back = CurrentBackend.CurrentServer.Instance();
+            var back = CurrentBackend.CurrentServer.Instance(contextHandle);
 
             // The server call comes first; local nodes are only changed if it does not throw.
             back.PackageMethods.SetState(_node.Package.AutoID, _state);
@@ -55,7 +55,7 @@ namespace XTViewModel.VMCommand
         /// </summary>
         public bool Undo(int contextHandle)
         {
-            var back = CurrentBackend.CurrentServer.Instance();
+            var back = CurrentBackend.CurrentServer.Instance(contextHandle);
             back.Server.UndoLastCommand(this.GetActionID());
 
             _node.RefreshData(true);

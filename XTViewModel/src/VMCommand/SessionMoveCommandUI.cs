@@ -55,7 +55,7 @@ namespace XTViewModel.VMCommand
 
         public bool Undo(int contextHandle)
         {
-            CurrentBackend.CurrentServer.Instance(0).Server.UndoLastCommand(GetActionID());
+            CurrentBackend.CurrentServer.Instance(contextHandle).Server.UndoLastCommand(GetActionID());
             (_targetnode as UINode)?.Refresh(false, false);
             // Only the first session's old node is refreshed, on the basis that all moved sessions
             // came from the same node.
