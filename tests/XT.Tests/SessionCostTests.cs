@@ -70,6 +70,14 @@ namespace XT.Tests
             Assert.Empty(_tree.GetPackageLists(leaf).Sessions);
             _tree.AddSession(_tree.GetPackageLists(leaf).Node, Session(13, 1, "fits"));
 
+            // a cost lock on the leaf holds under a parent without one
+            var leafLists = _tree.GetPackageLists(leaf);
+            leafLists.Node.DebitCost = 50;
+            leafLists.Node.CostCreditLock = true;
+            leafLists.Node.ResponsibleID = 1;
+            _tree.EditPackage(leafLists.Node, leafLists);
+            Assert.Equal(50, _tree.GetPackageLists(leaf).FreeNetCost);
+
             // no mail host is configured: the report is not sent, and the failure is logged
             var admin = _client.GetEmployeeMethods().GetEmployee(1);
             admin.ContactBusiness = new ContactInfo { MailAdr = "admin@example.org" };
